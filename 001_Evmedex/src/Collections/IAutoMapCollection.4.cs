@@ -1,0 +1,10 @@
+namespace Evmedex.Collections;
+/// <summary>
+/// Mapped collection built from TS sources, with three key types.
+/// </summary>
+public interface IAutoMapCollection<TS, TK1, TK2, TK3, TE> :
+    IAutoMapCollection<TE>
+{
+    TE Add(TS source);
+    void AddRange(IEnumerable<TS> sources);
+}

@@ -1,0 +1,19 @@
+namespace Evmedex.Collections;
+/// <summary>
+/// Collection of TE in which each entity is reached by three keys together.
+/// </summary>
+public interface ICollection<TE, TK1, TK2, TK3> :
+    ICollection<TE>
+{
+    bool IsEmpty { get; }
+    TE Add(TK1 key1, TK2 key2, TK3 key3);
+
+    bool TryGet(TK1 key1, TK2 key2, TK3 key3, out TE result);
+
+    bool Remove(TK1 key1, TK2 key2, TK3 key3);
+
+    bool TryRemove(TK1 key1, TK2 key2, TK3 key3, out TE entity);
+
+    TE this[TK1 key1, TK2 key2, TK3 key3]
+    { get; }
+}

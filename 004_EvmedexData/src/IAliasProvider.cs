@@ -1,0 +1,9 @@
+namespace Evmedex.Data;
+
+public interface IAliasProvider
+{
+    /// <summary>
+    /// Returns a fresh alias name for the requested kind.
+    /// </summary>
+    string MakeAlias(AliasKind kind);
+}

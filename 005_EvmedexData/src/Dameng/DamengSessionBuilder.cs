@@ -1,0 +1,34 @@
+using Evmedex.Collections;
+using Evmedex.Data.Modelling;
+
+namespace Evmedex.Data.Dameng
+{
+    /// <summary>
+    /// Holds the connection string and provider. Each Build call returns a separate session with
+    /// its own connection.
+    /// </summary>
+    internal sealed class DamengSessionBuilder : IDbSQLSessionBuilder
+    {
+        private readonly DamengSessionBuilderProvider _Provider;
+        private readonly string                       _ConnectionString;
+
+        public DamengSessionBuilder(DamengSessionBuilderProvider provider, string connectionString)
+        {
+            _Provider         = provider;
+            _ConnectionString = connectionString;
+        }
+
+        public IDbSQLSessionBuilderProvider Provider => _Provider;
+        public string ConnectionString => _ConnectionString;
+        /// <summary>
+        /// Advertises transaction and auto-increment support; the session matches this with its
+        /// rolling transaction and GetLastRowId.
+        /// </summary>
+        public DatabaseFeatures Features => DatabaseFeatures.Transaction | DatabaseFeatures.AutoIncrement;
+
+        public IDbSQLSession Build()
+        {
+            return new DamengSession(this);
+        }
+    }
+}

@@ -1,0 +1,4 @@
+global using System.Data.Common;
+global using Evmedex.Data.Modelling;
+global using Kdbndp;
+global using Kdbndp.KingbaseES;

@@ -1,0 +1,29 @@
+namespace Evmedex.Data.MySQL
+{
+
+    /// <summary>
+    /// Holds one connection string and hands out a new independent session on each Build.
+    /// </summary>
+    internal sealed class MySQLSessionBuilder : IDbSQLSessionBuilder
+    {
+        private readonly string _ConnectionString;
+
+        public MySQLSessionBuilder(MySQLSessionBuilderProvider provider, string connectionString)
+        {
+            Provider = provider;
+            _ConnectionString = connectionString;
+        }
+
+        /// <summary>
+        /// Advertises AutoPurge even though the session's Purge throws NotSupportedException.
+        /// </summary>
+        public DatabaseFeatures Features => DatabaseFeatures.AutoPurge;
+
+        public IDbSQLSessionBuilderProvider Provider { get; }
+
+        public IDbSQLSession Build()
+        {
+            return new MySQLSession(this, _ConnectionString);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Evmedex.Data
+{
+    /// <summary>
+    /// One reading SQL statement with an optional comment.
+    /// </summary>
+    public interface ISQLReader
+    {
+        string SQL { get; }
+
+        string? Comment { get; }
+    }
+}
