@@ -12,7 +12,7 @@ namespace Evmedex;
 /// </summary>
 public readonly struct AmicableResult : IAmicableResult
 {
-    public static readonly AmicableResult Default = new(0, null);
+    public static readonly AmicableResult Default = new(0, (Exception?)null);
 
     /// <summary>
     /// Null entries are dropped. One remaining exception is stored as is, and two or more are
@@ -88,13 +88,13 @@ public readonly struct AmicableResult : IAmicableResult
             exs.Add(source.Exception);
         return exs.Count > 0 ? Failure(new AggregateException(exs)) : Failure();
     }
-    public static AmicableResult Succeed() => new(0, null);
+    public static AmicableResult Succeed() => new(0, (Exception?)null);
     public static AmicableResult Succeed(Exception exception) => new(0, exception);
-    public static AmicableResult Failure() => new(-1, null);
+    public static AmicableResult Failure() => new(-1, (Exception?)null);
     /// <summary>
     /// Error codes are forced negative: 0 becomes -1 and 404 becomes -404, while -7 stays -7.
     /// </summary>
-    public static AmicableResult Failure(int errorCode) => new(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), null);
+    public static AmicableResult Failure(int errorCode) => new(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), (Exception?)null);
     public static AmicableResult Failure(Exception exception) => new(-1, exception);
     public static AmicableResult Failure(IEnumerable<Exception> exceptions) => new(-1, exceptions);
     public static AmicableResult Failure(string message) => new(-1, new GeneralException(message, null));
@@ -198,7 +198,7 @@ public readonly struct AmicableResult<T> : IAmicableResult
     }
     public T? Result { get; }
 
-    public static AmicableResult<T> From(T result) => new(0, null, result);
+    public static AmicableResult<T> From(T result) => new(0, (Exception?)null, result);
     public static AmicableResult<T> From(Exception? exception, T result) => new(0, exception, result);
     public static AmicableResult<T> Failure() => new(-1, (Exception?)null, default);
     public static AmicableResult<T> Failure(int errorCode) => new(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), (Exception?)null, default);

@@ -124,7 +124,7 @@ public static partial class Extensions
     {
         var ordinal = 0;
         var warppers = sources.Select(s => new IdentifiedHierarchizedNodeWrapper<S, T, TK>(idGetter.Invoke(s), parentIdGetter.Invoke(s), s, ordinal++));
-        var mapper = warppers.IdentifiedFor(true);
+        var mapper = warppers.IdentifiedFor<IdentifiedHierarchizedNodeWrapper<S, T, TK>, TK>(true);
         var zeros = new List<HierarchizedNodeWrapper<S, T>>();
         foreach (var wrapper in mapper.OrderBy(w => w.Ordinal))
         {
@@ -255,7 +255,7 @@ public static partial class Extensions
     {
         var ordinal = 0;
         var wrappers = sources.Select(n => new IdentifiedHierarchizedXNodeWrapper<T, TNode, TK>(n, idGetter.Invoke(n.Body), ordinal++));
-        var mapper = wrappers.IdentifiedFor(true);
+        var mapper = wrappers.IdentifiedFor<IdentifiedHierarchizedXNodeWrapper<T, TNode, TK>, TK>(true);
         var zeros = new List<HierarchizedXNodeWrapper<T, TNode>>();
         foreach (var wrapper in mapper.OrderBy(w => w.Ordinal))
         {

@@ -66,7 +66,7 @@ public static partial class Extensions
         // ordinal++ inside a lazy Select depends on the sequence being enumerated exactly once, by
         // IdentifiedFor.
         var wrappers = sources.Select(s => new IdentifiedNodeWrapper<S, T, TK>(idGetter.Invoke(s), parentIdGetter.Invoke(s), s, ordinal++));
-        var list = wrappers.IdentifiedFor(true);
+        var list = wrappers.IdentifiedFor<IdentifiedNodeWrapper<S, T, TK>, TK>(true);
         // Output keeps source order and includes every node, roots and children alike. The Select
         // is lazy, so nothing is built until the caller enumerates.
         return list.OrderBy(w => w.Ordinal).Select(w => w.Build(list, creator, relativizer));

@@ -313,7 +313,7 @@ namespace Evmedex.Collections {
 			}
 		}
 
-		private sealed class AutoMapCollection<TS, TK1, TK2, TK3, TE> : AutoMapCollection<TE>, IAutoMapCollection<TS, TK1, TK2, TK3, TE> {
+		private sealed partial class AutoMapCollection<TS, TK1, TK2, TK3, TE> : AutoMapCollection<TE>, IAutoMapCollection<TS, TK1, TK2, TK3, TE> {
 			private readonly Func<TS, TK1> _SourceKeyGetter1;
 			private readonly Func<TE, TK1> _TargetKeyGetter1;
 			private readonly Func<TS, TK2> _SourceKeyGetter2;

@@ -45,7 +45,7 @@ namespace Evmedex.Collections
             private GroupingCollection(IEnumerable<TE> source, Func<TE, TK1> accessor1, Func<TE, TK2> accessor2, IComparer<TK1> comparer1, IComparer<TK2> comparer2)
             {
                 int index = 0;
-                _List = source.MapTo
+                _List = source.MapTo<TE, TK1, TK2, Grouping<TE, TK1, TK2>>
                 (
                     accessor1, g => g.Key1,
                     accessor2, g => g.Key2,
@@ -135,7 +135,7 @@ namespace Evmedex.Collections
             private GroupingCollection(IEnumerable<TE> source, Func<TE, TK1> accessor1, Func<TE, TK2> accessor2, Func<TE, TK3> accessor3, IComparer<TK1> comparer1, IComparer<TK2> comparer2, IComparer<TK3> comparer3)
             {
                 int index = 0;
-                _List = source.MapTo
+                _List = source.MapTo<TE, TK1, TK2, TK3, Grouping<TE, TK1, TK2, TK3>>
                 (
                     accessor1, g => g.Key1,
                     accessor2, g => g.Key2,
@@ -230,7 +230,7 @@ namespace Evmedex.Collections
             private GroupingCollection(IEnumerable<TE> source, Func<TE, TK1> accessor1, Func<TE, TK2> accessor2, Func<TE, TK3> accessor3, Func<TE, TK4> accessor4, IComparer<TK1> comparer1, IComparer<TK2> comparer2, IComparer<TK3> comparer3, IComparer<TK4> comparer4)
             {
                 int index = 0;
-                _List = source.MapTo
+                _List = source.MapTo<TE, TK1, TK2, TK3, TK4, Grouping<TE, TK1, TK2, TK3, TK4>>
                 (
                     accessor1, g => g.Key1,
                     accessor2, g => g.Key2,

@@ -5,16 +5,16 @@ namespace Evmedex.Collections
     public static partial class Collection
     {
         /// <summary>
-        /// Builds both lookups from the same source: by identifier through IIdentified and by code
-        /// and name through INamed. Each SortOptions flag is tested on its own, so any combination
-        /// of id, code and name sorting can be requested.
+        /// Builds both lookups from the same source: by identifier through IIdentified and by name
+        /// through INamed. SortOptions.Id sorts the id view, SortOptions.Name sorts the name view and
+        /// SortOptions.IgnoreCase makes the name view ignore case.
         /// </summary>
         public static IGeneralCollection<T, TK> GeneralizedFor<T, TK>(this IEnumerable<T> source, SortOptions sortOptions)
             where T : IIdentified<TK>, INamed
             where TK : struct, System.IComparable<TK> =>
             new GeneralIdentifiedAndNamedCollection<T, TK>(
-                source.IdentifiedFor<T, TK>((sortOptions & SortOptions.SortById) > 0),
-                source.NamedFor((sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+                source.IdentifiedFor<T, TK>((sortOptions & SortOptions.Id) > 0),
+                source.NamedFor((sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// The item supplies its own identifier, but its code comes from codeGetter instead of
@@ -25,8 +25,8 @@ namespace Evmedex.Collections
             where T : IIdentified<TK>
             where TK : struct, System.IComparable<TK> =>
             new GeneralIdentifiedCollection<T, TK>(
-                source.IdentifiedFor<T, TK>((sortOptions & SortOptions.SortById) > 0),
-                source.NamedFor(codeGetter, (sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+                source.IdentifiedFor<T, TK>((sortOptions & SortOptions.Id) > 0),
+                source.NamedFor(codeGetter, (sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// Same as above but an item may carry several codes, so in the name view it can appear
@@ -36,8 +36,8 @@ namespace Evmedex.Collections
             where T : IIdentified<TK>
             where TK : struct, System.IComparable<TK> =>
             new GeneralIdentifiedCollection<T, TK>(
-                source.IdentifiedFor<T, TK>((sortOptions & SortOptions.SortById) > 0),
-                source.NamedFor(codesGetter, (sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+                source.IdentifiedFor<T, TK>((sortOptions & SortOptions.Id) > 0),
+                source.NamedFor(codesGetter, (sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// The item is named through INamed but its identifier comes from idGetter, so the id view
@@ -47,8 +47,8 @@ namespace Evmedex.Collections
             where T : INamed
             where TK : struct, System.IComparable<TK> =>
             new GeneralNamedCollection<T, TK>(
-                source.IdentifiedFor(idGetter, (sortOptions & SortOptions.SortById) > 0),
-                source.NamedFor((sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+                source.IdentifiedFor(idGetter, (sortOptions & SortOptions.Id) > 0),
+                source.NamedFor((sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// An item may yield several identifiers and then appears once per identifier in the id
@@ -58,8 +58,8 @@ namespace Evmedex.Collections
         where T : INamed
         where TK : struct, System.IComparable<TK> =>
         new GeneralNamedCollection<T, TK>(
-            source.IdentifiedFor(idsGetter, (sortOptions & SortOptions.SortById) > 0),
-            source.NamedFor((sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+            source.IdentifiedFor(idsGetter, (sortOptions & SortOptions.Id) > 0),
+            source.NamedFor((sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// The item needs neither interface: identifier and code both come from delegates. The raw
@@ -68,8 +68,8 @@ namespace Evmedex.Collections
         public static IGeneralCollection<T, TK> GeneralizedFor<T, TK>(this IEnumerable<T> source, System.Func<T, TK> idGetter, System.Func<T, string> codeGetter, SortOptions sortOptions)
             where TK : struct, System.IComparable<TK> =>
             new AnyGeneralCollection<T, TK>(source,
-                source.IdentifiedFor(idGetter, (sortOptions & SortOptions.SortById) > 0),
-                source.NamedFor(codeGetter, (sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+                source.IdentifiedFor(idGetter, (sortOptions & SortOptions.Id) > 0),
+                source.NamedFor(codeGetter, (sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// Single identifier but possibly several codes per item; the item may therefore appear
@@ -78,8 +78,8 @@ namespace Evmedex.Collections
         public static IGeneralCollection<T, TK> GeneralizedFor<T, TK>(this IEnumerable<T> source, System.Func<T, TK> idGetter, System.Func<T, IEnumerable<string>> codesGetter, SortOptions sortOptions)
             where TK : struct, System.IComparable<TK> =>
             new AnyGeneralCollection<T, TK>(source,
-                source.IdentifiedFor(idGetter, (sortOptions & SortOptions.SortById) > 0),
-                source.NamedFor(codesGetter, (sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+                source.IdentifiedFor(idGetter, (sortOptions & SortOptions.Id) > 0),
+                source.NamedFor(codesGetter, (sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// Several identifiers but a single code per item; the item may appear more than once in
@@ -88,8 +88,8 @@ namespace Evmedex.Collections
         public static IGeneralCollection<T, TK> GeneralizedFor<T, TK>(this IEnumerable<T> source, System.Func<T, IEnumerable<TK>> idsGetter, System.Func<T, string> codeGetter, SortOptions sortOptions)
         where TK : struct, System.IComparable<TK> =>
         new AnyGeneralCollection<T, TK>(source,
-            source.IdentifiedFor(idsGetter, (sortOptions & SortOptions.SortById) > 0),
-            source.NamedFor(codeGetter, (sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+            source.IdentifiedFor(idsGetter, (sortOptions & SortOptions.Id) > 0),
+            source.NamedFor(codeGetter, (sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
         /// <summary>
         /// Both identifiers and codes may be several per item, so the two views can differ in count
@@ -98,8 +98,8 @@ namespace Evmedex.Collections
         public static IGeneralCollection<T, TK> GeneralizedFor<T, TK>(this IEnumerable<T> source, System.Func<T, IEnumerable<TK>> idsGetter, System.Func<T, IEnumerable<string>> codesGetter, SortOptions sortOptions)
         where TK : struct, System.IComparable<TK> =>
         new AnyGeneralCollection<T, TK>(source,
-            source.IdentifiedFor(idsGetter, (sortOptions & SortOptions.SortById) > 0),
-            source.NamedFor(codesGetter, (sortOptions & SortOptions.SortByCode) > 0, (sortOptions & SortOptions.SortByName) > 0));
+            source.IdentifiedFor(idsGetter, (sortOptions & SortOptions.Id) > 0),
+            source.NamedFor(codesGetter, (sortOptions & SortOptions.Name) > 0, (sortOptions & SortOptions.IgnoreCase) > 0));
 
     }
 }

@@ -2376,6 +2376,16 @@ public static partial class Extensions
     public static bool ToBoolean(this string source) { return ToValue<bool>(source, false); }
     /// <inheritdoc cref="ToValue{T}(string, T)" />
     public static bool ToBoolean(this string source, bool defaultValue) { return ToValue<bool>(source, defaultValue); }
+    /// <summary>
+    /// 将 <paramref name="source"/> 安全转换为 <typeparamref name="T"/> 类型的值。
+    /// </summary>
+    /// <param name="source">要转换的字符串。</param>
+    /// <param name="defaultValue">当 <paramref name="source"/> 为空或不能转换时返回的默认值。</param>
+    /// <returns>方法将返回转换成功的值或 <paramref name="defaultValue"/> 。</returns>
+    public static T ToValue<T>(this string source, T defaultValue) where T : IParsable<T>
+    {
+        return !string.IsNullOrEmpty(source) && T.TryParse(source, null, out var value) ? value : defaultValue;
+    }
     /// <inheritdoc cref="Enum.TryParse{TEnum}(string?, bool, out TEnum)"/>
     public static bool TryParseEnum<T>(this string value, bool ignoreCase, out T enumValue) where T : struct
     {
