@@ -117,17 +117,19 @@ internal sealed class AlexNetFeaturesExtractor : IFeaturesExtractor<ImageFeature
         }
 
         // 归一化处理
+        using var scaled = new Mat();
+        processedImage.ConvertTo(scaled, MatType.CV_32FC3, _scale);
+
+        // Subtracts the mean and divides by the standard deviation on the three-channel image, so
+        // each channel gets its own values, before it becomes the blob.
+        Cv2.Subtract(scaled, _mean, scaled);
+        Cv2.Divide(scaled, _std, scaled);
         var normalized = CvDnn.BlobFromImage(
-            image: processedImage,
-            scaleFactor: _scale,
+            image: scaled,
+            scaleFactor: 1.0,
             size: _inputSize,
-            mean: _mean,
             swapRB: false,
             crop: false);
-
-        // Divides each channel by its standard deviation, in place on the blob, after the mean has
-        // been subtracted.
-        Cv2.Divide(normalized, _std, normalized);
 
         return AmicableResult.From(
             new ImageBitmap(

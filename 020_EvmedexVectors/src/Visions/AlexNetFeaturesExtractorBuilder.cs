@@ -48,17 +48,17 @@ internal sealed class AlexNetFeaturesExtractorBuilder : IFeaturesExtractorBuilde
             return AmicableResult.Failure<IFeaturesExtractor<ImageFeatures>>(ex);
         }
 
-        // 加载预训练模型
-        net = CvDnn.ReadNetFromOnnx(model.Model)!;
-        if (net is null)
-        {
-            return AmicableResult.Failure<IFeaturesExtractor<ImageFeatures>>(
-                new FileLoadException($"模型文件加载失败: {model.Model}")
-            );
-        }
-
         try
         {
+            // 加载预训练模型
+            net = CvDnn.ReadNetFromOnnx(model.Model)!;
+            if (net is null)
+            {
+                return AmicableResult.Failure<IFeaturesExtractor<ImageFeatures>>(
+                    new FileLoadException($"模型文件加载失败: {model.Model}")
+                );
+            }
+
             // 设置计算后端
             net.SetPreferableBackend(Backend.OPENCV);
             try
