@@ -37,5 +37,8 @@ mariadb --socket="$mydata/sock" -uroot -e "CREATE DATABASE IF NOT EXISTS evmedex
   GRANT ALL PRIVILEGES ON *.* TO 'evmedex'@'127.0.0.1' WITH GRANT OPTION;"
 export EVMEDEX_MYSQL="Server=127.0.0.1;Port=53306;User ID=evmedex;Password=evmedex;Database=evmedex;SslMode=Disabled"
 
+# Evmedex.Vectors: OpenCV's native library needs GTK 3.
+need libgtk-3-0
+
 dotnet build Evmedex.slnx
 dotnet test Evmedex.slnx --no-build
