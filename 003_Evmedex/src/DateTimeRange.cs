@@ -43,7 +43,7 @@ public sealed class DateTimeRange
     /// </summary>
     public bool Overlaps(DateTimeRange range)
     {
-        return this.Contains(range.Begin) || this.Contains(range.End) || range.Contains(this.Begin);
+        return this.Contains(range.Begin) || range.Contains(this.Begin);
     }
 
     /// <summary>

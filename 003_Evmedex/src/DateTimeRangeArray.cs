@@ -212,7 +212,15 @@ public sealed class DateTimeRangeArray : IReadOnlyCollection<DateTimeRange>
                 else
                 {
                     result.Add(range1 & range2);
-                    index2++;
+                    // A right range that outlasts the left one may still overlap the next left
+                    // range, so the left side moves on instead.
+                    if (range2.End > range1.End)
+                    {
+                        index1++;
+                        index2 = 0;
+                    }
+                    else
+                        index2++;
                 }
             }
         }

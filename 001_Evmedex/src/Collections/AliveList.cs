@@ -74,7 +74,7 @@ namespace Evmedex.Collections
                         }
                         else
                         {
-                            OnAdd(item, false).Start();
+                            OnAdd(item, false).ConfigureAwait(false).GetAwaiter().GetResult();
                         }
 
                         item = null;

@@ -134,7 +134,7 @@ namespace Evmedex.Collections
             where T : INamed
             => new NamedObjectCollection<T>(
                 needSorting ?
-                    list.OrderBy(x => x.Name, ignoreCase ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal) :
+                    list.OrderBy(x => x.Name, ignoreCase ? StringComparer.CurrentCultureIgnoreCase : StringComparer.CurrentCulture) :
                     list,
                 ignoreCase: ignoreCase);
         /// <summary>

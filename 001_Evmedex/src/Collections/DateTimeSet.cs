@@ -14,7 +14,7 @@ public sealed class DateTimeSet :
         _List = [];
 
     public DateTimeSet(IEnumerable<DateTime> src) =>
-        _List = [.. from dt in src orderby dt select dt];
+        _List = [.. from dt in src.Distinct() orderby dt select dt];
 
     public DateTimeSet(DateTimeSet src) =>
         _List = [.. src._List];

@@ -195,9 +195,11 @@ public sealed class IdentifiedObjectCollection<T> : IReadOnlyCollection<T> where
                 {
                     _List.Insert(i, op);
                     handler?.Operate(Operation.Inserted, op);
+                    // The insert moved the items above it up by one.
+                    index++;
                 }
                 // Items between this Id and the previous source Id have no match in the source.
-                while (index > i)
+                while (index > i + 1)
                 {
                     index--;
                     if (predicator(_List[index]))

@@ -159,10 +159,12 @@ namespace Evmedex.Collections {
                 } else {
                     _List.Insert(offset, update);
                     handler?.Operate(Operation.Inserted, update);
+                    // The insert moved the leftovers above it up by one.
+                    index++;
                 }
                 // Drops matching leftovers that lie between this update and the one handled before
                 // it. The handler sees each removal before the item leaves the list.
-                while (index > offset) {
+                while (index > offset + 1) {
                     index--;
                     if (predicator(_List[index])) {
                         handler?.Operate(Operation.Removed, _List[index]);

@@ -18,7 +18,7 @@ public sealed class IntegerSet
 	/// </summary>
 	/// <param name="src">种子值</param>
 	public IntegerSet(IEnumerable<int> src)
-		=> _List = [.. src.OrderBy(i => i)];
+		=> _List = [.. src.Distinct().OrderBy(i => i)];
 
 	private IntegerSet(IntegerSet src)
 		=> _List = [.. src._List];

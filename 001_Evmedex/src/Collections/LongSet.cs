@@ -16,7 +16,7 @@ public sealed class LongSet :
         _List = [];
 
     public LongSet(IEnumerable<long> src) =>
-        _List = [.. from i in src orderby i select i];
+        _List = [.. from i in src.Distinct() orderby i select i];
 
     private LongSet(LongSet src) =>
         _List = [.. src._List];

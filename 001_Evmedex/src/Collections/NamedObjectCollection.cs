@@ -253,11 +253,13 @@ public sealed class NamedObjectCollection<T> : IReadOnlyCollection<T>
 			{
 				_List.Insert(index, src);
 				handler?.Operate(Operation.Inserted, src);
+				// The insert moved the entries above it up by one.
+				++count;
 			}
 
 			// Entries between this source item and the previous one that the source lacks are
 			// removed when the predicate allows.
-			while (count > index)
+			while (count > index + 1)
 			{
 				--count;
 				if (predicator(_List[count]))

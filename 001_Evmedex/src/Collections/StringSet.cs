@@ -20,7 +20,7 @@ public sealed class StringSet :
     public StringSet(IEnumerable<string> src, bool ignoreCase = true)
     {
         _IgnoreCase = ignoreCase;
-        _List = [.. from s in src orderby s select s];
+        _List = [.. from s in src.Distinct(ignoreCase ? StringComparer.CurrentCultureIgnoreCase : StringComparer.CurrentCulture) orderby s select s];
     }
 
     public StringSet(StringSet src)
