@@ -75,10 +75,11 @@ namespace Evmedex
                 var referencedAssemblies = assembly.GetReferencedAssemblies();
                 foreach (var referencedAssembly in referencedAssemblies)
                 {
-                    // Each reference is loaded from the same folder by name plus ".dll". A
-                    // reference that is not in that folder, including framework assemblies, makes
-                    // LoadFromAssemblyPath throw.
-                    loadContext.LoadFromAssemblyPath(Path.Combine(assemblyDir, referencedAssembly.Name + ".dll"));
+                    // Each reference found in the same folder (name plus ".dll") is loaded from
+                    // there; others, such as framework assemblies, are left to the runtime.
+                    var referencePath = Path.Combine(assemblyDir, referencedAssembly.Name + ".dll");
+                    if (File.Exists(referencePath))
+                        loadContext.LoadFromAssemblyPath(referencePath);
                 }
             }
 

@@ -20,8 +20,8 @@ public static partial class Extensions
         return now.Subtract(now.Date.AddHours(now.Hour)).TotalSeconds / 3600.0;
     }
     /// <summary>
-    /// Returns null for a database null. With withPrefix false, the first character of the
-    /// formatted text is removed.
+    /// Returns null for a database null. With withPrefix false, the hemisphere letter that ends
+    /// the formatted text is left off.
     /// </summary>
     public static string? GetNullableLongitude(this IDataReader reader, int index, bool withPrefix = true)
     {
@@ -31,13 +31,13 @@ public static partial class Extensions
             if (withPrefix)
                 return lng.ToString();
             else
-                return lng.ToString()[1..];
+                return lng.ToString()[..^1];
         }
         return null;
     }
     /// <summary>
-    /// Returns null for a database null. With withPrefix false, the first character of the
-    /// formatted text is removed.
+    /// Returns null for a database null. With withPrefix false, the hemisphere letter that ends
+    /// the formatted text is left off.
     /// </summary>
     public static string? GetNullableLatitude(this IDataReader reader, int index, bool withPrefix = true)
     {
@@ -47,7 +47,7 @@ public static partial class Extensions
             if (withPrefix)
                 return lat.ToString();
             else
-                return lat.ToString()[1..];
+                return lat.ToString()[..^1];
         }
         return null;
     }

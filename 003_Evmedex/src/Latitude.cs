@@ -131,6 +131,6 @@ namespace Evmedex
         /// <summary>
         /// Degrees take at most two digits here, unlike longitude's three.
         /// </summary>
-        private static readonly Regex LatitudeRegex = new Regex(@"^(?:(\d{1,2})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|"")([NS])?)|(?:(?:([NS])?(\d{1,2})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|"")))(?:\s*)$", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        private static readonly Regex LatitudeRegex = new Regex(@"^(?:(?:(\d{1,2})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|"")([NS])?)|(?:(?:([NS])?(\d{1,2})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|""))))(?:\s*)$", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
     }
 }

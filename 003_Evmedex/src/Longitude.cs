@@ -138,6 +138,6 @@ namespace Evmedex
         /// Allows up to three degree digits and either a ° or º sign, a prime or an apostrophe, and
         /// a double prime or a quote; the letter may lead or trail.
         /// </summary>
-        private static readonly Regex LongitudeRegex = new Regex(@"^(?:(\d{1,3})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|"")([EW])?)|(?:(?:([EW])?(\d{1,3})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|"")))(?:\s*)$", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        private static readonly Regex LongitudeRegex = new Regex(@"^(?:(?:(\d{1,3})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|"")([EW])?)|(?:(?:([EW])?(\d{1,3})(?:°|º)(\d{1,2})(?:′|')(\d{1,2}(?:\.\d+)?)(?:″|""))))(?:\s*)$", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
     }
 }

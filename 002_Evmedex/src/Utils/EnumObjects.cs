@@ -77,7 +77,8 @@ namespace Evmedex.Utils
         /// </summary>
         public static string GetTitle<TNum>(TNum enumValue)
         {
-            return GetTitle((object) enumValue);
+            // The undefined argument is passed so that the object overload is called, not this one again.
+            return GetTitle((object) enumValue, null);
         }
 
         /// <summary>

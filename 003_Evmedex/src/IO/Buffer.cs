@@ -51,7 +51,8 @@ public sealed class Block : IEnumerable<byte>
         // The array is kept, not copied, so later changes to it show through this reader.
         this._Buffer = buffer;
         this._Position = position;
-        this._Length = length;
+        // Kept as the end offset that ValidSpace compares with _Position.
+        this._Length = position + length;
     }
     /// <summary>
     /// 指定长度创建空的读取器对象。

@@ -129,7 +129,8 @@ public sealed class StreamBinaryWriter(Stream stream) : IBinaryWriter
 
     public void Write(byte[] value)
     {
-        _Stream.Write(value);
+        // Called as a static method: Stream's own Write(ReadOnlySpan<byte>) would win and drop the length.
+        Utils.Extensions.Write(_Stream, value);
     }
 
     /// <summary>
@@ -280,7 +281,7 @@ public sealed class StreamBinaryWriter(Stream stream) : IBinaryWriter
 
     public async Task WriteAsync(byte[] value)
     {
-        await _Stream.WriteAsync(value);
+        await Utils.Extensions.WriteAsync(_Stream, value);
     }
 
     public async Task WriteAsync(byte[] value, int offset, int length)
