@@ -7,6 +7,10 @@ using System;
 /// </summary>
 public sealed class GeneralException : Exception
 {
+    public GeneralException(string message) : base(message)
+    {
+    }
+
     public GeneralException(string message, Exception? innerException) : base(message, innerException)
     {
     }

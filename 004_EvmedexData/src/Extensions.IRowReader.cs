@@ -191,7 +191,7 @@ public static partial class Extensions
 		void IRowReader.OnEnd(int rows)
 		{
 			var roots = _Roots;
-			var ws = _Rows.IdentifiedFor(true);
+			var ws = _Rows.IdentifiedFor<IdentifiedHierarchizedNodeWrapper<T, TK>, TK>(true);
 			foreach (var w in ws.OrderBy(w => w.Ordinal))
 			{
 				// A parent id that matches no row leaves the node out of the roots, so it is

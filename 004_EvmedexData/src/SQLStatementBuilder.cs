@@ -567,7 +567,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter(name);
 
-                _NamedParameters.Add(name, _Options.QuotedChar + value.Value + _Options.QuotedChar);
+                _NamedParameters.Add(name, _Options.QuotedChar + value.Value.ToString() + _Options.QuotedChar);
 
                 return this;
             }
@@ -766,7 +766,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter();
 
-                _Parameters.Add(_Options.QuotedChar + value.Value + _Options.QuotedChar);
+                _Parameters.Add(_Options.QuotedChar + value.Value.ToString() + _Options.QuotedChar);
 
                 return this;
             }

@@ -32,12 +32,12 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
         {
             // Sources are listed body first, then default, then matches, which is not the order
             // Build writes them.
-            if (Body != null)
+            if (Body is not null)
             {
                 foreach(SelectSourceResult sel in Body.SourceResults) yield return sel;
             }
 
-            if(Default != null)
+            if(Default is not null)
             {
                 foreach (SelectSourceResult sel in Default.SourceResults) yield return sel;
             }
@@ -55,7 +55,7 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
         // With a body this builds a simple "CASE x WHEN v THEN r ... END"; without one, a searched
         // "CASE WHEN cond THEN r ... END". Each match condition and result is assumed non-null.
         builder.Append("CASE");
-        if (Body != null)
+        if (Body is not null)
         {
             builder.Append(' ');
             Body.Build(builder, aliasReqAssets);
@@ -70,7 +70,7 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
         }
 
         // ELSE is written only when a default is given.
-        if(Default != null)
+        if(Default is not null)
         {
             builder.Append(" ELSE ");
             Default.Build(builder, aliasReqAssets);
@@ -103,7 +103,7 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
 
     protected override int DoGetHashCode(int @base)
     {
-        if(Body != null)
+        if(Body is not null)
         {
             @base ^= Body.GetHashCode();
         }
@@ -115,7 +115,7 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
             @base ^= Matches[i].Condition.GetHashCode();
             @base ^= Matches[i].Result.GetHashCode();
         }
-        if (Default != null)
+        if (Default is not null)
         {
             @base ^= Default.GetHashCode();
         }
@@ -127,7 +127,7 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
     {
         // "CASE " already ends with a space, so an inline body is preceded by two spaces.
         builder.NewLine(tabs).Append("CASE ");
-        if (Body != null)
+        if (Body is not null)
         {
             if (Body.Inline)
             {
@@ -147,7 +147,7 @@ internal sealed class SelectCase(SelectExpression body, SelectCaseMatch[] matche
             match.Result.Display(builder, tabs + 2, sources, null!);
         }
 
-        if (Default != null)
+        if (Default is not null)
         {
             builder.NewLine(tabs + 1).Append("DEFAULT:");
             Default.Display(builder, tabs + 2, sources, null!);

@@ -43,7 +43,7 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
     public override bool IsIndepend => Body?.IsIndepend ?? true;
 
     /// <inheritdoc/>
-    protected internal override IEnumerable<SelectSourceResult> SourceResults => Body != null ? Body.SourceResults : base.SourceResults;
+    protected internal override IEnumerable<SelectSourceResult> SourceResults => Body is not null ? Body.SourceResults : base.SourceResults;
 
     /// <summary>
     /// Null-tolerant comparison: two null bodies are equal, and a null body never equals a non-null
@@ -72,7 +72,7 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
         // An empty or null header or footer adds nothing to the hash, matching Build, which writes
         // nothing for either.
         if (!string.IsNullOrEmpty(Header)) @base ^= Header.GetHashCode();
-        if(Body != null) @base ^= Body.GetHashCode();
+        if(Body is not null) @base ^= Body.GetHashCode();
         if (!string.IsNullOrEmpty(Footer)) @base ^= Footer.GetHashCode();
         return @base;
     }
@@ -87,7 +87,7 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
             builder.Append(Header);
         }
 
-        if(Body != null)
+        if(Body is not null)
         {
             Body.Build(builder, aliasReqSources);
         }
@@ -110,7 +110,7 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
                 builder.Append(Header);
             }
 
-            if(Body != null)
+            if(Body is not null)
             {
                 Body.Display(builder, tabs, sources, null!);
             }
@@ -127,7 +127,7 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
                 builder.NewLine(tabs).Append("HEADER: ").Append(Header);
             }
 
-            if(Body != null)
+            if(Body is not null)
             {
                 // This line prints the Header text after "BODY: ", not text from the body.
                 builder.NewLine(tabs).Append("BODY: ").Append(Header);

@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Text;
 using System.Xml.Linq;
-using Evmedex.Core;
 using Evmedex.Utils;
 
 namespace Evmedex.Data.Modelling;
