@@ -94,9 +94,9 @@ namespace Evmedex.Data
 
         /// <summary>
         /// The indices in partFormat are local to the actions passed here and are rewritten to
-        /// global action indices. With 3 actions already held, "a = {0} AND b = {1}" is stored as
-        /// "a = {3} AND b = {4}". Because string.Format runs on partFormat, any literal brace in it
-        /// must be doubled.
+        /// global action indices. With 3 actions already held, "a = {{{0}}} AND b = {{{1}}}" is
+        /// stored as "a = {3} AND b = {4}". Because string.Format runs on partFormat, any literal
+        /// brace in it must be doubled.
         /// </summary>
         public SQLStatementBuilder Append(string partFormat, params Action<IExecutor>[] actions)
         {

@@ -486,6 +486,24 @@ public sealed class Select : IDisplayable
             }
         }
 
+        // 输出过滤条件
+        if (_Filters.Any())
+        {
+            AppendTabs(builder, tabs).Append("WHERE ");
+            for (int i = 0; i < _Filters.Count; i++)
+            {
+                if (i > 0)
+                {
+                    builder.Append(" AND ");
+                }
+                // Each filter is wrapped in parentheses so an OR inside it cannot bind across the
+                // AND that joins the filters.
+                builder.Append('(');
+                _Filters[i].Build(builder, aliaseSources);
+                builder.Append(')');
+            }
+        }
+
         // 仅聚合值是不需要 group by
         if (_Results.Any(r => r.Body.IsAggregation))
         {
@@ -508,24 +526,6 @@ public sealed class Select : IDisplayable
                     }
                     group.Body.Build(builder, aliaseSources);
                 }
-            }
-        }
-
-        // 输出过滤条件
-        if (_Filters.Any())
-        {
-            AppendTabs(builder, tabs).Append("WHERE ");
-            for (int i = 0; i < _Filters.Count; i++)
-            {
-                if (i > 0)
-                {
-                    builder.Append(" AND ");
-                }
-                // Each filter is wrapped in parentheses so an OR inside it cannot bind across the
-                // AND that joins the filters.
-                builder.Append('(');
-                _Filters[i].Build(builder, aliaseSources);
-                builder.Append(')');
             }
         }
 

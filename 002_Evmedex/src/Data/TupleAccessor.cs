@@ -193,6 +193,7 @@ internal sealed class TupleAccessor : DataAccessor
                 // Stloc_0 and Stloc_2 opcodes rely on this declaration order.
                 var result = il.DeclareLocal(typeof(int));
                 var rhsIsNull = il.DeclareLocal(typeof(bool));
+                il.DeclareLocal(typeof(int));
 
                 var _if0 = il.DefineLabel();
                 var _if0end = il.DefineLabel();
@@ -203,8 +204,8 @@ internal sealed class TupleAccessor : DataAccessor
 
                 foreach(var field in fields) {
                     comparerMemberResults[ field.Index ] = il.DeclareLocal(typeof(bool));
-                    // Value-type members get a local so CompareTo can be called on an address-free
-                    // copy rather than via callvirt.
+                    // Value-type members get a local whose address CompareTo is called on, rather
+                    // than via callvirt.
                     if(!field.Type.IsClass) {
                         propertyValues[ field.Index ] = il.DeclareLocal(field.Type);
                     }
@@ -238,7 +239,7 @@ internal sealed class TupleAccessor : DataAccessor
                     }
                     else {
                         il.Emit(OpCodes.Stloc, propertyValues[ field.Index ]);
-                        il.Emit(OpCodes.Ldloc, propertyValues[ field.Index ]);
+                        il.Emit(OpCodes.Ldloca, propertyValues[ field.Index ]);
                         il.Emit(OpCodes.Ldarg_1);
                         il.Emit(OpCodes.Callvirt, propertyBuilders[ field.Index ].GetMethod!);
                         il.Emit(OpCodes.Call, compareMethod);

@@ -176,7 +176,7 @@ public sealed class VirtualData : IDisposable
 
         public bool HasValue(int index)
         {
-            return Row[index] is not null;
+            return !Row.IsNull(index);
         }
 
         public byte AsByte(int index)
@@ -256,7 +256,7 @@ public sealed class VirtualData : IDisposable
         // The row is attached before its cells are set. Supplying more items than there are
         // columns throws, and supplying fewer leaves the remaining cells at their defaults.
         _Table.Rows.Add(row);
-        for (var i = 0; i < items.Length; ++i) row[i] = items[i];
+        for (var i = 0; i < items.Length; ++i) row[i] = items[i] ?? DBNull.Value;
         return this;
     }
 

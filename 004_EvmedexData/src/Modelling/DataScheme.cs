@@ -159,7 +159,7 @@ public sealed class DataScheme
                         // Ascending is the default and is not written; only "descent" is marked.
                         foreach (var key in table.PrimaryKey.Members)
                         {
-                            var pkColum = new XElement(ns + "column", new XAttribute("name", key.Column.Name));
+                            var pkColum = new XElement(ns + "column", new XAttribute("index", key.Column.Index));
 
                             pkColumns.Add(pkColum);
 
@@ -182,10 +182,10 @@ public sealed class DataScheme
                             // belong to that one table.
                             var reElement = new XElement(ns + "relation", new XAttribute("name", rel.Name)
                                 , rel.Symbol is null ? null : new XAttribute("symbol", rel.Symbol)
-                                , new XAttribute("columns", string.Join(" ", rel.ReferenceFrom.Select(c => c.Name)))
+                                , new XAttribute("columns", string.Join(" ", rel.ReferenceFrom.Select(c => c.Index)))
                                 , new XAttribute("schema", rel.ReferenceTo[0].Table.Schema.Name)
                                 , new XAttribute("table", rel.ReferenceTo[0].Table.Name)
-                                , new XAttribute("references", string.Join(" ", rel.ReferenceTo.Select(c => c.Name))));
+                                , new XAttribute("references", string.Join(" ", rel.ReferenceTo.Select(c => c.Index))));
 
                             replations.Add(reElement);
 
@@ -696,13 +696,13 @@ public sealed class DataScheme
             {
                 var rs = l.Item1.Relations;
 
-                foreach (var re in l.Item2.Elements("relation"))
+                foreach (var re in l.Item2.Elements(ns + "relation"))
                 {
                     var schema = re.Attribute("schema", s => databaseModel.Schemas[s], mainSchema);
 
                     // With no table attribute, the default is null, and the reference lookup below
                     // then fails with NullReferenceException.
-                    var table = re.Attribute("table", s => schema.Tables[s], null!);
+                    var table = re.Attribute("table", s => schema.TryFind(s, out var t) ? t : null, null!);
 
                     rs.Add(re.ReadAttribute("name"), re.ReadAttribute("symbol")
                         , re.ReadAttribute("columns").Split(seps).Select(c => l.Item1.Columns[int.Parse(c)]).ToArray()

@@ -1,0 +1,73 @@
+using System.Text;
+using Evmedex.Data;
+using Evmedex.Security;
+
+namespace Evmedex.Tests.Data;
+
+public class ProviderTests
+{
+    /// <summary>The caller's algorithm: a XOR with the user's name.</summary>
+    private sealed class XorAlgorithm : ISecurityAlgorithm
+    {
+        public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(userName + ":" + password);
+
+        public byte[] EncryptPassword(string userName, string password) => Xor(userName, Encoding.UTF8.GetBytes(password));
+
+        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(Xor(userName, cipherPassword));
+
+        private static byte[] Xor(string userName, byte[] data)
+        {
+            var key = Encoding.UTF8.GetBytes(userName);
+            return data.Select((b, i) => (byte)(b ^ key[i % key.Length])).ToArray();
+        }
+    }
+
+    [Fact]
+    public void ConnectionString_BuildsParsesAndSerializesWithACipheredPassword()
+    {
+        SecurityContext.RegisterAlgorithm(new XorAlgorithm());
+        IConnectionStringBuilder builder = new TestConnectionStringBuilder();
+
+        var info = builder.Build(b => b.SetHost("db").SetPort(5433).SetDatabase("shop").SetUser("ann").SetPassword("s3cret"));
+        var connectionString = builder.Build(info);
+        Assert.Equal("host=db;port=5433;database=shop;user=ann;password=s3cret", connectionString);
+
+        var parsed = builder.Parse(connectionString);
+        Assert.Equal(("db", 5433, "shop", "ann", "s3cret"), (parsed.Host(), parsed.Port(), parsed.Database(), parsed.User(), parsed.Password()));
+
+        // The serialized form carries the password only as cipher text, which the algorithm turns back.
+        var json = builder.Serialize(parsed);
+        var cipher = SecurityContext.EncryptPassword("ann", "s3cret");
+        Assert.Contains($"\"CipherPassword\":\"{cipher}\"", json);
+        Assert.DoesNotContain("s3cret", json);
+        Assert.Equal(connectionString, builder.Build(builder.Deserialize(json)));
+        Assert.Equal("******", builder.Expose(parsed, desensitizing: true)["Password"]);
+    }
+
+    [Fact]
+    public void ConnectionString_ReportsMissingAndUnknownParts()
+    {
+        IConnectionStringBuilder builder = new TestConnectionStringBuilder();
+
+        var missing = Assert.Throws<InvalidOperationException>(() => builder.Build(builder.Build(b => b.SetHost("db"))));
+        Assert.EndsWith("Database,User,Password", missing.Message);
+        Assert.Throws<ArgumentException>(() => builder.Build(b => b.SetProperty("nothing", "x")));
+        Assert.Throws<InvalidOperationException>(() => builder.Build(b => b.SetHost("db").SetPassword("p")));
+        Assert.Throws<ArgumentException>(() => builder.Parse("host=db;port"));
+        Assert.Throws<ArgumentException>(() => builder.Deserialize("{\"Host\":\"db\",\"Nothing\":1}"));
+    }
+
+    [Fact]
+    public void ProviderFactory_FindsAnAddedProviderByName()
+    {
+        var factory = DataProviderFactory.Create(c => c.Add<IDbSQLSessionBuilderProvider, TestProvider>("Test"));
+
+        var provider = factory.GetRequiredDbProvider("test");
+        Assert.Equal(("Test", "test provider"), (provider.Name, provider.Description));
+        Assert.IsType<TestConnectionStringBuilder>(provider.ConnectionStringBuilder);
+        Assert.Null(factory.GetLocalProvider("Test"));
+        Assert.Null(factory.GetDbProvider("Other"));
+        var error = Assert.Throws<InvalidOperationException>(() => factory.GetRequiredDbProvider("Other"));
+        Assert.Contains("named Other", error.Message);
+    }
+}
