@@ -4,6 +4,7 @@ using Evmedex.Security;
 
 namespace Evmedex.Tests.Core;
 
+[Collection("SecurityContext")]
 public class SecurityContextTests
 {
     /// <summary>The caller's algorithm: SHA-256 of user and password, and a XOR with the user's name.</summary>

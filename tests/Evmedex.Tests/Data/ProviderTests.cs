@@ -4,6 +4,7 @@ using Evmedex.Security;
 
 namespace Evmedex.Tests.Data;
 
+[Collection("SecurityContext")]
 public class ProviderTests
 {
     /// <summary>The caller's algorithm: a XOR with the user's name.</summary>
