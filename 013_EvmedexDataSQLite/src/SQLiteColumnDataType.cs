@@ -1,5 +1,4 @@
 using Evmedex.Data.Modelling;
-using Evmedex.Data.Modelling.Validating;
 
 namespace Evmedex.Data.SQLite;
 

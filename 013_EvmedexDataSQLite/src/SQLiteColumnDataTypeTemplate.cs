@@ -1,5 +1,4 @@
 using Evmedex.Data.Modelling;
-using Evmedex.Data.Modelling.Validating;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
 using static System.StringComparer;

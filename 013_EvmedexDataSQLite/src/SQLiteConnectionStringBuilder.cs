@@ -7,8 +7,8 @@ namespace Evmedex.Data.SQLite
     internal sealed class SQLiteConnectionStringBuilder : ConnectionStringBuilderBase, IConnectionStringBuilder
     {
         public ConnectionInfoPart[] Parts => [
-            new ConnectionInfoPart(ConnectionInfoPartLayout.Path, ConnectionInfoPartRedundancy.Must),
-            new ConnectionInfoPart(ConnectionInfoPartLayout.ReadOnly, ConnectionInfoPartRedundancy.Optional)
+            new ConnectionInfoPart(ConnectionInfoPartLayout.Path, ConnectionInfoPartRedundancy.Required),
+            new ConnectionInfoPart(ConnectionInfoPartLayout.ReadOnly, ConnectionInfoPartRedundancy.Used)
         ];
         public string Build(IConnectionInfo connectionInfo)
         {
@@ -24,7 +24,7 @@ namespace Evmedex.Data.SQLite
                 // An empty path gives an empty connection string rather than "Path=".
                 return string.Empty;
             }
-            var readonlyV = connectionInfo.ReadOnly();
+            var readonlyV = connectionInfo.ReadOnly() ?? false;
             return $"Path={path};Readonly={readonlyV}";
         }
         public IConnectionInfo Parse(string connectionString)

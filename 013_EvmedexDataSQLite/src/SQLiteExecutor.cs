@@ -1,5 +1,4 @@
 using Evmedex.Collections;
-using Evmedex.Core;
 using Evmedex.Data;
 using Microsoft.Data.Sqlite;
 using System.Collections;

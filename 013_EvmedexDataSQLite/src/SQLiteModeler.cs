@@ -1,11 +1,9 @@
 using Evmedex.Collections;
 using Evmedex.Data.Modelling;
-using Evmedex.Data.Modelling.IO;
-using Evmedex.Data.Modelling.Validating;
-using Evmedex.Diagnostics;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using static System.StringComparer;
 
@@ -113,8 +111,8 @@ SELECT DISTINCT m.tbl_name, c.cid, c.name, c.[type], c.[notnull], c.pk, c.dflt_v
  WHERE m.type = 'table' AND tbl_name <> 'sqlite_sequence'
  ORDER BY m.tbl_name, c.cid;
 """).Read(r => new {
-	Table = r.GetValue<string>(0),
-	Column = new SQLiteColumnInfo(r.GetValue<int>(1), r.GetValue<string>(2), r.GetValue<string>(3), (int)((r[4] as long?) ?? 0), r.GetValueOrNull<long?>(6), (int)((r[5] as long?) ?? 0))
+	Table = r.GetFieldValue<string>(0),
+	Column = new SQLiteColumnInfo(r.GetFieldValue<int>(1), r.GetFieldValue<string>(2), r.GetFieldValue<string>(3), (int)((r[4] as long?) ?? 0), r.GetNullableInt64(6), (int)((r[5] as long?) ?? 0))
 }).GroupBy(x => x.Table)
 		  .ToDictionary(g => g.Key, g => g.Select(x => x.Column).OrderBy(c => c.Index).ToArray(), OrdinalIgnoreCase);
 		IReadOnlyCollection<SQLiteTableInfo> tables = session.NewExecutor("""
@@ -125,7 +123,7 @@ LEFT OUTER JOIN sqlite_sequence s ON s.name = x.tbl_name
 LEFT OUTER JOIN sqlite_master m ON m.type = 'index' AND m.tbl_name = x.name
           WHERE x.type = 'table' AND x.tbl_name <> 'sqlite_sequence'
        ORDER BY x.name;
-""").Read(r => new SQLiteTableInfo(r.GetValue<string>(0), r.GetStringOrNull(1), r.GetStringOrNull(3), r.GetValueOrNull<long?>(2), columns[r.GetValue<string>(0)]));
+""").Read(r => new SQLiteTableInfo(r.GetFieldValue<string>(0), r.GetNullableString(1), r.GetNullableString(3), r.GetNullableInt64(2), columns[r.GetFieldValue<string>(0)]));
 
 		DataScheme dataScheme = new(this);
 		var sqliteSession = (SQLiteSession)session;
@@ -137,7 +135,7 @@ LEFT OUTER JOIN sqlite_master m ON m.type = 'index' AND m.tbl_name = x.name
 		Dictionary<int, PrimaryKeyMember> pkeys = [];
 		foreach (var table in tables) {
 			string tableName = table.Name;
-			var tableDef = schemaDef.Tables.Add(tableName, tableName);
+			var tableDef = schemaDef.Tables.Add(tableName, tableName, tableName, null!);
 			int primaryKeyCount = table.Columns.Count(c => c.PKeyIndex > 0);
 			string? pkName = null;
 			if (primaryKeyCount > 0) {
@@ -172,7 +170,7 @@ LEFT OUTER JOIN sqlite_master m ON m.type = 'index' AND m.tbl_name = x.name
 				}
 			}
 			if (pkeys.Count > 0 && pkName is not null) {
-				tableDef.SetPrimaryKey(pkName, pkeys.OrderBy(kw => kw.Key).Select(kw => kw.Value).ToArray());
+				tableDef.SetPrimaryKey(pkName, pkeys.OrderBy(kw => kw.Key).Select(kw => kw.Value).ToArray(), null!);
 			}
 		}
 		return dbDef;

@@ -1,4 +1,3 @@
-using Evmedex.Data.SQLite.Parsers;
 using Microsoft.Data.Sqlite;
 using System;
 using System.Collections.Generic;
@@ -101,7 +100,7 @@ namespace Evmedex.Data.SQLite
         {
             using var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            return await command.ReadScalarAsync<T>(token);
+            return (await ReadScalarAsync<T>(command, token))!;
         }
         public async Task<int> ExecuteAsync(string sql, System.Action<SqliteParameterCollection>? before, System.Threading.CancellationToken token)
         {
@@ -132,54 +131,101 @@ namespace Evmedex.Data.SQLite
         {
             using var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            return await command.ReadAllReadonlyAsync(reading, token);
+            return await ReadAsync(command, reading, token);
         }
         public async Task ReadAsync(string sql, System.Action<SqliteParameterCollection>? before, IRowReader reader, System.Threading.CancellationToken token)
         {
             using var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            using var dataReader = await command.ExecuteReaderAsync(token);
-            // The row reader pulls rows itself; the loop only drives it until it reports no more.
-            reader.init(dataReader);
-            while (await reader.ReadNextAsync(token)) ;
+            await ReadAsync(command, reader);
         }
         public async Task ReadAsync(string sql, System.Action<SqliteParameterCollection>? before, IDataRowHandler handler, System.Threading.CancellationToken token)
         {
             using var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            using var dataReader = await command.ExecuteReaderAsync(token);
-            // The first row is read before BeginHanding so the handler still gets Begin and Done
-            // calls when the result is empty.
-            var any = await dataReader.ReadAsync(token);
-            handler.BeginHanding(dataReader);
-            while (any)
-            {
-                handler.HandleRow(dataReader);
-                any = await dataReader.ReadAsync(token);
-            }
-            handler.DoneHanding();
+            await ReadAsync(command, handler, token);
         }
         public async Task<IRowIterator> ReadRowIteratorAsync(string sql, System.Action<SqliteParameterCollection>? before, System.Threading.CancellationToken token)
         {
-            using var command = CreateCommand(sql);
+            // Neither the command nor the reader is disposed here (disposing the command would close
+            // its reader); the returned iterator owns the reader and must be disposed by the caller.
+            var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            // Reader is not disposed here; the returned iterator owns it and must be disposed by
-            // the caller.
-            var dataReader = await command.ExecuteReaderAsync(token);
-            var readerIterator = new DbDataReaderIterator(dataReader);
-            return readerIterator;
+            return await ReadRowIteratorAsync(command);
         }
         public async Task<T> ReadFirstAsync<T>(string sql, System.Action<SqliteParameterCollection>? before, System.Func<System.Data.Common.DbDataReader, T> reading, System.Threading.CancellationToken token)
         {
             using var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            return await command.ReadFirstAsync(reading, token);
+            return (await ReadFirstAsync(command, reading, token))!;
         }
         public async Task ReadWhileAsync(string sql, System.Action<SqliteParameterCollection>? before, System.Func<System.Data.Common.DbDataReader, bool> reading, System.Threading.CancellationToken token)
         {
             using var command = CreateCommand(sql);
             before?.Invoke(command.Parameters);
-            await command.ReadWhileAsync(reading, token);
+            await ReadWhileAsync(command, reading, token);
+        }
+        public int Execute(string sql, System.Action<SqliteParameterCollection>? before = null)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            return command.ExecuteNonQuery();
+        }
+        public void Execute(string sql, System.Action<SqliteParameterCollection>? before, System.Action<System.Data.Common.DbDataReader>? reading)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            if (reading is null)
+            {
+                command.ExecuteNonQuery();
+            }
+            else
+            {
+                Read(command, reading);
+            }
+        }
+        public IReadOnlyCollection<T> Read<T>(string sql, System.Action<SqliteParameterCollection>? before, System.Func<System.Data.Common.DbDataReader, T> reading)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            return Read(command, reading);
+        }
+        public void Read(string sql, System.Action<SqliteParameterCollection>? before, IRowReader reader)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            Read(command, reader);
+        }
+        public void Read(string sql, System.Action<SqliteParameterCollection>? before, IDataRowHandler handler)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            Read(command, handler);
+        }
+        public IRowIterator ReadRowIterator(string sql, System.Action<SqliteParameterCollection>? before)
+        {
+            // As in ReadRowIteratorAsync, the returned iterator owns the reader.
+            var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            return ReadRowIterator(command);
+        }
+        public T ReadFirst<T>(string sql, System.Action<SqliteParameterCollection>? before, System.Func<System.Data.Common.DbDataReader, T> reading)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            return ReadFirst(command, reading)!;
+        }
+        public T ReadScalar<T>(string sql, System.Action<SqliteParameterCollection>? before)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            return ReadScalar<T>(command)!;
+        }
+        public void ReadWhile(string sql, System.Action<SqliteParameterCollection>? before, System.Func<System.Data.Common.DbDataReader, bool> reading)
+        {
+            using var command = CreateCommand(sql);
+            before?.Invoke(command.Parameters);
+            ReadWhile(command, reading);
         }
 
         public void Backup(System.Collections.Specialized.NameValueCollection options)

@@ -17,7 +17,7 @@ namespace Evmedex.Data.SQLite
 
         public string Path => _Options.Path;
         public bool ReadOnly => _Options.Readonly;
-        public DatabaseFeatures Features => DatabaseFeatures.Insert;
+        public DatabaseFeatures Features => DatabaseFeatures.Backup | DatabaseFeatures.Purge;
 
         public ILocalSQLSessionBuilderProvider Provider { get; }
 

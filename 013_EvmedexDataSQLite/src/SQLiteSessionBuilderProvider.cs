@@ -29,15 +29,22 @@ namespace Evmedex.Data.SQLite
         string INamed.Name => Name;
 
         /// <summary>
-        /// Get goes through GetBuilder, so both treat paths the same way.
+        /// Get takes this provider's own connection string ("Path=...;Readonly=...", as
+        /// SQLiteConnectionStringBuilder.Build writes it) and treats its path as GetBuilder does.
         /// </summary>
-        public ILocalSQLSessionBuilder Get(string path) => GetBuilder(path);
-
-        public ILocalSQLSessionBuilder GetBuilder(string path)
+        public ILocalSQLSessionBuilder Get(string connectionString)
         {
-            // A null or empty path is replaced with the ":memory" data source, and any other path
+            var info = ConnectionStringBuilder.Parse(connectionString);
+            return GetBuilder(info.Path(), info.ReadOnly() ?? false);
+        }
+
+        public ILocalSQLSessionBuilder GetBuilder(string path) => GetBuilder(path, false);
+
+        private SQLiteSessionBuilder GetBuilder(string? path, bool readOnly)
+        {
+            // A null or empty path is replaced with the ":memory:" data source, and any other path
             // is passed through unchanged.
-            var options = new SQLiteSessionOptions(string.IsNullOrEmpty(path) ? ":memory" : path, false);
+            var options = new SQLiteSessionOptions(string.IsNullOrEmpty(path) ? ":memory:" : path, readOnly);
             return new SQLiteSessionBuilder(this, options);
         }
     }

@@ -1,5 +1,7 @@
 using System.Reflection;
 
+[assembly: Evmedex.Providers(typeof(Evmedex.Data.SQLite.SQLiteSessionBuilderProvider))]
+
 namespace Evmedex.Data;
 
 /// <summary>
