@@ -62,14 +62,15 @@ internal sealed class SQLiteModeler(INamed provider) : IModeler, ISQLSymbolBuild
 				} else {
 					scriptBuilder.Append(',').AppendLine();
 				}
-				scriptBuilder.Append('\t').Append(column.Name).Append(' ').Append(column.DataType.Name);
-				// An auto-increment column gets its key inline, and SQLite allows that only on the
-				// column itself. The table-level PRIMARY KEY clause is then left out, and so are
-				// the size and NOT NULL.
+				scriptBuilder.Append('\t').Append(column.Name).Append(' ');
+				// An auto-increment column gets its key inline, and SQLite allows that only on a
+				// column declared exactly INTEGER PRIMARY KEY. The table-level PRIMARY KEY clause is
+				// then left out, and so are the size and NOT NULL.
 				if (column.DataType.IsAutoInc) {
-					scriptBuilder.Append(" PRIMARY KEY AUTOINCREMENT");
+					scriptBuilder.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
 					withPKey = false;
 				} else {
+					scriptBuilder.Append(column.DataType.Name);
 					// The comparison is false when Size is null, so types without a size never get
 					// parentheses. Scale is written only after a size.
 					if (column.DataType.Size > 0) {

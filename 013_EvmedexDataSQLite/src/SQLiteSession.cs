@@ -247,10 +247,16 @@ namespace Evmedex.Data.SQLite
                     }
                 }
                 var provider = _SessionBuilder.Provider as SQLiteSessionBuilderProvider;
-                // The target opens writable, which creates the file; its constructor also begins a
-                // transaction on it.
+                // The target opens writable, which creates the file; the transaction its constructor
+                // begins is ended, since SQLite refuses to back up into a database in use.
                 var builder = new SQLiteSessionBuilder(provider, new SQLiteSessionOptions(fullPath, false));
                 using var backupSession = new SQLiteSession(builder);
+                backupSession._Transaction?.Rollback();
+                backupSession._Transaction = null;
+                // SQLite refuses to back up from a connection inside a write transaction, so, as in
+                // Purge, pending changes are rolled back and the session is left without one.
+                _Transaction?.Rollback();
+                _Transaction = null;
                 // Copies the main schema of this connection into the main schema of the target.
                 _Connection.BackupDatabase(backupSession._Connection, "main", "main");
             }
