@@ -42,3 +42,4 @@ need libgtk-3-0
 
 dotnet build Evmedex.slnx
 dotnet test Evmedex.slnx --no-build
+dotnet run --project example --no-build

@@ -182,6 +182,6 @@ public sealed class SQLiteSessionTests : IDisposable
 
         using var readOnly = Provider.Get($"Path={path};Readonly=True").GetSession();
         Assert.Equal(2L, readOnly.NewExecutor("SELECT COUNT(*) FROM person").ReadScalar<long>());
-        Assert.ThrowsAny<Exception>(() => readOnly.NewExecutor("DELETE FROM person").Execute());
+        Assert.ThrowsAny<System.Data.Common.DbException>(() => readOnly.NewExecutor("DELETE FROM person").Execute());
     }
 }
