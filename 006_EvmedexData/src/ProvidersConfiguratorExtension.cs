@@ -2,6 +2,8 @@ using System.Reflection;
 
 using Evmedex;
 
+[assembly: Providers(typeof(Evmedex.Data.DB2.DB2SessionBuilderProvider))]
+
 namespace Evmedex.Data;
 
 public static class ProvidersConfiguratorExtension

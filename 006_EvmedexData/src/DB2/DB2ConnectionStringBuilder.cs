@@ -9,11 +9,11 @@ namespace Evmedex.Data.DB2 {
         /// <inheritdoc/>
         public ConnectionInfoPart[] Parts => [
             new ConnectionInfoPart(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Required),
-            new ConnectionInfoPart(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Optional),
+            new ConnectionInfoPart(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Used),
             new ConnectionInfoPart(ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.Required),
             new ConnectionInfoPart(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Required),
             new ConnectionInfoPart(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Required),
-            new ConnectionInfoPart(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Optional)];
+            new ConnectionInfoPart(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Used)];
 
         /// <inheritdoc/>
         public string Build(IConnectionInfo connectionInfo) {

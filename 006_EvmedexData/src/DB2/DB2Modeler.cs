@@ -92,7 +92,7 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
                     for (int i = 0; i < pk.Members.Length; i++)
                     {
                         scriptBuilder.Append('[').Append(pk.Members[i].Column.Name).Append(']');
-                        if (pk.Members[i].Ordering == Ordering.Descending)
+                        if (pk.Members[i].Ordering == Ordering.Descent)
                         {
                             scriptBuilder.Append(" DESC");
                         }
@@ -183,6 +183,15 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
             INNER JOIN SYSCAT.TABLES T ON T.TABSCHEMA = C.TABSCHEMA AND T.TABNAME = C.TABNAME
             INNER JOIN SYSCAT.SCHEMATA S ON S.SCHEMANAME = T.TABSCHEMA AND S.OWNERTYPE = 'U';
             """);
+        return ReadColumnInfos(executor);
+    }
+
+    /// <summary>
+    /// Reads the rows of a column query (schema, table, column, COLNO, TYPENAME, LENGTH, SCALE,
+    /// NULLS, REMARKS) as column infos.
+    /// </summary>
+    private static IReadOnlyCollection<TableColumnInfo> ReadColumnInfos(IExecutor executor)
+    {
         return executor.Read(r =>
         {
             string schema = r.GetString(0);

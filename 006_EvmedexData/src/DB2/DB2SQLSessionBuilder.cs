@@ -15,7 +15,7 @@ namespace Evmedex.Data.DB2 {
         /// <summary>
         /// Every builder of this provider reports the same fixed set of features.
         /// </summary>
-        public DatabaseFeatures Features => DatabaseFeatures.Listenable | DatabaseFeatures.SnapshottingAndRollback;
+        public DatabaseFeatures Features => DatabaseFeatures.Bulkcopy;
 
         public IDbSQLSessionBuilderProvider Provider { get; }
 
