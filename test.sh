@@ -40,5 +40,8 @@ export EVMEDEX_MYSQL="Server=127.0.0.1;Port=53306;User ID=evmedex;Password=evmed
 # Evmedex.Vectors: OpenCV's native library needs GTK 3.
 need libgtk-3-0
 
+# Evmedex.Data.DB2: a DB2 session needs the client's native libraries, which its package copies into the output.
+export LD_LIBRARY_PATH="$PWD/tests/Evmedex.Tests/bin/Debug/net10.0/clidriver/lib${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+
 dotnet build Evmedex.slnx
 dotnet test Evmedex.slnx --no-build

@@ -37,8 +37,9 @@ namespace Evmedex.Data.DB2 {
         /// <inheritdoc/>
         public IConnectionInfo Parse(string connectionString) {
             // The driver's builder does the parsing; the host and port are then split out of its
-            // Server value.
-            var builder = new IBM.Data.Db2.DB2ConnectionStringBuilder(connectionString);
+            // Server value. The driver's constructor taking the string throws ArgumentNullException
+            // in a process where no builder was made before, so the string is set afterwards.
+            var builder = new IBM.Data.Db2.DB2ConnectionStringBuilder { ConnectionString = connectionString };
             var pair = SplitServerName(builder.Server);
             // The timeout is always returned as null, whatever the string holds.
             return CreateConnectionInfo(pair.Item1, pair.Item2, null, builder.Database, builder.UserID, builder.Password);
