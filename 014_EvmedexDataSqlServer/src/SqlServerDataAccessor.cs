@@ -31,7 +31,7 @@ namespace Evmedex.Data.SqlServer
         {
             // Null or empty text counts as a successful parse to null, so an empty xml value never
             // raises.
-            if (String.IsNullOrEmpty(strValue))
+            if (string.IsNullOrEmpty(strValue))
             {
                 value = null;
                 return true;

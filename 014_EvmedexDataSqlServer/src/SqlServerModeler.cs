@@ -179,7 +179,7 @@ namespace Evmedex.Data.SqlServer
                         for (var i = 0; i < pk.Members.Length; i++)
                         {
                             _ = scriptBuilder.Append('[').Append(pk.Members[i].Column.Name).Append(']');
-                            if (pk.Members[i].Ordering == Ordering.DESC)
+                            if (pk.Members[i].Ordering == Ordering.Descent)
                             {
                                 _ = scriptBuilder.Append(" DESC");
                             }
@@ -558,7 +558,7 @@ ORDER BY S.name, T.name, IC.column_id")
                 .Select(g =>
                 {
                     var x = g.First();
-                    return new TablePKeyInfo(x.Schame, x.Table, x.Name, [.. g.Select(x => x.Column)]);
+                    return new TablePKeyInfo(x.Schame, x.Table, x.Name, [.. g.Select(x => x.Column)], null);
                 });
         }
 
@@ -587,7 +587,7 @@ ORDER BY S.name, T.name, IC.column_id")
                 return null;
             }
             var x = items.First();
-            return new TablePKeyInfo(x.Schame, x.Table, x.Name, [.. items.Select(x => x.Column)]);
+            return new TablePKeyInfo(x.Schame, x.Table, x.Name, [.. items.Select(x => x.Column)], null);
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ ORDER BY PS.name, PT.name, FK.name ;")
                         f.Schema, f.Table, f.Name,
                         [.. g.Select(x => x.Column)],
                         f.RSchema, f.RTable,
-                        [.. g.Select(x => x.RColumn)]);
+                        [.. g.Select(x => x.RColumn)], null);
                 });
         }
 
@@ -666,7 +666,7 @@ ORDER BY PS.name, PT.name, FK.name ;")
                         f.Schema, f.Table, f.Name,
                         [.. g.Select(x => x.Column)],
                         f.RSchema, f.RTable,
-                        [.. g.Select(x => x.RColumn)]);
+                        [.. g.Select(x => x.RColumn)], null);
                 });
         }
 

@@ -11,13 +11,14 @@ internal sealed class SqlServerSessionBuilder : IDbSQLSessionBuilder
     }
 
     /// <summary>
-    /// Capabilities this provider reports to callers for SQL generation.
+    /// What the session implements: bulk copy, MERGE (SqlServerSessionExtension.Merge), xml columns,
+    /// backup/restore.
     /// </summary>
     public DatabaseFeatures Features =>
-        DatabaseFeatures.ScalarFunction |
-        DatabaseFeatures.TableValuedFunction |
-        DatabaseFeatures.DefaultConstraint |
-        DatabaseFeatures.PagingSkipTake;
+        DatabaseFeatures.Bulkcopy |
+        DatabaseFeatures.Merge |
+        DatabaseFeatures.Xml |
+        DatabaseFeatures.Backup;
 
     public IDbSQLSessionBuilderProvider Provider { get; }
 

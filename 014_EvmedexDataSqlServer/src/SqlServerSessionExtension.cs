@@ -1,4 +1,3 @@
-using Evmedex.Common;
 using System.Data.SqlClient;
 
 namespace Evmedex.Data.SqlServer;
@@ -10,14 +9,14 @@ namespace Evmedex.Data.SqlServer;
 public static class SqlServerSessionExtension {
 
 	public static void CopyFrom<T>(this IDbSQLSession session, IEnumerable<T> source)
-		=> DataMerger.CopyFrom(session, source);
+		=> DataMerger.CopyFrom(session, source, null, null);
 
 	/// <summary>
 	/// The table name is non-nullable here but nullable in the async overloads; both reach
 	/// DataMerger the same way.
 	/// </summary>
 	public static void CopyFrom<T>(this IDbSQLSession session, IEnumerable<T> source, string mainTable)
-		=> DataMerger.CopyFrom(session, source, mainTable);
+		=> DataMerger.CopyFrom(session, source, mainTable, null);
 
 	/// <summary>
 	/// Passes null as the main table, so a null table name is handed to DataMerger whenever only a
@@ -58,10 +57,10 @@ public static class SqlServerSessionExtension {
 	/// merge rules.
 	/// </summary>
 	public static void Merge<T>(this IDbSQLSession session, IEnumerable<T> source)
-		=> DataMerger.Update(session, source);
+		=> DataMerger.Update(session, source, null, null);
 
 	public static void Merge<T>(this IDbSQLSession session, IEnumerable<T> source, string mainTable)
-		=> DataMerger.Update(session, source, mainTable);
+		=> DataMerger.Update(session, source, mainTable, null);
 
 	public static void Merge<T>(this IDbSQLSession session, IEnumerable< T> source, Action<IDbSQLSession, string>? postUpdate)
 		=> DataMerger.Update(session, source, null, postUpdate);
