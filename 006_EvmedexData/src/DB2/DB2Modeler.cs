@@ -41,7 +41,7 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
                 scriptBuilder.AppendFormat("-- 创建数据库架构：{0}", schema.Comment).AppendLine().AppendLine();
             }
 
-            scriptBuilder.AppendFormat("CREATE SCHEMA [{0}];", schema.Name).AppendLine();
+            scriptBuilder.AppendFormat("CREATE SCHEMA \"{0}\";", schema.Name).AppendLine();
             if (!string.IsNullOrEmpty(schema.Comment))
             {
                 // Single quotes are doubled for the SQL literal, so it's becomes 'it''s'.
@@ -51,7 +51,7 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
 
             foreach (TableDefinition table in schema.Tables)
             {
-                scriptBuilder.AppendFormat("CREATE TABLE [{0}].[{1}] (", schema.Name, table.Name);
+                scriptBuilder.AppendFormat("CREATE TABLE \"{0}\".\"{1}\" (", schema.Name, table.Name);
                 // Columns are sorted by Index, which the loader fills from COLNO, so the script
                 // keeps the catalog's column order.
                 ColumnDefinition[] columns = table.Columns.OrderBy(c => c.Index).ToArray();
@@ -66,7 +66,7 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
                 for (int i = 0; i < columns.Length; i++)
                 {
                     ColumnDefinition col = columns[i];
-                    scriptBuilder.AppendLine().AppendFormat("\t[{0}] {1}", col.Name, col.DataType.Name);
+                    scriptBuilder.AppendLine().AppendFormat("\t\"{0}\" {1}", col.Name, col.DataType.Name);
                     if (col.DataType.IsAutoInc)
                     {
                         scriptBuilder.Append(" GENERATED ALWAYS AS IDENTITY");
@@ -91,7 +91,7 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
                     scriptBuilder.AppendLine().AppendFormat("\tCONSTRAINT {0} PRIMARY KEY (", pk.Name);
                     for (int i = 0; i < pk.Members.Length; i++)
                     {
-                        scriptBuilder.Append('[').Append(pk.Members[i].Column.Name).Append(']');
+                        scriptBuilder.Append('"').Append(pk.Members[i].Column.Name).Append('"');
                         if (pk.Members[i].Ordering == Ordering.Descent)
                         {
                             scriptBuilder.Append(" DESC");
@@ -106,16 +106,15 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
                     scriptBuilder.Append(')');
                 }
 
-                // GO ends each table's batch, so the COMMENT ON statements that follow run after
-                // the table exists.
-                scriptBuilder.AppendLine().Append(')').AppendLine().AppendLine("GO").AppendLine();
+                // The statement ends with a semicolon, so the COMMENT ON statements that follow run
+                // after the table exists.
+                scriptBuilder.AppendLine().Append(");").AppendLine().AppendLine();
 
                 foreach (ColumnDefinition col in columns)
                 {
                     if (!string.IsNullOrEmpty(col.Comment))
                     {
-                        // The names here are written unbracketed, while CREATE TABLE brackets
-                        // them.
+                        // The names here are written unquoted, while CREATE TABLE quotes them.
                         scriptBuilder.Append("COMMENT ON COLUMN ").Append(schema.Name)
                                      .Append('.').Append(table.Name)
                                      .Append('.').Append(col.Name)
@@ -245,10 +244,8 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
             -- 外键
             SELECT CONSTNAME, TABSCHEMA, TABNAME, REFKEYNAME, REFTABSCHEMA, REFTABNAME, FK_COLNAMES, PK_COLNAMES FROM SYSCAT.REFERENCES;
             """);
-        // Arguments are passed in a different order than the selected columns: schema, table,
-        // constraint name, then the referenced schema and table. REFKEYNAME and the column-name
-        // lists are read by the query but not used.
-        return executor.Read(r => new TableFKeyInfo(r.GetString(1), r.GetString(2), r.GetString(0), null, r.GetString(4), r.GetString(5), null, null));
+        // Each referencing table's keys, with their column numbers, are read by LoadTableFKeyInfos.
+        return executor.Read(r => (Schema: r.GetString(1), Table: r.GetString(2))).Distinct().SelectMany(t => LoadTableFKeyInfos(session, t.Schema, t.Table));
     }
 
     public IEnumerable<TableInfo> LoadTableInfos(ISQLSession session)
@@ -287,8 +284,8 @@ internal sealed partial class DB2Modeler : IModeler, ISchemasLoader, ISQLSymbolB
             INNER JOIN SYSCAT.TABCONST C ON C.CONSTNAME = I.INDNAME AND C.TABSCHEMA = I.INDSCHEMA AND C.TABNAME =I.TABNAME AND I.UNIQUERULE = 'P'
             INNER JOIN SYSCAT.SCHEMATA S ON S.SCHEMANAME = I.INDSCHEMA AND S.OWNERTYPE = 'U';
             """);
-        // Column members are left null here and are not taken from columnDic.
-        return executor.Read(r => new TablePKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), null, null));
+        // Each table's key, with its column numbers, is read by LoadTablePKeyInfo.
+        return executor.Read(r => (Schema: r.GetString(0), Table: r.GetString(2))).Select(t => LoadTablePKeyInfo(session, t.Schema, t.Table)!);
     }
 
     public IEnumerable<ViewInfo> LoadViewInfos(ISQLSession session)

@@ -103,14 +103,13 @@ public class DB2ProviderTests
         Assert.Equal("""
             -- 创建数据库架构：the app's
 
-            CREATE SCHEMA [APP];
+            CREATE SCHEMA "APP";
             COMMENT ON SCHEMA APP IS 'the app''s';
-            CREATE TABLE [APP].[ORDERS] (
-            	[ID] BIGINT GENERATED ALWAYS AS IDENTITY,
-            	[NOTE] VARCHAR (20) NULL,
-            	CONSTRAINT PK_ORDERS PRIMARY KEY ([ID] DESC)
-            )
-            GO
+            CREATE TABLE "APP"."ORDERS" (
+            	"ID" BIGINT GENERATED ALWAYS AS IDENTITY,
+            	"NOTE" VARCHAR (20) NULL,
+            	CONSTRAINT PK_ORDERS PRIMARY KEY ("ID" DESC)
+            );
 
             COMMENT ON COLUMN APP.ORDERS.NOTE IS 'it''s free';
             COMMENT ON TABLE APP.ORDERS IS 'orders';
