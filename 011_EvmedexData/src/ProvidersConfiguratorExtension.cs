@@ -1,3 +1,5 @@
+[assembly: Evmedex.Providers(typeof(Evmedex.Data.Oracle.OracleSessionBuilderProvider))]
+
 namespace Evmedex.Data
 {
     public static class ProvidersConfiguratorExtension

@@ -1,4 +1,3 @@
-using Evmedex.Data.ORDB;
 using System.Collections.Specialized;
 using System.Text;
 using static Evmedex.AmicableResult;
@@ -16,12 +15,12 @@ internal sealed class OracleConnectionStringBuilder : ConnectionStringBuilderBas
     /// </summary>
     public ConnectionInfoPart[] Parts =>
     [
-        new ConnectionInfoPart(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Mandatory),
-        new ConnectionInfoPart(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Ignorable),
-        new ConnectionInfoPart(ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.Mandatory),
-        new ConnectionInfoPart(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Mandatory),
-        new ConnectionInfoPart(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Mandatory),
-        new ConnectionInfoPart(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Ignorable),
+        new ConnectionInfoPart(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Required),
+        new ConnectionInfoPart(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Used),
+        new ConnectionInfoPart(ConnectionInfoPartLayout.Server, ConnectionInfoPartRedundancy.Required),
+        new ConnectionInfoPart(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Required),
+        new ConnectionInfoPart(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Required),
+        new ConnectionInfoPart(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Used),
     ];
 
     /// <summary>
@@ -112,16 +111,13 @@ internal sealed class OracleConnectionStringBuilder : ConnectionStringBuilderBas
                     frequency = i + 1;
                     break;
                 case ')':
-                    // A ')' right after a value closes a leaf and records it; the key stays on the
-                    // stack, so the later ')' that closes its parent group pops it.
+                    // A ')' right after a value closes a leaf and records it under its path from
+                    // the outermost key; every ')' pops the key of the group it closes.
                     if (state == StateValue)
                     {
-                        result.Add(string.Join(".", keys), ds[frequency..i].Trim());
+                        result.Add(string.Join(".", keys.Reverse()), ds[frequency..i].Trim());
                     }
-                    else
-                    {
-                        keys.Pop();
-                    }
+                    keys.Pop();
                     state = StateWait;
                     break;
                 case '=':

@@ -1,6 +1,7 @@
 using Evmedex.Collections;
 using Evmedex.Data;
 using Evmedex.Data.Modelling;
+using System.Text.RegularExpressions;
 
 namespace Evmedex.Data.Oracle
 {
@@ -14,10 +15,8 @@ namespace Evmedex.Data.Oracle
 
         static OracleDataType()
         {
-            // Parse tries the entries in the collection's order, and the first parser that matches
-            // wins. This is why the parser matters more than the name. For example, the LONG entry
-            // uses WithSizeParser, so "LONG RAW" and "VARCHAR(10)" can produce types named after
-            // an earlier entry.
+            // Each entry's parser must accept its own name; Parse takes the entry whose parser
+            // accepts the text and whose name the text starts with.
             OracleDataTypes = new OracleDataType[]
             {
                 new OracleDataType("INTEGER", DataAccessor.Integer, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
@@ -38,18 +37,17 @@ namespace Evmedex.Data.Oracle
                 new OracleDataType("FLOAT", DataAccessor.Double, hasSize: true, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.OptionalSizeParser),
                 new OracleDataType("UROWID", DataAccessor.Long, hasSize: true, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.OptionalSizeParser),
                 new OracleDataType("LONG RAW", DataAccessor.ByteArray, hasSize: true, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.DoubleWordsParser),
-                new OracleDataType("DOUBLE PRECISION", DataAccessor.Double, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.OptionalSizeParser),
+                new OracleDataType("DOUBLE PRECISION", DataAccessor.Double, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.DoubleWordsParser),
                 new OracleDataType("BINARY_FLOAT", DataAccessor.Single, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
                 new OracleDataType("BINARY_DOUBLE", DataAccessor.Double, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
-                new OracleDataType("LONG", DataAccessor.ByteArray, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.WithSizeParser),
+                new OracleDataType("LONG", DataAccessor.ByteArray, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
                 new OracleDataType("DATE", DataAccessor.DateTime, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
-                new OracleDataType("BLOB", DataAccessor.ByteArray, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.WithSizeParser),
-                new OracleDataType("CLOB", DataAccessor.String, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.WithSizeParser),
-                new OracleDataType("NCLOB", DataAccessor.String, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.WithSizeParser),
-                new OracleDataType("BFILE", DataAccessor.ByteArray, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.WithSizeParser),
-                new OracleDataType("ROWID", DataAccessor.Long, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.WithSizeParser),
+                new OracleDataType("BLOB", DataAccessor.ByteArray, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
+                new OracleDataType("CLOB", DataAccessor.String, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
+                new OracleDataType("NCLOB", DataAccessor.String, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
+                new OracleDataType("BFILE", DataAccessor.ByteArray, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
+                new OracleDataType("ROWID", DataAccessor.Long, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
                 new OracleDataType("REAL", DataAccessor.Single, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
-                new OracleDataType("INT", DataAccessor.Integer, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
                 new OracleDataType("SMALLINT", DataAccessor.Short, hasSize: default, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.GeneralParser),
                 new OracleDataType("TIMESTAMP", DataAccessor.DateTime, hasSize: default, hasScale: true, hasNullable: true, hasSpecial: true, OracleDataTypeParser.TimestampParser),
                 new OracleDataType("INTERVAL YEAR", DataAccessor.TimeSpan, hasSize: true, hasScale: default, hasNullable: true, hasSpecial: default, OracleDataTypeParser.YMIntervalParser),
@@ -103,10 +101,11 @@ namespace Evmedex.Data.Oracle
             foreach (var _OracleDataType in OracleDataTypes)
             {
                 var _Parser = _OracleDataType.Parser;
-                if (_Parser.TryParse(_OracleDataType, description, isNullable, out var _ColumnDataType))
+                // A parser serves a family of names, so the entry's own name must start the text,
+                // e.g. "DATE" is not taken by the INTEGER entry, whose parser also accepts DATE.
+                if (_Parser.TryParse(_OracleDataType, description, isNullable, out var _ColumnDataType)
+                    && Regex.IsMatch(description, $"^{Regex.Escape(_OracleDataType.Name)}\\b", RegexOptions.IgnoreCase))
                 {
-                    // Returns at the first match, so how the entries are ordered and which parser
-                    // each one uses decide the result.
                     return AmicableResult<ColumnDataType>.From(_ColumnDataType);
                 }
             }

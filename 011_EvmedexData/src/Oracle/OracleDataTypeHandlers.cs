@@ -167,9 +167,14 @@ namespace Evmedex.Data.Oracle
 
         public override string ToString(OracleColumnDataType columnDataType)
         {
-            // A missing precision or scale prints empty, so a bare NUMBER comes back as "NUMBER
-            // (,) NULL".
-            return $"{columnDataType!.Name} ({columnDataType.Size},{columnDataType.Scale}){(columnDataType.IsNullable ? string.Empty : " NOT")} NULL";
+            // A missing precision leaves the parentheses out and a missing scale leaves out its
+            // part, so a bare NUMBER comes back as "NUMBER NULL" and NUMBER(10) as "NUMBER (10) NULL".
+            if (columnDataType.Size is null)
+            {
+                return $"{columnDataType!.Name}{(columnDataType.IsNullable ? string.Empty : " NOT")} NULL";
+            }
+
+            return $"{columnDataType!.Name} ({columnDataType.Size}{(columnDataType.Scale is null ? string.Empty : $",{columnDataType.Scale}")}){(columnDataType.IsNullable ? string.Empty : " NOT")} NULL";
         }
 
         public override bool TryParse(OracleDataType dataType, string content, bool isNullable, out OracleColumnDataType? columnDataType)
@@ -203,9 +208,8 @@ namespace Evmedex.Data.Oracle
 
         public override string ToString(OracleColumnDataType columnDataType)
         {
-            // A size of 0 prints the bare name. A declared CHAR (0) would come back without its
-            // size.
-            if (columnDataType.Size == 0)
+            // A missing size (or 0) prints the bare name.
+            if (columnDataType.Size is null or 0)
             {
                 return $"{columnDataType!.Name}{(columnDataType.IsNullable ? string.Empty : " NOT")} NULL";
             }
@@ -263,7 +267,7 @@ namespace Evmedex.Data.Oracle
 
         public override string ToString(OracleColumnDataType columnDataType)
         {
-            if (columnDataType.Size == 0)
+            if (columnDataType.Size is null or 0)
             {
                 return $"{columnDataType!.Name}{(columnDataType.IsNullable ? string.Empty : " NOT")} NULL";
             }
@@ -299,10 +303,10 @@ namespace Evmedex.Data.Oracle
     internal sealed class TimestampParser : OracleDataTypeParser
     {
         /// <summary>
-        /// The precision takes a single digit and needs whitespace on both sides inside the
-        /// parentheses: "TIMESTAMP ( 6 )" matches, but "TIMESTAMP(6)" does not.
+        /// The precision takes a single digit, with or without whitespace around it, so both
+        /// "TIMESTAMP(6)" and "TIMESTAMP ( 6 )" match.
         /// </summary>
-        private readonly Regex _Regex = new Regex("^TIMESTAMP(?:\\s+\\(\\s+(\\d)\\s+\\))?(?:\\s+(WITH\\s+(?:LOCAL\\s+)?TIME\\s+ZONE))?\\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private readonly Regex _Regex = new Regex("^TIMESTAMP(?:\\s*\\(\\s*(\\d)\\s*\\))?(?:\\s+(WITH\\s+(?:LOCAL\\s+)?TIME\\s+ZONE))?\\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         public override string ToString(OracleColumnDataType columnDataType)
         {

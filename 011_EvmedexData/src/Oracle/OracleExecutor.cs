@@ -188,7 +188,6 @@ internal sealed class OracleExecutor(OracleSession session, string command) : IE
 
 		var paramName = $"@{name}";
 
-		_ParamNames.Add(paramName);
 		_Parameters.Add(new(paramName, OracleDbType.Int32){Value = value.Value});
 		
 		return this;
@@ -203,7 +202,6 @@ internal sealed class OracleExecutor(OracleSession session, string command) : IE
 
 		var paramName = $"@{name}";
 
-		_ParamNames.Add(paramName);
 		_Parameters.Add(new(paramName, OracleDbType.Int64){Value = value.Value});
 		
 		return this;
@@ -218,7 +216,6 @@ internal sealed class OracleExecutor(OracleSession session, string command) : IE
 
 		var paramName = $"@{name}";
 
-		_ParamNames.Add(paramName);
 		_Parameters.Add(new(paramName, OracleDbType.Int16){Value = value.Value});
 
 		return this;

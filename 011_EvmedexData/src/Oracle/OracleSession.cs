@@ -1,5 +1,4 @@
 using Evmedex.Data;
-using Evmedex.Data.ORDP;
 using Oracle.ManagedDataAccess.Client;
 using System.Collections.Specialized;
 
@@ -26,10 +25,10 @@ internal sealed class OracleSession : SQLSessionBase, IDbSQLSession
     internal OracleConnection? Connection => _Connection;
     public bool Available => _Connection is not null && _Connection.State == System.Data.ConnectionState.Open;
     public string DatabaseName => _Connection!.Database;
-    public string NextParaName => $"@p{_ParaIndex++}";
+    public string NextParaName => $":p{_ParaIndex++}";
 
     public IDbSQLSessionBuilder Builder => _SessionBuilder;
-    protected override ORDP.IFieldInfoRegistry FieldInfoRegistry => _SessionBuilder.Provider.FieldInfoRegistry;
+    protected override IFieldInfoRegistry FieldInfoRegistry => _SessionBuilder.Provider.FieldInfoRegistry;
 
     /// <summary>
     /// Opening the connection and beginning the transaction happen together, so every command after
@@ -58,6 +57,9 @@ internal sealed class OracleSession : SQLSessionBase, IDbSQLSession
         cmd.CommandText = sql;
         // Zero means no time limit, so long statements are never cut off by the driver.
         cmd.CommandTimeout = 0;
+        // LONG columns (such as the catalog's view texts and column defaults) are fetched whole;
+        // the driver's default defers them, which works only when the query selects a ROWID.
+        cmd.InitialLONGFetchSize = -1;
         if (parameters != null && parameters.Length > 0)
         {
             cmd.Parameters.AddRange(parameters);

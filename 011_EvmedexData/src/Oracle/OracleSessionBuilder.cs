@@ -15,7 +15,7 @@ internal sealed class OracleSessionBuilder : IDbSQLSessionBuilder
         _ConnectionString = connectionString;
     }
 
-    public DatabaseFeatures Features => DatabaseFeatures.Default;
+    public DatabaseFeatures Features => DatabaseFeatures.None;
 
     public IDbSQLSessionBuilderProvider Provider { get; }
 
