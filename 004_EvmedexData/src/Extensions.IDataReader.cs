@@ -219,7 +219,9 @@ public static partial class Extensions
 			using var ms = new System.IO.MemoryStream();
 			var offset = 0;
 			int n;
-			while ((n = (int)reader.GetBytes(index, offset, buffer, 0, 1024)) > 0)
+			// Stops at the field's length: MySql.Data throws when asked past its end.
+			var length = reader.GetBytes(index, 0, null, 0, 0);
+			while (offset < length && (n = (int)reader.GetBytes(index, offset, buffer, 0, 1024)) > 0)
 			{
 				ms.Write(buffer, 0, n);
 				offset += n;
@@ -241,7 +243,9 @@ public static partial class Extensions
 			using var ms = new System.IO.MemoryStream();
 			var offset = 0;
 			int n;
-			while ((n = (int)reader.GetBytes(index, offset, buffer, 0, 1024)) > 0)
+			// Stops at the field's length: MySql.Data throws when asked past its end.
+			var length = reader.GetBytes(index, 0, null, 0, 0);
+			while (offset < length && (n = (int)reader.GetBytes(index, offset, buffer, 0, 1024)) > 0)
 			{
 				ms.Write(buffer, 0, n);
 				offset += n;
@@ -259,7 +263,9 @@ public static partial class Extensions
 			using var ms = new System.IO.MemoryStream();
 			var offset = 0;
 			int n;
-			while ((n = (int)reader.GetBytes(index, offset, buffer, 0, 1024)) > 0)
+			// Stops at the field's length: MySql.Data throws when asked past its end.
+			var length = reader.GetBytes(index, 0, null, 0, 0);
+			while (offset < length && (n = (int)reader.GetBytes(index, offset, buffer, 0, 1024)) > 0)
 			{
 				ms.Write(buffer, 0, n);
 				offset += n;

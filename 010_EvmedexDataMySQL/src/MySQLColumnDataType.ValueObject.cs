@@ -32,6 +32,11 @@ internal sealed partial class MySQLColumnDataType : ColumnDataType
     public bool IsUnsigned { get; }
     public bool IsZeroFill { get; }
     public bool IsUnique { get; }
+
+    /// <summary>
+    /// The column's type text as the modeler's CREATE TABLE writes it, e.g. "varchar (20) NOT NULL".
+    /// </summary>
+    public override string ToString() => MySQLDataType.ToString(this)!;
 }
 
 internal sealed partial class MySQLColumnDataType : ColumnDataType
@@ -116,9 +121,8 @@ internal sealed partial class MySQLColumnDataType : ColumnDataType
         }
         else
         {
-            // Non-auto text gets " not null" only when not nullable; nullable text needs its own
-            // null clause to match most patterns.
-            if (isNullable) return Parse(description);
+            // The null clause that most patterns need is added either way.
+            if (isNullable) return Parse(description + " null");
             else return Parse(description + " not null");
         }
     }

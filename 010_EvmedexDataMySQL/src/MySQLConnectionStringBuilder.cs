@@ -11,11 +11,11 @@ namespace Evmedex.Data.MySQL
         /// </summary>
         public ConnectionInfoPart[] Parts => new[] {
             new ConnectionInfoPart(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Required),
-            new ConnectionInfoPart(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Optional),
+            new ConnectionInfoPart(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Used),
             new ConnectionInfoPart(ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.Required),
             new ConnectionInfoPart(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Required),
             new ConnectionInfoPart(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Required),
-            new ConnectionInfoPart(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Optional)
+            new ConnectionInfoPart(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Used)
         };
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Evmedex.Data.MySQL
         /// </summary>
         public string Build(IConnectionInfo connectionInfo)
         {
-            var connectInfoCheckResult = CheckConnectionInfo(connectionInfo);
+            var connectInfoCheckResult = CheckConnectionInfo(this, connectionInfo);
             if (!connectInfoCheckResult.IsSuccess)
                 throw connectInfoCheckResult.Exception;
             var builder = new StringBuilder("server=");

@@ -212,6 +212,11 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
         yield return new SchemaInfo(DEFAULT, DEFAULT, null);
     }
 
+    /// <summary>
+    /// schemaName is ignored; the one fixed schema is returned.
+    /// </summary>
+    public SchemaInfo LoadSchemaInfo(ISQLSession session, string schemaName) => LoadSchemaInfos(session).First();
+
     static readonly string DEFAULT = "default";
     public IEnumerable<TableColumnInfo> LoadTableColumnInfos(ISQLSession session)
     {
@@ -270,16 +275,29 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
     }
 
     /// <summary>
-    /// One TableFKeyInfo per constraint name. Column positions are ORDINAL_POSITION on the
-    /// referencing side and POSITION_IN_UNIQUE_CONSTRAINT on the referenced side, taken in query
-    /// order.
+    /// schemaName is ignored; the columns of the named table, in ordinal order.
+    /// </summary>
+    public IEnumerable<TableColumnInfo> LoadTableColumnInfos(ISQLSession session, string schemaName, string tableName)
+        => LoadTableColumnInfos(session).Where(c => string.Equals(c.TableName, tableName, StringComparison.OrdinalIgnoreCase));
+
+    /// <summary>
+    /// The column query covers views as well as tables.
+    /// </summary>
+    public IEnumerable<TableColumnInfo> LoadViewColumnInfos(ISQLSession session, string schemaName, string viewName)
+        => LoadTableColumnInfos(session, schemaName, viewName);
+
+    /// <summary>
+    /// One TableFKeyInfo per constraint name. Column positions are the columns' ORDINAL_POSITION in
+    /// the referencing and the referenced table, paired in key order.
     /// </summary>
     public IEnumerable<TableFKeyInfo> LoadTableFKeyInfos(ISQLSession session)
     {
         return session.NewExecutor("""
             SELECT C.CONSTRAINT_NAME,KC.TABLE_NAME,KC.COLUMN_NAME
-            ,KC.ORDINAL_POSITION,KC.POSITION_IN_UNIQUE_CONSTRAINT,KC.REFERENCED_TABLE_NAME,KC.REFERENCED_COLUMN_NAME
+            ,MC.ORDINAL_POSITION,RC.ORDINAL_POSITION,KC.REFERENCED_TABLE_NAME,KC.REFERENCED_COLUMN_NAME
             FROM information_schema.KEY_COLUMN_USAGE KC
+            INNER JOIN information_schema.COLUMNS MC ON MC.TABLE_SCHEMA=KC.TABLE_SCHEMA AND MC.TABLE_NAME=KC.TABLE_NAME AND MC.COLUMN_NAME=KC.COLUMN_NAME
+            INNER JOIN information_schema.COLUMNS RC ON RC.TABLE_SCHEMA=KC.REFERENCED_TABLE_SCHEMA AND RC.TABLE_NAME=KC.REFERENCED_TABLE_NAME AND RC.COLUMN_NAME=KC.REFERENCED_COLUMN_NAME
             INNER JOIN information_schema.TABLE_CONSTRAINTS C ON C.CONSTRAINT_CATALOG='def' AND C.CONSTRAINT_SCHEMA={0}
             	AND C.CONSTRAINT_CATALOG=KC.CONSTRAINT_CATALOG AND C.CONSTRAINT_SCHEMA=KC.CONSTRAINT_SCHEMA
             	AND C.CONSTRAINT_NAME=KC.CONSTRAINT_NAME AND C.CONSTRAINT_TYPE='FOREIGN KEY'
@@ -306,8 +324,10 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
     {
         return session.NewExecutor("""
             SELECT C.CONSTRAINT_NAME,KC.TABLE_NAME,KC.COLUMN_NAME
-            ,KC.ORDINAL_POSITION,KC.POSITION_IN_UNIQUE_CONSTRAINT,KC.REFERENCED_TABLE_NAME,KC.REFERENCED_COLUMN_NAME
+            ,MC.ORDINAL_POSITION,RC.ORDINAL_POSITION,KC.REFERENCED_TABLE_NAME,KC.REFERENCED_COLUMN_NAME
             FROM information_schema.KEY_COLUMN_USAGE KC
+            INNER JOIN information_schema.COLUMNS MC ON MC.TABLE_SCHEMA=KC.TABLE_SCHEMA AND MC.TABLE_NAME=KC.TABLE_NAME AND MC.COLUMN_NAME=KC.COLUMN_NAME
+            INNER JOIN information_schema.COLUMNS RC ON RC.TABLE_SCHEMA=KC.REFERENCED_TABLE_SCHEMA AND RC.TABLE_NAME=KC.REFERENCED_TABLE_NAME AND RC.COLUMN_NAME=KC.REFERENCED_COLUMN_NAME
             INNER JOIN information_schema.TABLE_CONSTRAINTS C ON C.CONSTRAINT_CATALOG='def' AND C.CONSTRAINT_SCHEMA={0}
             	AND C.CONSTRAINT_CATALOG=KC.CONSTRAINT_CATALOG AND C.CONSTRAINT_SCHEMA=KC.CONSTRAINT_SCHEMA
             	AND C.CONSTRAINT_NAME=KC.CONSTRAINT_NAME AND C.CONSTRAINT_TYPE='FOREIGN KEY' AND KC.TABLE_NAME={1}
@@ -364,13 +384,19 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
     }
 
     /// <summary>
+    /// schemaName is ignored; returns null when the table does not exist.
+    /// </summary>
+    public TableInfo? LoadTableInfo(ISQLSession session, string schemaName, string tableName)
+        => LoadTableInfos(session).FirstOrDefault(t => string.Equals(t.Name, tableName, StringComparison.OrdinalIgnoreCase));
+
+    /// <summary>
     /// MySQL always names a primary key PRIMARY, so a per-table name is made as "PK_" + table.
-    /// Positions come ordered by ORDINAL_POSITION within each table.
+    /// Positions are the key columns' ORDINAL_POSITION in the table, in key order.
     /// </summary>
     public IEnumerable<TablePKeyInfo> LoadTablePKeyInfos(ISQLSession session)
     {
         return session.NewExecutor("""
-            SELECT PK.TABLE_NAME,C.COLUMN_NAME,C.ORDINAL_POSITION
+            SELECT PK.TABLE_NAME,C.COLUMN_NAME,TC.ORDINAL_POSITION
             FROM information_schema.TABLE_CONSTRAINTS PK
             INNER JOIN information_schema.TABLES T ON T.TABLE_CATALOG='def' AND T.TABLE_SCHEMA={0}
             	AND T.TABLE_CATALOG=PK.CONSTRAINT_CATALOG AND T.TABLE_SCHEMA=PK.TABLE_SCHEMA 
@@ -378,6 +404,7 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
             INNER JOIN information_schema.KEY_COLUMN_USAGE C ON C.CONSTRAINT_CATALOG=PK.CONSTRAINT_CATALOG
             	AND C.CONSTRAINT_NAME=PK.CONSTRAINT_NAME AND C.CONSTRAINT_SCHEMA=PK.CONSTRAINT_SCHEMA
             	AND C.TABLE_CATALOG=T.TABLE_CATALOG AND C.TABLE_SCHEMA=T.TABLE_SCHEMA AND C.TABLE_NAME=T.TABLE_NAME
+            INNER JOIN information_schema.COLUMNS TC ON TC.TABLE_SCHEMA=C.TABLE_SCHEMA AND TC.TABLE_NAME=C.TABLE_NAME AND TC.COLUMN_NAME=C.COLUMN_NAME
             ORDER BY PK.TABLE_NAME,C.ORDINAL_POSITION;
             """)
             .AddParameter(session.DatabaseName)
@@ -392,7 +419,7 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
     public TablePKeyInfo? LoadTablePKeyInfo(ISQLSession session, string schemaName, string tableName)
     {
         var r = session.NewExecutor("""
-            SELECT PK.TABLE_NAME,C.COLUMN_NAME,C.ORDINAL_POSITION
+            SELECT PK.TABLE_NAME,C.COLUMN_NAME,TC.ORDINAL_POSITION
             FROM information_schema.TABLE_CONSTRAINTS PK
             INNER JOIN information_schema.TABLES T ON T.TABLE_CATALOG='def' AND T.TABLE_SCHEMA={0}
             	AND T.TABLE_CATALOG=PK.CONSTRAINT_CATALOG AND T.TABLE_SCHEMA=PK.TABLE_SCHEMA 
@@ -400,9 +427,11 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
             INNER JOIN information_schema.KEY_COLUMN_USAGE C ON C.CONSTRAINT_CATALOG=PK.CONSTRAINT_CATALOG
             	AND C.CONSTRAINT_NAME=PK.CONSTRAINT_NAME AND C.CONSTRAINT_SCHEMA=PK.CONSTRAINT_SCHEMA
             	AND C.TABLE_CATALOG=T.TABLE_CATALOG AND C.TABLE_SCHEMA=T.TABLE_SCHEMA AND C.TABLE_NAME=T.TABLE_NAME
+            INNER JOIN information_schema.COLUMNS TC ON TC.TABLE_SCHEMA=C.TABLE_SCHEMA AND TC.TABLE_NAME=C.TABLE_NAME AND TC.COLUMN_NAME=C.COLUMN_NAME
             ORDER BY PK.TABLE_NAME,C.ORDINAL_POSITION;
             """)
             .AddParameter(session.DatabaseName)
+            .AddParameter(tableName)
             .Read(r => new { Table = r.GetString(0), Column = r.GetString(1), Position = r.GetInt32(2) });
         if (r.Count == 0)
             return null;
@@ -431,6 +460,17 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
                 .Execute((Action<System.Data.Common.DbDataReader>)(r => results.Add(new ViewInfo(DEFAULT, viewInfo.Name, viewInfo.Name, r.GetString(1), false, viewInfo.Comment))));
         return results;
     }
+
+    /// <summary>
+    /// schemaName is ignored; this returns the same result as the overload without it.
+    /// </summary>
+    public IEnumerable<ViewInfo> LoadViewInfos(ISQLSession session, string schemaName) => LoadViewInfos(session);
+
+    /// <summary>
+    /// schemaName is ignored; returns null when the view does not exist.
+    /// </summary>
+    public ViewInfo? LoadViewInfo(ISQLSession session, string schemaName, string viewName)
+        => LoadViewInfos(session).FirstOrDefault(v => string.Equals(v.Name, viewName, StringComparison.OrdinalIgnoreCase));
 
     /// <summary>
     /// Used to turn a textual type back into a ColumnDataType.

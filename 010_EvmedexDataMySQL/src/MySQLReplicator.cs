@@ -31,7 +31,8 @@ internal sealed class MySQLReplicator
             EscapeCharacter = '\"',
             LineTerminator = "\r\n",
             FileName = _TmpFileName,
-            NumberOfLinesToSkip = 0
+            NumberOfLinesToSkip = 0,
+            Local = true
         };
         // Column order here must match the order of values passed to each WriteRow call.
         _BulkLoader.Columns.AddRange(columns);
@@ -103,6 +104,7 @@ internal sealed class MySQLReplicator
             }
         }
 
+        _Writer!.Write("\r\n");
         _Rows++;
     }
 }

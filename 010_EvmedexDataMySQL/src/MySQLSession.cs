@@ -214,16 +214,18 @@ namespace Evmedex.Data.MySQL
 
         /// <summary>
         /// The table argument is not used; LAST_INSERT_ID is per connection, so it reflects the
-        /// last insert on this session's connection whatever the table.
+        /// last insert on this session's connection whatever the table. The server returns it
+        /// unsigned.
         /// </summary>
         public long? GetLastRowId(string table)
         {
-            return ExecuteScalar<long>("SELECT LAST_INSERT_ID();");
+            return (long)ExecuteScalar<ulong>("SELECT LAST_INSERT_ID();");
         }
 
         /// <summary>
-        /// Writes every row to a temporary CSV and loads it with MySqlBulkLoader; offset and length
-        /// are not applied, so all rows are loaded. Column order comes from the first row's table.
+        /// Writes rows[offset .. offset+length) to a temporary CSV and loads it with MySqlBulkLoader
+        /// from this client (LOAD DATA LOCAL, so the connection string needs AllowLoadLocalInfile=true).
+        /// Column order comes from the first row's table.
         /// </summary>
         public void InsertBulkBy(string tableName, DataRow[] rows, int offset, int length, Func<ISQLSession, bool>? before, Func<ISQLSession, bool>? after)
         {
@@ -236,7 +238,7 @@ namespace Evmedex.Data.MySQL
             var columns = rows[0].Table.Columns;
             using (var writer = new StreamWriter(tmpFileName))
             {
-                foreach (var row in rows)
+                foreach (var row in rows.Skip(offset).Take(length))
                 {
                     for (var i = 0; i < columns.Count; i++)
                     {
@@ -267,9 +269,8 @@ namespace Evmedex.Data.MySQL
                             }
                         }
                     }
-                    // WriteLine uses the platform newline, which must match LineTerminator "\r\n"
-                    // below for rows to split correctly.
-                    writer.WriteLine();
+                    // Must match LineTerminator "\r\n" below for rows to split correctly.
+                    writer.Write("\r\n");
                 }
 
                 writer.Flush();
@@ -292,6 +293,7 @@ namespace Evmedex.Data.MySQL
                     FileName = tmpFileName,
                     NumberOfLinesToSkip = 0,
                     TableName = tableName,
+                    Local = true,
                 };
                 bulk.Columns.AddRange(columns.Cast<DataColumn>().Select(colum => colum.ColumnName));
                 bulk.Load();
@@ -324,7 +326,7 @@ namespace Evmedex.Data.MySQL
             var columns = rows[0].Table.Columns;
             using (var writer = new StreamWriter(tmpFileName))
             {
-                foreach (var row in rows)
+                foreach (var row in rows.Skip(offset).Take(length))
                 {
                     for (var i = 0; i < columns.Count; i++)
                     {
@@ -350,7 +352,7 @@ namespace Evmedex.Data.MySQL
                             }
                         }
                     }
-                    await writer.WriteLineAsync();
+                    await writer.WriteAsync("\r\n");
                 }
 
                 await writer.FlushAsync();
@@ -371,6 +373,7 @@ namespace Evmedex.Data.MySQL
                     FileName = tmpFileName,
                     NumberOfLinesToSkip = 0,
                     TableName = tableName,
+                    Local = true,
                 };
                 bulk.Columns.AddRange(columns.Cast<DataColumn>().Select(colum => colum.ColumnName));
                 await bulk.LoadAsync();

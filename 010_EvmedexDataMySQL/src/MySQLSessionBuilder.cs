@@ -15,9 +15,9 @@ namespace Evmedex.Data.MySQL
         }
 
         /// <summary>
-        /// Advertises AutoPurge even though the session's Purge throws NotSupportedException.
+        /// The session bulk-loads (InsertBulkBy); its Purge, Backup and merger throw NotSupportedException.
         /// </summary>
-        public DatabaseFeatures Features => DatabaseFeatures.AutoPurge;
+        public DatabaseFeatures Features => DatabaseFeatures.Bulkcopy;
 
         public IDbSQLSessionBuilderProvider Provider { get; }
 
