@@ -35,7 +35,8 @@ fi
 mariadb --socket="$mydata/sock" -uroot -e "CREATE DATABASE IF NOT EXISTS evmedex;
   CREATE USER IF NOT EXISTS 'evmedex'@'127.0.0.1' IDENTIFIED BY 'evmedex';
   GRANT ALL PRIVILEGES ON *.* TO 'evmedex'@'127.0.0.1' WITH GRANT OPTION;"
-export EVMEDEX_MYSQL="Server=127.0.0.1;Port=53306;User ID=evmedex;Password=evmedex;Database=evmedex;SslMode=Disabled"
+# The MySQL provider bulk-loads from client files (LOAD DATA LOCAL): the server has --local-infile=1, the client needs AllowLoadLocalInfile.
+export EVMEDEX_MYSQL="Server=127.0.0.1;Port=53306;User ID=evmedex;Password=evmedex;Database=evmedex;SslMode=Disabled;AllowLoadLocalInfile=true"
 
 # Evmedex.Vectors: OpenCV's native library needs GTK 3.
 need libgtk-3-0
