@@ -62,6 +62,8 @@ public class MySQLSessionTests
         using var iterator = reader.NewExecutor("SELECT id, name FROM mysql_p1 ORDER BY id").ReadRowIterator();
         Assert.Equal(2, iterator.Fields.Length);
         Assert.Equal(2, iterator.Take(r => seen.Add(r.GetInt32(0)), 10));
+        iterator.Dispose();
+        reader.NewExecutor("DROP TABLE mysql_p1").Execute();
     }
 
     [Fact]
