@@ -28,7 +28,7 @@ public class MySQLModelerTests
                     </columns>
                     <primaryKey name="PK_child"><columns><column index="3" /></columns></primaryKey>
                     <relations>
-                      <relation name="mysql_p2_fk" symbol="mysql_p2_fk" table="parent" columns="2" references="1" />
+                      <relation name="mysql_p2_fk" symbol="mysql_p2_fk" table="mysql_p2_parent" columns="2" references="1" />
                     </relations>
                   </table>
                 </tables>
