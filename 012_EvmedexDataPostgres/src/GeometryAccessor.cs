@@ -1,6 +1,7 @@
 using Evmedex.Data.Modelling;
 using Evmedex.GeoObjects;
 using System;
+using System.Data.Common;
 using System.Text.Json;
 
 namespace Evmedex.Data.Postgres;
@@ -10,6 +11,17 @@ namespace Evmedex.Data.Postgres;
 internal sealed class GeometryAccessor : DataAccessor
 {
     public override Type Map => typeof(byte[]);
+
+    /// <summary>
+    /// A database NULL gives null; any other value is read as text and deserialized like
+    /// TryParseValue does.
+    /// </summary>
+    public override object Read(DbDataReader reader, int index)
+    {
+        if (reader.IsDBNull(index))
+            return null!;
+        return JsonSerializer.Deserialize<GeoObject>(reader.GetString(index))!;
+    }
 
     /// <summary>
     /// Always reports success; any JsonSerializer exception propagates to the caller instead of

@@ -1,4 +1,3 @@
-using Evmedex.Data.SqlGeneration;
 using Npgsql;
 using NpgsqlDbType = NpgsqlTypes.NpgsqlDbType;
 using System;

@@ -1,8 +1,5 @@
 using Evmedex.Collections;
 using Evmedex.Data.Modelling;
-using Evmedex.Data.Sql;
-using Evmedex.Text;
-using Evmedex.Types.Patterns.Standards;
 using Npgsql;
 using System;
 using System.Collections.Generic;
@@ -212,11 +209,11 @@ namespace Evmedex.Data.Postgres
         /// </summary>
         public IEnumerable<SchemaInfo> LoadSchemaInfos(ISQLSession session)
             => session.NewExecutor("SELECT nspname,des.description FROM pg_namespace AS ns LEFT JOIN pg_description AS des ON des.objoid=ns.oid\r\nWHERE nspname NOT IN ('pg_catalog', 'information_schema') AND ns.oid IN (SELECT relnamespace FROM pg_class WHERE relkind IN ('r', 'v', 'm'));")
-            .Read(r => new SchemaInfo(r.GetString(0), r.GetString(1)));
+            .Read(r => new SchemaInfo(r.GetString(0), r.GetString(0), r.GetNullableString(1)));
 
         public SchemaInfo? LoadSchemaInfo(ISQLSession session, string schemaName)
             => session.NewExecutor("SELECT nspname,des.description FROM pg_namespace AS ns LEFT JOIN pg_description AS des ON des.objoid=ns.oid\r\nWHERE nspname={0} AND nspname NOT IN ('pg_catalog', 'information_schema') AND ns.oid IN (SELECT relnamespace FROM pg_class WHERE relkind IN ('r', 'v', 'm'));")
-            .AddParameter(schemaName ?? DefaultSchema).ReadFirst(r => new SchemaInfo(r.GetString(0), r.GetString(1)));
+            .AddParameter(schemaName ?? DefaultSchema).ReadFirst(r => new SchemaInfo(r.GetString(0), r.GetString(0), r.GetNullableString(1)));
 
         public IEnumerable<TableInfo> LoadTableInfos(ISQLSession session)
         {
@@ -265,7 +262,7 @@ namespace Evmedex.Data.Postgres
                     if (indics is not null)
                         prop.DistributionColumnIndics = indics.Select(x => (int)x).ToArray();
                 }
-                return new TableInfo(r.GetString(1), r.GetString(0), r.GetString(2), prop);
+                return prop.CopyTo(new TableInfo(r.GetString(0), r.GetString(1), r.GetString(1), r.GetNullableString(2)));
             });
         }
 
@@ -308,7 +305,7 @@ namespace Evmedex.Data.Postgres
                     if (indics is not null)
                         prop.DistributionColumnIndics = indics.Select(x => (int)x).ToArray();
                 }
-                return new TableInfo(r.GetString(1), r.GetString(0), r.GetString(2), prop);
+                return prop.CopyTo(new TableInfo(r.GetString(0), r.GetString(1), r.GetString(1), r.GetNullableString(2)));
             });
         }
 
@@ -351,7 +348,7 @@ namespace Evmedex.Data.Postgres
                     if (indics is not null)
                         prop.DistributionColumnIndics = indics.Select(x => (int)x).ToArray();
                 }
-                return new TableInfo(r.GetString(1), r.GetString(0), r.GetString(2), prop);
+                return prop.CopyTo(new TableInfo(r.GetString(0), r.GetString(1), r.GetString(1), r.GetNullableString(2)));
             });
         }
 
@@ -361,15 +358,15 @@ namespace Evmedex.Data.Postgres
         /// </summary>
         public IEnumerable<ViewInfo> LoadViewInfos(ISQLSession session)
             => session.NewExecutor("SELECT ns.nspname,t.relname,des.description,t.relkind\r\n, CASE WHEN mv.definition IS NOT NULL THEN mv.Definition ELSE v.Definition END AS Definition\r\nFROM pg_class AS t INNER JOIN pg_namespace AS ns ON ns.oid=t.relnamespace AND ns.nspname NOT IN ('pg_catalog', 'information_schema')\r\nLEFT OUTER JOIN pg_description AS des ON des.objoid=t.oid AND des.objsubid=0\r\nLEFT OUTER JOIN pg_matviews AS mv ON mv.schemaname = ns.nspname AND mv.matviewname = t.relname \r\nLEFT OUTER JOIN pg_views AS v ON v.schemaname = ns.nspname AND v.viewname = t.relname  \r\nWHERE relkind IN ('v', 'm');")
-                .Read(r => new ViewInfo(r.GetString(1), r.GetString(0), r.GetString(2), r.GetChar(3), r.GetString(4)));
+                .Read(r => new ViewInfo(r.GetString(0), r.GetString(1), r.GetString(1), r.GetNullableString(4), r.GetChar(3) == 'm', r.GetNullableString(2)));
 
         public IEnumerable<ViewInfo> LoadViewInfos(ISQLSession session, string schemaName)
             => session.NewExecutor("SELECT ns.nspname,t.relname,des.description,t.relkind\r\n, CASE WHEN mv.definition IS NOT NULL THEN mv.Definition ELSE v.Definition END AS Definition\r\nFROM pg_class AS t INNER JOIN pg_namespace AS ns ON ns.oid=t.relnamespace AND ns.nspname NOT IN ('pg_catalog', 'information_schema')\r\nLEFT OUTER JOIN pg_description AS des ON des.objoid=t.oid AND des.objsubid=0\r\nLEFT OUTER JOIN pg_matviews AS mv ON mv.schemaname = ns.nspname AND mv.matviewname = t.relname \r\nLEFT OUTER JOIN pg_views AS v ON v.schemaname = ns.nspname AND v.viewname = t.relname  \r\nWHERE ns.nspname={0} AND relkind IN ('v', 'm');")
-            .AddParameter(schemaName).Read(r => new ViewInfo(r.GetString(1), r.GetString(0), r.GetString(2), r.GetChar(3), r.GetString(4)));
+            .AddParameter(schemaName).Read(r => new ViewInfo(r.GetString(0), r.GetString(1), r.GetString(1), r.GetNullableString(4), r.GetChar(3) == 'm', r.GetNullableString(2)));
 
         public ViewInfo? LoadViewInfo(ISQLSession session, string schemaName, string viewName)
             => session.NewExecutor("SELECT ns.nspname,t.relname,des.description,t.relkind\r\n, CASE WHEN mv.definition IS NOT NULL THEN mv.Definition ELSE v.Definition END AS Definition\r\nFROM pg_class AS t INNER JOIN pg_namespace AS ns ON ns.oid=t.relnamespace AND ns.nspname NOT IN ('pg_catalog', 'information_schema')\r\nLEFT OUTER JOIN pg_description AS des ON des.objoid=t.oid AND des.objsubid=0\r\nLEFT OUTER JOIN pg_matviews AS mv ON mv.schemaname = ns.nspname AND mv.matviewname = t.relname \r\nLEFT OUTER JOIN pg_views AS v ON v.schemaname = ns.nspname AND v.viewname = t.relname  \r\nWHERE ns.nspname={0} AND t.relname={1} AND relkind IN ('v', 'm');")
-            .AddParameter(schemaName ?? DefaultSchema).AddParameter(viewName).ReadFirst(r => new ViewInfo(r.GetString(1), r.GetString(0), r.GetString(2), r.GetChar(3), r.GetString(4)));
+            .AddParameter(schemaName ?? DefaultSchema).AddParameter(viewName).ReadFirst(r => new ViewInfo(r.GetString(0), r.GetString(1), r.GetString(1), r.GetNullableString(4), r.GetChar(3) == 'm', r.GetNullableString(2)));
 
         /// <summary>
         /// attnum&gt;0 excludes system columns. For domain types the domain's typmod is used
@@ -401,11 +398,11 @@ namespace Evmedex.Data.Postgres
         /// </summary>
         public IEnumerable<TablePKeyInfo> LoadTablePKeyInfos(ISQLSession session)
             => session.NewExecutor("SELECT mns.nspname,mt.relname,c.conname,c.conkey,des.description FROM pg_constraint AS c \r\nINNER JOIN pg_class AS mt ON mt.oid=c.conrelid AND c.contype='p' INNER JOIN pg_namespace AS mns ON mns.oid=mt.relnamespace \r\nLEFT JOIN pg_description AS des ON des.objoid=c.oid AND des.objsubid=0 ORDER BY c.oid;")
-            .Read(r => new TablePKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), r.IsDBNull(3) ? null : (r.GetValue(3) as short[])!.Select(x => (int)x).ToArray(), r.GetString(4)));
+            .Read(r => new TablePKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), r.IsDBNull(3) ? null : (r.GetValue(3) as short[])!.Select(x => (int)x).ToArray(), r.GetNullableString(4)));
 
         public TablePKeyInfo? LoadTablePKeyInfo(ISQLSession session, string schemaName, string tableName)
             => session.NewExecutor("SELECT mns.nspname,mt.relname,c.conname,c.conkey,des.description FROM pg_constraint AS c \r\nINNER JOIN pg_class AS mt ON mt.oid=c.conrelid AND c.contype='p' INNER JOIN pg_namespace AS mns ON mns.oid=mt.relnamespace AND mns.nspname={0} AND mt.relname={1}\r\nLEFT JOIN pg_description AS des ON des.objoid=c.oid AND des.objsubid=0 ORDER BY c.oid;")
-            .AddParameter(schemaName ?? DefaultSchema).AddParameter(tableName).ReadFirst(r => new TablePKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), r.IsDBNull(3) ? null : (r.GetValue(3) as short[])!.Select(x => (int)x).ToArray(), r.GetString(4)));
+            .AddParameter(schemaName ?? DefaultSchema).AddParameter(tableName).ReadFirst(r => new TablePKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), r.IsDBNull(3) ? null : (r.GetValue(3) as short[])!.Select(x => (int)x).ToArray(), r.GetNullableString(4)));
 
         /// <summary>
         /// conkey lists the referencing columns and confkey the referenced ones, paired by
@@ -413,10 +410,10 @@ namespace Evmedex.Data.Postgres
         /// </summary>
         public IEnumerable<TableFKeyInfo> LoadTableFKeyInfos(ISQLSession session)
             => session.NewExecutor("SELECT c.conname,mns.nspname AS mnsname,mt.relname AS mrelname\r\n,rns.nspname AS rnsname,rt.relname AS rrelname,c.conkey,c.confkey,des.description FROM pg_constraint AS c \r\nINNER JOIN pg_class AS mt ON mt.oid=c.conrelid AND c.contype='f' INNER JOIN pg_namespace AS mns ON mns.oid=mt.relnamespace\r\nINNER JOIN pg_class AS rt ON rt.oid=c.confrelid INNER JOIN pg_namespace AS rns ON rns.oid=rt.relnamespace\r\nLEFT JOIN pg_description AS des ON des.objoid=c.oid AND des.objsubid=0 ORDER BY c.oid;")
-            .Read(r => new TableFKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), r.GetString(3), r.GetString(4),
-                r.IsDBNull(5) ? null : (r.GetValue(5) as short[])!.Select(x => (int)x).ToArray(),
+            .Read(r => new TableFKeyInfo(r.GetString(1), r.GetString(2), r.GetString(0),
+                r.IsDBNull(5) ? null : (r.GetValue(5) as short[])!.Select(x => (int)x).ToArray(), r.GetString(3), r.GetString(4),
                 r.IsDBNull(6) ? null : (r.GetValue(6) as short[])!.Select(x => (int)x).ToArray()
-                , r.GetString(7)));
+                , r.GetNullableString(7)));
 
         /// <summary>
         /// The schema and table filter applies to the referencing (owning) table, even though it is
@@ -424,10 +421,10 @@ namespace Evmedex.Data.Postgres
         /// </summary>
         public IEnumerable<TableFKeyInfo> LoadTableFKeyInfos(ISQLSession session, string schemaName, string tableName)
             => session.NewExecutor("SELECT c.conname,mns.nspname AS mnsname,mt.relname AS mrelname\r\n,rns.nspname AS rnsname,rt.relname AS rrelname,c.conkey,c.confkey,des.description FROM pg_constraint AS c \r\nINNER JOIN pg_class AS mt ON mt.oid=c.conrelid AND c.contype='f' INNER JOIN pg_namespace AS mns ON mns.oid=mt.relnamespace\r\nINNER JOIN pg_class AS rt ON rt.oid=c.confrelid INNER JOIN pg_namespace AS rns ON rns.oid=rt.relnamespace AND mns.nspname={0} AND mt.relname={1}\r\nLEFT JOIN pg_description AS des ON des.objoid=c.oid AND des.objsubid=0 ORDER BY c.oid;")
-            .AddParameter(schemaName ?? DefaultSchema).AddParameter(tableName).Read(r => new TableFKeyInfo(r.GetString(0), r.GetString(1), r.GetString(2), r.GetString(3), r.GetString(4),
-                r.IsDBNull(5) ? null : (r.GetValue(5) as short[])!.Select(x => (int)x).ToArray(),
+            .AddParameter(schemaName ?? DefaultSchema).AddParameter(tableName).Read(r => new TableFKeyInfo(r.GetString(1), r.GetString(2), r.GetString(0),
+                r.IsDBNull(5) ? null : (r.GetValue(5) as short[])!.Select(x => (int)x).ToArray(), r.GetString(3), r.GetString(4),
                 r.IsDBNull(6) ? null : (r.GetValue(6) as short[])!.Select(x => (int)x).ToArray()
-                , r.GetString(7)));
+                , r.GetNullableString(7)));
 
         public AmicableResult<ColumnDataType> ResolveDataType(string description, bool isAutoInc, bool isNullable)
             => PostgreSQLColumnDataType.Parse(description, isAutoInc, isNullable);

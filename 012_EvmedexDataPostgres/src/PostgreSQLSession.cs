@@ -148,6 +148,72 @@ namespace Evmedex.Data.Postgres
         }
 
         /// <summary>
+        /// 读取数据
+        /// </summary>
+        public void Read(string sql, Action<DbDataReader> action, params NpgsqlParameter[] parameters)
+        {
+            Read(CreateCommand(sql, parameters), action);
+        }
+
+        /// <summary>
+        /// 读取数据
+        /// </summary>
+        public IReadOnlyCollection<T> Read<T>(string sql, Func<DbDataReader, T> handler, params NpgsqlParameter[] parameters)
+        {
+            return Read(CreateCommand(sql, parameters), handler);
+        }
+
+        /// <summary>
+        /// 读取数据
+        /// </summary>
+        public void Read(string sql, IRowReader reader, params NpgsqlParameter[] parameters)
+        {
+            Read(CreateCommand(sql, parameters), reader);
+        }
+
+        /// <summary>
+        /// 读取数据
+        /// </summary>
+        public void Read(string sql, IDataRowHandler handler, params NpgsqlParameter[] parameters)
+        {
+            Read(CreateCommand(sql, parameters), handler);
+        }
+
+        /// <summary>
+        /// 创建行读取器
+        /// </summary>
+        public IRowIterator ReadRowIterator(string sql, params NpgsqlParameter[] parameters)
+        {
+            return ReadRowIterator(CreateCommand(sql, parameters));
+        }
+
+        public T? ReadFirst<T>(string sql, Func<DbDataReader, T> handler, params NpgsqlParameter[] parameters)
+        {
+            return ReadFirst(CreateCommand(sql, parameters), handler);
+        }
+
+        public void ReadWhile(string sql, Func<DbDataReader, bool> action, params NpgsqlParameter[] parameters)
+        {
+            ReadWhile(CreateCommand(sql, parameters), action);
+        }
+
+        /// <summary>
+        /// 执行命令
+        /// </summary>
+        public int Execute(string sql, params NpgsqlParameter[] parameters)
+        {
+            return CreateCommand(sql, parameters).ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// 执行命令，NULL 结果得到 default
+        /// </summary>
+        public T? ExecuteScalar<T>(string sql, params NpgsqlParameter[] parameters)
+        {
+            return ReadScalar<T>(CreateCommand(sql, parameters));
+        }
+
+        /// <summary>
         /// 异步读取数据
         /// </summary>
         /// <param name="sql">命令</param>
@@ -203,8 +269,7 @@ namespace Evmedex.Data.Postgres
         /// <returns>任务</returns>
         public async Task ReadAsync(string sql, IRowReader reader, CancellationToken token, params NpgsqlParameter[] parameters)
         {
-            using var Reader = await CreateCommand(sql, parameters).ExecuteReaderAsync(token);
-            await reader.ReadAllAsync(Reader, token);
+            await ReadAsync(CreateCommand(sql, parameters), reader);
         }
 
         /// <summary>
@@ -217,8 +282,7 @@ namespace Evmedex.Data.Postgres
         /// <returns>任务</returns>
         public async Task ReadAsync(string sql, IDataRowHandler handler, CancellationToken token, params NpgsqlParameter[] parameters)
         {
-            using var reader = await CreateCommand(sql, parameters).ExecuteReaderAsync(token);
-            await handler.ReadAllAsync(reader, token);
+            await ReadAsync(CreateCommand(sql, parameters), handler, token);
         }
 
         /// <summary>
@@ -384,9 +448,10 @@ namespace Evmedex.Data.Postgres
 
         public long? GetLastRowId(string table)
         {
-            // Lookup works on bare or schema-qualified names, case-insensitive, but needs a
-            // session that has connected at least once.
-            if (_Sequences!.ContainsKey(table))
+            // Lookup works on bare or schema-qualified names, case-insensitive; the map is filled
+            // on connect, so the session connects first.
+            EnsureConnect();
+            if (_Sequences.ContainsKey(table))
             {
                 // currval gives a value only after this session has called nextval on that
                 // sequence.

@@ -7,7 +7,7 @@ internal sealed class PostgreSQLSessionBuilder(PostgreSQLSessionBuilderProvider 
 {
 	private readonly string _ConnectionString = connectionString;
 
-	public DatabaseFeatures Features => DatabaseFeatures.Transactions | DatabaseFeatures.SetNull;
+	public DatabaseFeatures Features => DatabaseFeatures.Bulkcopy | DatabaseFeatures.Json | DatabaseFeatures.Array | DatabaseFeatures.Purge;
 
 	public IDbSQLSessionBuilderProvider Provider { get; } = provider;
 

@@ -1,5 +1,4 @@
 using Evmedex.Collections;
-using Evmedex.Data.ConnectionStrings;
 
 namespace Evmedex.Data.Postgres;
 
