@@ -9,6 +9,8 @@ need() { dpkg -s "$1" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=n
 # PostgreSQL: its own cluster in /tmp, on 127.0.0.1:55432 only.
 need postgresql
 pgbin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
+# PostGIS gives the Postgres provider's tests a geometry column.
+need "postgresql-$(basename "$(dirname "$pgbin")")-postgis-3"
 pgdata=/tmp/evmedex-postgres
 if [ ! -f "$pgdata/PG_VERSION" ]; then
   install -d -o postgres "$pgdata"
@@ -19,6 +21,7 @@ su postgres -c "$pgbin/pg_ctl -D $pgdata status" >/dev/null 2>&1 ||
 pg() { psql -h 127.0.0.1 -p 55432 -U postgres -tAqc "$1"; }
 [ "$(pg "SELECT 1 FROM pg_roles WHERE rolname = 'evmedex'")" = 1 ] || pg "CREATE ROLE evmedex LOGIN SUPERUSER PASSWORD 'evmedex'"
 [ "$(pg "SELECT 1 FROM pg_database WHERE datname = 'evmedex'")" = 1 ] || pg "CREATE DATABASE evmedex OWNER evmedex"
+psql -h 127.0.0.1 -p 55432 -U postgres -d evmedex -tAqc "SET client_min_messages = warning; CREATE EXTENSION IF NOT EXISTS postgis"
 export EVMEDEX_POSTGRES="Host=127.0.0.1;Port=55432;Username=evmedex;Password=evmedex;Database=evmedex"
 
 # MariaDB: its own data directory in /tmp, on 127.0.0.1:53306 only.

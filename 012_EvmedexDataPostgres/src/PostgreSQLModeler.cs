@@ -178,7 +178,7 @@ namespace Evmedex.Data.Postgres
                         }
                         scriptBuilder.AppendLine(");");
                         if (!string.IsNullOrEmpty(relation.Comment))
-                            scriptBuilder.AppendFormat("COMMENT ON CONSTRAINT \"{0}\".\"{1}\" IS '{2}';", schema.Name, relation.Symbol, relation.Comment.Replace("'", "''")).AppendLine();
+                            scriptBuilder.AppendFormat("COMMENT ON CONSTRAINT \"{0}\" ON \"{1}\".\"{2}\" IS '{3}';", relation.Name, schema.Name, table.Name, relation.Comment.Replace("'", "''")).AppendLine();
                     }
                 }
             }

@@ -67,7 +67,10 @@ namespace Evmedex.Data.Postgres
         {
             if (_Connection is null)
             {
-                _Connection = new NpgsqlConnection(_ConnectionString);
+                // The data source opts in to JSON of any CLR type, which AddJsonParameter<T> sends
+                // as jsonb.
+                _DataSource ??= new NpgsqlDataSourceBuilder(_ConnectionString).EnableDynamicJson().Build();
+                _Connection = _DataSource.CreateConnection();
             }
 
             // Everything below runs only when the connection is not open, so reopening a closed
@@ -376,6 +379,10 @@ namespace Evmedex.Data.Postgres
             PostgreSQLSession newSession = new PostgreSQLSession(_SessionBuilder, _ConnectionString);
             newSession.EnsureConnect();
             newSession._Connection.ChangeDatabase(database);
+            // ChangeDatabase reopens the connection, which ends the transaction begun above; closed
+            // again, the connection is set up afresh on the new database by the next command.
+            newSession._Connection.Close();
+            newSession._Sequences = null;
             return newSession;
         }
 
