@@ -1,6 +1,8 @@
 using System.Reflection;
 using Evmedex;
 
+[assembly: Providers(typeof(Evmedex.Data.DuckDBImpl.DuckDBSessionBuilderProvider))]
+
 namespace Evmedex.Data
 {
     /// <summary>

@@ -10,8 +10,8 @@ namespace Evmedex.Data.DuckDBImpl
     {
         public ConnectionInfoPart[] Parts => [
             new(ConnectionInfoPartLayout.Path, ConnectionInfoPartRedundancy.Required),
-            new(ConnectionInfoPartLayout.ReadOnly, ConnectionInfoPartRedundancy.Optional),
-            new(ConnectionInfoPartLayout.Create("Extensions", "扩展集", ConnectionInfoPartType.StringArray, null, false), ConnectionInfoPartRedundancy.Optional)
+            new(ConnectionInfoPartLayout.ReadOnly, ConnectionInfoPartRedundancy.Used),
+            new(ConnectionInfoPartLayout.Create("Extensions", "扩展集", ConnectionInfoPartType.StringArray, null, false), ConnectionInfoPartRedundancy.Used)
         ];
 
         public string Build(IConnectionInfo connectionInfo)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using Evmedex.Collections;
 using Evmedex.Data.Modelling;
-using Evmedex.Types;
 
 namespace Evmedex.Data.DuckDBImpl;
 
@@ -278,7 +277,7 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
     private static SchemaInfo ReadSchemaInfo(DbDataReader reader)
     {
         string name = reader.GetString(1); //schema_name
-        SchemaInfo result = new(string.Concat(reader.GetString(0), '.', name), name);
+        SchemaInfo result = new(string.Concat(reader.GetString(0), '.', name), name, null);
         if (!reader.IsDBNull(2)) //schema_owner
             result.Properties.Add("owner", reader.GetString(2));
         return result;
@@ -293,7 +292,7 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
         string schema = reader.GetString(1); //table_schema,
         string name = reader.GetString(2); //table_name
         string fullName = schema + '.' + name;
-        return new(schema, fullName, name);
+        return new(schema, fullName, name, null);
     }
 
     /// <summary>
@@ -306,7 +305,7 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
         string schema = reader.GetString(1); //table_schema
         string name = reader.GetString(2); //table_name
         string fullName = schema + '.' + name;
-        return new(schema, fullName, name, string.Empty, false);
+        return new(schema, fullName, name, string.Empty, false, null);
     }
 
     /// <summary>
@@ -319,7 +318,7 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
         string name = reader.GetString(2);
         string currentLoading = reader.GetString(0) + '.' + reader.GetString(1) + '.' + name;
         var columns = columnsMaps[currentLoading]?.Columns ?? [];
-        return new(reader.GetString(4) /*table_schema*/, reader.GetString(5) /*table_name*/, name, columns);
+        return new(reader.GetString(4) /*table_schema*/, reader.GetString(5) /*table_name*/, name, columns, null);
     }
 
     /// <summary>
@@ -338,7 +337,22 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
         else
             (columns, refs) = ([], []);
         return new(reader.GetString(7) /*fkt_schema*/, reader.GetString(8) /*fkt_name*/, name, refs
-            , reader.GetString(10) /*pkt_schema*/, reader.GetString(11) /*pkt_name*/, columns);
+            , reader.GetString(10) /*pkt_schema*/, reader.GetString(11) /*pkt_name*/, columns, null);
+    }
+
+    /// <summary>
+    /// Column indexes follow the SELECT list of the column queries: 5 is column_default, 6
+    /// is_nullable ("YES" or "NO") and 7 data_type. A type that cannot be parsed stops the whole
+    /// read instead of being skipped.
+    /// </summary>
+    private static TableColumnInfo ReadColumnInfo(DbDataReader reader)
+    {
+        string typeDesc = reader.GetString(7); //data_type
+        string? @default = reader.GetNullableString(5); //column_default
+        var parse = DuckDBColumnDataType.Parse(typeDesc, @default, string.Equals(reader.GetString(6), "YES", StringComparison.OrdinalIgnoreCase));
+        if (!parse.IsSuccess)
+            throw new NotSupportedException("不支持的类型：" + typeDesc);
+        return new(reader.GetString(1), reader.GetString(2), reader.GetString(3), reader.GetInt32(4), parse.Result, @default, null);
     }
 
     /// <summary>

@@ -11,14 +11,11 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Evmedex.Collections;
-using Evmedex.Data.DuckDB;
-using Evmedex.Data.SQLCommon;
-using Evmedex.Types;
 using DuckDB.NET.Data;
 
 namespace Evmedex.Data.DuckDBImpl
 {
-	internal sealed class DuckDBSQLSession : SQLSessionBase, ILocalSQLSession
+	internal sealed partial class DuckDBSQLSession : SQLSessionBase, ILocalSQLSession
 	{
 		private readonly DuckDBSQLSessionBuilder _SessionBuilder;
 		private readonly bool? _Readonly;
@@ -36,7 +33,7 @@ namespace Evmedex.Data.DuckDBImpl
 			// An empty or missing path opens a private in-memory database, which is lost when the
 			// connection closes.
 			if (string.IsNullOrEmpty(path)) path = ":memory:";
-			DuckDBConnectionStringBuilder connectionStringBuilder = new DuckDBConnectionStringBuilder() {
+			DuckDB.NET.Data.DuckDBConnectionStringBuilder connectionStringBuilder = new() {
 				DataSource = path
 			};
 			// IsReadOnly is true only when the constructor got true, so passing null behaves the
@@ -231,7 +228,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 		public async Task<IReadOnlyCollection<T>> ReadAsync<T>(string sql, Func<DbDataReader, T> reading, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
-			Collection<T> collection = new Collection<T>();
+			System.Collections.ObjectModel.Collection<T> collection = new();
 			await using (var dr = await cmd.ExecuteReaderAsync(token))
 			{
 				while (await dr.ReadAsync())
@@ -246,7 +243,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 		{
 			var cmd = CreateCommand(sql);
 			cmd.SetParameter(paramNames, parameters);
-			Collection<T> collection = new Collection<T>();
+			System.Collections.ObjectModel.Collection<T> collection = new();
 			await using (var dr = await cmd.ExecuteReaderAsync(token))
 			{
 				while (await dr.ReadAsync())
@@ -261,7 +258,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 		{
 			var cmd = CreateCommand(sql);
 			if (before != null) before(cmd.Parameters);
-			Collection<T> collection = new Collection<T>();
+			System.Collections.ObjectModel.Collection<T> collection = new();
 			await using (var dr = await cmd.ExecuteReaderAsync(token))
 			{
 				while (await dr.ReadAsync())
@@ -275,80 +272,41 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 		public async Task ReadAsync(string sql, IRowReader reader, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
-			await using (var dr = await cmd.ExecuteReaderAsync())
-			{
-				while (await dr.ReadAsync())
-				{
-					reader.Read(dr);
-				}
-			}
+			await ReadAsync(cmd, reader);
 		}
 
 		public async Task ReadAsync(string sql, IEnumerable<string> paramNames, IEnumerable<DuckDBParameter> parameters, IRowReader reader, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
 			cmd.SetParameter(paramNames, parameters);
-			await using (var dr = await cmd.ExecuteReaderAsync())
-			{
-				while (await dr.ReadAsync())
-				{
-					reader.Read(dr);
-				}
-			}
+			await ReadAsync(cmd, reader);
 		}
 
 		public async Task ReadAsync(string sql, Action<DuckDBParameterCollection>? before, IRowReader reader, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
 			if (before != null) before(cmd.Parameters);
-			await using (var dr = await cmd.ExecuteReaderAsync())
-			{
-				while (await dr.ReadAsync())
-				{
-					reader.Read(dr);
-				}
-			}
+			await ReadAsync(cmd, reader);
 		}
 
 		public async Task ReadAsync(string sql, IDataRowHandler handler, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
-			await using (var dr = await cmd.ExecuteReaderAsync(token))
-			{
-				await handler.RaiseInitializedAfterReadSchemaAsync(dr);
-				while (await dr.ReadAsync())
-				{
-					await handler.HandleAsync(dr);
-				}
-			}
+			await ReadAsync(cmd, handler, token);
 		}
 
 		public async Task ReadAsync(string sql, IEnumerable<string> paramNames, IEnumerable<DuckDBParameter> parameters, IDataRowHandler handler, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
 			cmd.SetParameter(paramNames, parameters);
-			await using (var dr = await cmd.ExecuteReaderAsync(token))
-			{
-				await handler.RaiseInitializedAfterReadSchemaAsync(dr);
-				while (await dr.ReadAsync())
-				{
-					await handler.HandleAsync(dr);
-				}
-			}
+			await ReadAsync(cmd, handler, token);
 		}
 
 		public async Task ReadAsync(string sql, Action<DuckDBParameterCollection>? before, IDataRowHandler handler, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
 			if (before != null) before(cmd.Parameters);
-			await using (var dr = await cmd.ExecuteReaderAsync(token))
-			{
-				await handler.RaiseInitializedAfterReadSchemaAsync(dr);
-				while (await dr.ReadAsync())
-				{
-					await handler.HandleAsync(dr);
-				}
-			}
+			await ReadAsync(cmd, handler, token);
 		}
 
 		/// <summary>
@@ -358,21 +316,21 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 		public async Task<IRowIterator> ReadRowIteratorAsync(string sql, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
-			return new DuckDBRowIterator(await cmd.ExecuteReaderAsync());
+			return await ReadRowIteratorAsync(cmd);
 		}
 
 		public async Task<IRowIterator> ReadRowIteratorAsync(string sql, IEnumerable<string> paramNames, IEnumerable<DuckDBParameter> parameters, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
 			cmd.SetParameter(paramNames, parameters);
-			return new DuckDBRowIterator(await cmd.ExecuteReaderAsync());
+			return await ReadRowIteratorAsync(cmd);
 		}
 
 		public async Task<IRowIterator> ReadRowIteratorAsync(string sql, Action<DuckDBParameterCollection>? before, CancellationToken token)
 		{
 			var cmd = CreateCommand(sql);
 			if (before != null) before(cmd.Parameters);
-			return new DuckDBRowIterator(await cmd.ExecuteReaderAsync());
+			return await ReadRowIteratorAsync(cmd);
 		}
 
 		/// <summary>

@@ -45,12 +45,12 @@ namespace Evmedex.Data.DuckDBImpl
         /// <summary>
         /// Opens the path read-write with no extensions; a null path is passed on unchanged.
         /// </summary>
-        public ILocalSQLSessionBuilder Get(string? path)
+        public ILocalSQLSessionBuilder GetBuilder(string? path)
         {
             return new DuckDBSQLSessionBuilder(this, new DuckDBSessionOptions(path, false, null));
         }
 
-        public ILocalSQLSessionBuilder GetBuilder(string connectionString)
+        public ILocalSQLSessionBuilder Get(string connectionString)
         {
             IConnectionInfo connectionInfo = ConnectionStringBuilder.Parse(connectionString);
 
@@ -68,7 +68,7 @@ namespace Evmedex.Data.DuckDBImpl
 
         string ISessionBuilderProvider<ILocalSQLSession, ILocalSQLSessionBuilder, ILocalSQLSessionBuilderProvider>.Description => base.Description;
 
-        string Evmedex.Collections.INamed.Name => base.Name;
+        string Evmedex.INamed.Name => base.Name;
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using Evmedex.Data;
-using Evmedex.Data.DuckDB;
 using DuckDB.NET.Data;
 
 namespace Evmedex.Data.DuckDBImpl;
@@ -36,7 +35,7 @@ internal sealed class DuckDBSQLSessionBuilder : ILocalSQLSessionBuilder
 
     public ILocalSQLSessionBuilderProvider Provider => _Provider;
 
-    public DatabaseFeatures Features => DatabaseFeatures.Source_Synchronizable | DatabaseFeatures.Storage_Reset | DatabaseFeatures.Construct_Transactional;
+    public DatabaseFeatures Features => DatabaseFeatures.Bulkcopy | DatabaseFeatures.Merge | DatabaseFeatures.Purge;
 
 
     /// <inheritdoc/>
@@ -46,7 +45,7 @@ internal sealed class DuckDBSQLSessionBuilder : ILocalSQLSessionBuilder
     public ILocalSQLSession GetReadonlySession()
     {
         return new DuckDBSQLSession(this,
-            readOnly: true);
+            @readonly: true);
     }
 
     /// <inheritdoc/>
@@ -57,7 +56,7 @@ internal sealed class DuckDBSQLSessionBuilder : ILocalSQLSessionBuilder
         if (string.IsNullOrEmpty(Path))
         {
             return new DuckDBSQLSession(this,
-                readOnly: false);
+                @readonly: false);
         }
 
         var fullPath = System.IO.Path.GetFullPath(Path);
@@ -81,7 +80,7 @@ internal sealed class DuckDBSQLSessionBuilder : ILocalSQLSessionBuilder
     {
         if (string.IsNullOrEmpty(Path))
         {
-            var s = new DuckDBSQLSession(this, readOnly: false);
+            var s = new DuckDBSQLSession(this, @readonly: false);
             // An in-memory database always starts empty, so the hook is always told it is new.
             creation?.OnSession(s, true);
             return s;

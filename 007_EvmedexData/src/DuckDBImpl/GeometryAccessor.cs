@@ -1,6 +1,7 @@
 using Evmedex.Data.Modelling;
 using Evmedex.GeoObjects;
 using System;
+using System.Data.Common;
 
 namespace Evmedex.Data.DuckDBImpl
 {
@@ -10,6 +11,11 @@ namespace Evmedex.Data.DuckDBImpl
     sealed class GeometryAccessor : DataAccessor
     {
         public override Type Map => typeof(byte[]);
+
+        public override object Read(DbDataReader reader, int index)
+        {
+            return reader.GetBinary(index)!;
+        }
 
         /// <summary>
         /// Always reports success; a malformed string throws from the deserializer and is not
