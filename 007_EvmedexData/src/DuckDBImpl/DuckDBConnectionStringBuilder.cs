@@ -28,8 +28,10 @@ namespace Evmedex.Data.DuckDBImpl
                 return string.Empty;
 
             bool? readOnly = connectionInfo.ReadOnly();
-            // A null read-only flag interpolates as empty, giving "Readonly=" with no value.
-            string builder = $"Data Source={path};Readonly={readOnly}";
+            string builder = $"Data Source={path}";
+            // A null read-only flag is left out, since Parse rejects a key with no value.
+            if (readOnly.HasValue)
+                builder += $";Readonly={readOnly}";
             string? extensions = connectionInfo.Property("Extensions");
             if (extensions is not null)
                 builder += $";Extensions={extensions}";

@@ -336,8 +336,8 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
         // 找不到表示完整性约束数量有误
         else
             (columns, refs) = ([], []);
-        return new(reader.GetString(7) /*fkt_schema*/, reader.GetString(8) /*fkt_name*/, name, refs
-            , reader.GetString(10) /*pkt_schema*/, reader.GetString(11) /*pkt_name*/, columns, null);
+        return new(reader.GetString(7) /*fkt_schema*/, reader.GetString(8) /*fkt_name*/, name, columns
+            , reader.GetString(10) /*pkt_schema*/, reader.GetString(11) /*pkt_name*/, refs, null);
     }
 
     /// <summary>

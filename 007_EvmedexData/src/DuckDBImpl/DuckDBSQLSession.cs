@@ -56,9 +56,8 @@ namespace Evmedex.Data.DuckDBImpl
 
             string? path = connectionInfo.Path();
             bool? @readonly = connectionInfo.ReadOnly();
-            // The extension list is taken only if the parsed value is a string array; any other
-            // type leaves it null.
-            string[]? extensions = connectionInfo.GetObject("Extensions") as string[];
+            // Parse keeps the extension list as one comma-separated string property.
+            string[]? extensions = connectionInfo.Property("Extensions")?.Split(',');
 
             // A missing read-only flag defaults to read-write.
             return new DuckDBSQLSessionBuilder(this, new DuckDBSessionOptions(path, @readonly ?? false, extensions));

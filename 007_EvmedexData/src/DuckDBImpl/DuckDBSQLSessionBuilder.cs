@@ -72,7 +72,7 @@ internal sealed class DuckDBSQLSessionBuilder : ILocalSQLSessionBuilder
             }
         }
 
-        return new DuckDBSQLSession(this);
+        return new DuckDBSQLSession(this, _Options.Readonly);
     }
 
     /// <inheritdoc/>
@@ -100,7 +100,7 @@ internal sealed class DuckDBSQLSessionBuilder : ILocalSQLSessionBuilder
             empty = true;
         }
 
-        var session = new DuckDBSQLSession(this);
+        var session = new DuckDBSQLSession(this, _Options.Readonly);
         creation?.OnSession(session, empty);
 
         return session;

@@ -1,0 +1,40 @@
+using System.Text;
+using Evmedex.Data;
+using Evmedex.Data.Modelling;
+
+namespace Evmedex.Tests.DuckDB;
+
+public sealed class DuckDBModelerTests
+{
+    [Fact]
+    public void BuildScript_FromLiveSchema_RecreatesTablesKeysAndRelations()
+    {
+        var provider = DuckDBSessionTests.Provider;
+        var builder = provider.GetBuilder(null!);
+        DatabaseDefinition model;
+        using (var source = builder.GetSession())
+        {
+            source.NewExecutor("""
+                CREATE TABLE area (code VARCHAR PRIMARY KEY, title VARCHAR);
+                CREATE TABLE customer (id INTEGER NOT NULL, area_code VARCHAR NOT NULL REFERENCES area (code), amount DECIMAL(18,2), seen TIMESTAMP,
+                    PRIMARY KEY (area_code, id));
+                """).Execute();
+            model = provider.Modeler.GetDatabaseInfo(source);
+        }
+        var script = new StringBuilder();
+        provider.Modeler.BuildScript(model, script);
+
+        using var target = builder.GetSession();
+        target.NewExecutor(script.ToString()).Execute();
+        var customer = provider.Modeler.GetDatabaseInfo(target).Schemas["main"].Tables.Single(t => t.Name == "customer");
+
+        Assert.Equal(["id", "area_code", "amount", "seen"], customer.Columns.OrderBy(c => c.Index).Select(c => c.Name));
+        Assert.Equal(["area_code", "id"], customer.PrimaryKey!.Members.Select(m => m.Column.Name));
+        Assert.False(customer.Columns.Single(c => c.Name == "id").DataType.IsNullable);
+        Assert.Equal("DECIMAL(18,2)", customer.Columns.Single(c => c.Name == "amount").DataType.Name);
+        var relation = Assert.Single(customer.Relations);
+        Assert.Equal("area_code", Assert.Single(relation.ReferenceFrom).Name);
+        Assert.Equal("code", Assert.Single(relation.ReferenceTo).Name);
+        Assert.Equal("area", relation.ReferenceTo[0].Table.Name);
+    }
+}
