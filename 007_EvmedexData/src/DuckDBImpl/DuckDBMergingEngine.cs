@@ -269,11 +269,12 @@ internal sealed class DuckDBField {
         string updateTimestampColumnName ) {
         var modeler = ( ( session.Builder as DuckDBSQLSessionBuilder )!.Provider as DuckDBSessionBuilderProvider )!.Modeler as DuckDBModeler;
         var token   = DuckDBTableToken.Parse(tableName);
-        // Only the schema and the formatted name are passed on, so a catalog prefix reaches the
-        // modeler only inside TableName.
-        modeler!.LoadTableInfo(session , token.Schema, token.TableName);
-        var keys    = modeler.LoadTablePKeyInfo(session , token.Schema, token.TableName);
-        var fields = modeler.LoadTableColumnInfos(session , token.Schema, token.TableName).Select(c =>
+        // The catalog queries match the bare table name within its schema; a name without a
+        // schema falls back to "main", as the staging table does.
+        var schema  = token.Schema ?? "main";
+        modeler!.LoadTableInfo(session , schema, token.Name);
+        var keys    = modeler.LoadTablePKeyInfo(session , schema, token.Name);
+        var fields = modeler.LoadTableColumnInfos(session , schema, token.Name).Select(c =>
         {
             var        columnIndex = c.Index;
             // IndexOfKey is the position of this column in the primary key, or -1 when the column

@@ -551,8 +551,8 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 			appender.Close();
 			if (after != null)
 				commit |= after.Invoke(this);
-			if (commit && (_Transaction != null))
-				_Transaction.Commit();
+			if (commit)
+				Commit();
 		}
 
 		public Task InsertBulkByAsync(string tableName, DataRow[] rows, int offset, int length, Func<ISQLSession, bool>? before, Func<ISQLSession, bool>? after, CancellationToken token)

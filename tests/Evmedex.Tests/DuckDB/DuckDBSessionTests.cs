@@ -53,6 +53,10 @@ public sealed class DuckDBSessionTests : IDisposable
             Assert.Equal(31, session.NewExecutor("SELECT age FROM person WHERE name = {0}").AddParameter("Ann").ReadScalar<int>());
             Assert.Null(session.NewExecutor("SELECT age FROM person WHERE name = {0}").AddParameter("Cy").ReadScalar<object>());
 
+            var listed = new List<string>();
+            session.NewExecutor("SELECT name FROM person WHERE id IN ({0}) ORDER BY id").AddParameter(new[] { 1L, 3L }).Execute(r => listed.Add(r.GetString(0)));
+            Assert.Equal(["Ann", "Cy"], listed);
+
             var seen = new List<long>();
             session.NewExecutor("SELECT id FROM person ORDER BY id").ExecuteWhile(r => { seen.Add(r.GetInt64(0)); return seen.Count < 2; });
             Assert.Equal([1L, 2L], seen);
