@@ -10,8 +10,8 @@ namespace Evmedex.Data.DuckDBImpl
     {
         public ConnectionInfoPart[] Parts => [
             new(ConnectionInfoPartLayout.Path, ConnectionInfoPartRedundancy.Required),
-            new(ConnectionInfoPartLayout.ReadOnly, ConnectionInfoPartRedundancy.Optional),
-            new(ConnectionInfoPartLayout.Create("Extensions", "扩展集", ConnectionInfoPartType.StringArray, null, false), ConnectionInfoPartRedundancy.Optional)
+            new(ConnectionInfoPartLayout.ReadOnly, ConnectionInfoPartRedundancy.Used),
+            new(ConnectionInfoPartLayout.Create("Extensions", "扩展集", ConnectionInfoPartType.StringArray, null, false), ConnectionInfoPartRedundancy.Used)
         ];
 
         public string Build(IConnectionInfo connectionInfo)
@@ -28,8 +28,10 @@ namespace Evmedex.Data.DuckDBImpl
                 return string.Empty;
 
             bool? readOnly = connectionInfo.ReadOnly();
-            // A null read-only flag interpolates as empty, giving "Readonly=" with no value.
-            string builder = $"Data Source={path};Readonly={readOnly}";
+            string builder = $"Data Source={path}";
+            // A null read-only flag is left out, since Parse rejects a key with no value.
+            if (readOnly.HasValue)
+                builder += $";Readonly={readOnly}";
             string? extensions = connectionInfo.Property("Extensions");
             if (extensions is not null)
                 builder += $";Extensions={extensions}";

@@ -45,20 +45,19 @@ namespace Evmedex.Data.DuckDBImpl
         /// <summary>
         /// Opens the path read-write with no extensions; a null path is passed on unchanged.
         /// </summary>
-        public ILocalSQLSessionBuilder Get(string? path)
+        public ILocalSQLSessionBuilder GetBuilder(string? path)
         {
             return new DuckDBSQLSessionBuilder(this, new DuckDBSessionOptions(path, false, null));
         }
 
-        public ILocalSQLSessionBuilder GetBuilder(string connectionString)
+        public ILocalSQLSessionBuilder Get(string connectionString)
         {
             IConnectionInfo connectionInfo = ConnectionStringBuilder.Parse(connectionString);
 
             string? path = connectionInfo.Path();
             bool? @readonly = connectionInfo.ReadOnly();
-            // The extension list is taken only if the parsed value is a string array; any other
-            // type leaves it null.
-            string[]? extensions = connectionInfo.GetObject("Extensions") as string[];
+            // Parse keeps the extension list as one comma-separated string property.
+            string[]? extensions = connectionInfo.Property("Extensions")?.Split(',');
 
             // A missing read-only flag defaults to read-write.
             return new DuckDBSQLSessionBuilder(this, new DuckDBSessionOptions(path, @readonly ?? false, extensions));
@@ -68,7 +67,7 @@ namespace Evmedex.Data.DuckDBImpl
 
         string ISessionBuilderProvider<ILocalSQLSession, ILocalSQLSessionBuilder, ILocalSQLSessionBuilderProvider>.Description => base.Description;
 
-        string Evmedex.Collections.INamed.Name => base.Name;
+        string Evmedex.INamed.Name => base.Name;
     }
 
     /// <summary>
