@@ -1,5 +1,7 @@
 using System.Reflection;
 
+[assembly: Evmedex.Providers(typeof(Evmedex.Data.Dameng.DamengSessionBuilderProvider))]
+
 namespace Evmedex.Data;
 
 public static class ProvidersConfiguratorExtension {

@@ -1,4 +1,3 @@
-using Evmedex.Data.Common;
 using Evmedex.Data.Modelling;
 using System.Text.RegularExpressions;
 using System.Linq.Expressions;

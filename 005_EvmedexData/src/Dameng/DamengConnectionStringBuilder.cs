@@ -6,17 +6,17 @@ namespace Evmedex.Data.Dameng
     internal sealed class DamengConnectionStringBuilder : ConnectionStringBuilderBase, IConnectionStringBuilder
     {
         /// <summary>
-        /// Port and timeout are marked indispensable while host, database, user and password are
-        /// marked redundant; CheckConnectionInfo validates input against this list.
+        /// Host, database, user and password are required, while port and timeout are optional;
+        /// CheckConnectionInfo validates input against this list.
         /// </summary>
         public ConnectionInfoPart[] Parts => 
         [
-            new(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.SingleRedundancy),
-            new(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.SingleIndispensable),
-            new(ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.SingleRedundancy),
-            new(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.SingleRedundancy),
-            new(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.SingleRedundancy),
-            new(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.SingleIndispensable)
+            new(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Required),
+            new(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Used),
+            new(ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.Required),
+            new(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Required),
+            new(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Required),
+            new(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Used)
         ];
 
         public string Build(IConnectionInfo connectionInfo)

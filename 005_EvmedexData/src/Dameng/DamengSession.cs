@@ -67,7 +67,17 @@ namespace Evmedex.Data.Dameng
 
         public bool Available => _Connection?.State == ConnectionState.Open;
         public Dm.DmConnection? Connecton => _Connection;
-        public string? DatabaseName => _Connection?.Database;
+        /// <summary>
+        /// Connects first, so a fresh session names its database too.
+        /// </summary>
+        public string? DatabaseName
+        {
+            get
+            {
+                EnsureConnect();
+                return _Connection?.Database;
+            }
+        }
         protected override IFieldInfoRegistry FieldInfoRegistry => _SessionBuilder.Provider.FieldInfoRegistry;
         public string NextParaName => $"@p{_ParaIndex++}";
         public IDbSQLSessionBuilder Builder => _SessionBuilder;

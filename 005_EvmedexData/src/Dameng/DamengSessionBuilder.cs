@@ -21,10 +21,10 @@ namespace Evmedex.Data.Dameng
         public IDbSQLSessionBuilderProvider Provider => _Provider;
         public string ConnectionString => _ConnectionString;
         /// <summary>
-        /// Advertises transaction and auto-increment support; the session matches this with its
-        /// rolling transaction and GetLastRowId.
+        /// Advertises bulk copy, which the session implements with InsertBulkBy; merge, backup and
+        /// purge it does not implement.
         /// </summary>
-        public DatabaseFeatures Features => DatabaseFeatures.Transaction | DatabaseFeatures.AutoIncrement;
+        public DatabaseFeatures Features => DatabaseFeatures.Bulkcopy;
 
         public IDbSQLSession Build()
         {

@@ -7,6 +7,7 @@ namespace Evmedex.Data.Dameng
     /// <summary>
     /// Registers the provider under a name and a description, given to the base in that order.
     /// </summary>
+    [ProviderRegistration("Dameng", typeof(IDbSQLSessionBuilderProvider))]
     internal sealed class DamengSessionBuilderProvider : SQLSessionBuilderProviderBase, IDbSQLSessionBuilderProvider
     {
         public DamengSessionBuilderProvider()
