@@ -1,4 +1,3 @@
 global using System.Data.Common;
 global using Evmedex.Data.Modelling;
 global using Kdbndp;
-global using Kdbndp.KingbaseES;

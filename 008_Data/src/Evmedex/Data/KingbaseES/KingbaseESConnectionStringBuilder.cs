@@ -10,11 +10,11 @@ internal sealed class KingbaseESConnectionStringBuilder : ConnectionStringBuilde
     public ConnectionInfoPart[] Parts =>
     [
         new(ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Required),
-        new(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Optional),
+        new(ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Used),
         new(ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.Required),
         new(ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Required),
         new(ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Required),
-        new(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Optional)
+        new(ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Used)
     ];
 
     /// <summary>

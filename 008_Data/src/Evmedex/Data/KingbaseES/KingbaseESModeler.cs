@@ -234,7 +234,7 @@ internal sealed class KingbaseESModeler : IModeler, ISchemasLoader, ISQLSymbolBu
                     scriptBuilder.AppendLine(");");
                     if (!string.IsNullOrEmpty(relation.Comment))
                     {
-                        scriptBuilder.AppendFormat("COMMENT ON CONSTRAINT \"{0}\".\"{1}\" IS '{2}';", schema.Name, relation.Symbol, EscapeText(relation.Comment)).AppendLine();
+                        scriptBuilder.AppendFormat("COMMENT ON CONSTRAINT \"{0}\" ON \"{1}\".\"{2}\" IS '{3}';", relation.Name, schema.Name, table.Name, EscapeText(relation.Comment)).AppendLine();
                     }
                 }
             }

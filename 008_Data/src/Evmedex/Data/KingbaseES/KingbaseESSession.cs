@@ -264,6 +264,24 @@ internal sealed class KingbaseESSession(KingbaseESSessionBuilder sessionBuilder)
         }
     }
 
+    /// <summary>
+    /// The value this session last drew from the sequence the table owns (a serial or identity
+    /// column); null when the table is unknown or owns none. Like currval, it needs an insert into
+    /// that table earlier in this session.
+    /// </summary>
+    public long? GetLastRowId(string table)
+        => ExecuteScalar<long?>("SELECT currval(s.oid) FROM pg_class AS s INNER JOIN pg_depend AS d ON d.objid=s.oid AND d.deptype IN ('a', 'i')\nWHERE s.relkind='S' AND d.refobjid=to_regclass(@table);",
+            new KdbndpParameter("@table", KdbndpTypes.KdbndpDbType.Varchar) { Value = table });
+
+    /// <summary>
+    /// Bulk copy is not among the builder's features.
+    /// </summary>
+    public void InsertBulkBy(string tableName, DataRow[] rows, int offset, int length, Func<ISQLSession, bool> before, Func<ISQLSession, bool> after)
+        => throw new NotSupportedException();
+
+    public Task InsertBulkByAsync(string tableName, DataRow[] rows, int offset, int length, Func<ISQLSession, bool> before, Func<ISQLSession, bool> after, CancellationToken token)
+        => throw new NotSupportedException();
+
     public IExecutor NewExecutor(string command)
         => new KingbaseESExecutor(this, command);
 

@@ -15,9 +15,9 @@ internal sealed class KingbaseESSessionBuilder(KingbaseESSessionBuilderProvider 
     public string ConnectionString => _ConnectionString;
 
     /// <summary>
-    /// Advertises transactions and last-row-id retrieval only; other features are left off.
+    /// The session implements none of the optional features (bulk copy, merge, backup, purge).
     /// </summary>
-    public DatabaseFeatures Features => DatabaseFeatures.Transactions | DatabaseFeatures.RetrieveLastRowId;
+    public DatabaseFeatures Features => DatabaseFeatures.None;
 
     public IDbSQLSession Build()
         => GetSession();

@@ -7,6 +7,7 @@ namespace Evmedex.Data.KingbaseES;
 /// Passes the name and description to the base, which the explicit interface members below read
 /// back.
 /// </summary>
+[ProviderRegistration("Kingbase", typeof(IDbSQLSessionBuilderProvider))]
 internal sealed class KingbaseESSessionBuilderProvider() : SQLSessionBuilderProviderBase("Kingbase", "KindbaseES"), IDbSQLSessionBuilderProvider
 {
     /// <summary>
@@ -21,5 +22,5 @@ internal sealed class KingbaseESSessionBuilderProvider() : SQLSessionBuilderProv
 
     string ISessionBuilderProvider<IDbSQLSession, IDbSQLSessionBuilder, IDbSQLSessionBuilderProvider>.Description => base.Description!;
 
-    string Evmedex.Collections.INamed.Name => base.Name!;
+    string Evmedex.INamed.Name => base.Name!;
 }

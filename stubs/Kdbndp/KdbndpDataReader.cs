@@ -1,0 +1,65 @@
+// Stand-in for KingbaseES's client Kdbndp (see Kdbndp.csproj): a data reader, handing on to
+// NpgsqlDataReader.
+using System.Collections;
+using System.Data.Common;
+using Npgsql;
+
+namespace Kdbndp;
+
+public sealed class KdbndpDataReader : DbDataReader
+{
+    private readonly NpgsqlDataReader _Reader;
+
+    internal KdbndpDataReader(NpgsqlDataReader reader)
+    {
+        _Reader = reader;
+    }
+
+    public override int Depth => _Reader.Depth;
+    public override int FieldCount => _Reader.FieldCount;
+    public override bool HasRows => _Reader.HasRows;
+    public override bool IsClosed => _Reader.IsClosed;
+    public override int RecordsAffected => _Reader.RecordsAffected;
+    public override object this[int ordinal] => _Reader[ordinal];
+    public override object this[string name] => _Reader[name];
+
+    public override bool Read() => _Reader.Read();
+    public override Task<bool> ReadAsync(CancellationToken cancellationToken) => _Reader.ReadAsync(cancellationToken);
+    public override bool NextResult() => _Reader.NextResult();
+    public override Task<bool> NextResultAsync(CancellationToken cancellationToken) => _Reader.NextResultAsync(cancellationToken);
+
+    public override string GetName(int ordinal) => _Reader.GetName(ordinal);
+    public override int GetOrdinal(string name) => _Reader.GetOrdinal(name);
+    public override string GetDataTypeName(int ordinal) => _Reader.GetDataTypeName(ordinal);
+    public override Type GetFieldType(int ordinal) => _Reader.GetFieldType(ordinal);
+
+    public override bool IsDBNull(int ordinal) => _Reader.IsDBNull(ordinal);
+    public override object GetValue(int ordinal) => _Reader.GetValue(ordinal);
+    public override int GetValues(object[] values) => _Reader.GetValues(values);
+    public override T GetFieldValue<T>(int ordinal) => _Reader.GetFieldValue<T>(ordinal);
+    public override bool GetBoolean(int ordinal) => _Reader.GetBoolean(ordinal);
+    public override byte GetByte(int ordinal) => _Reader.GetByte(ordinal);
+    public override long GetBytes(int ordinal, long dataOffset, byte[]? buffer, int bufferOffset, int length) => _Reader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+    public override char GetChar(int ordinal) => _Reader.GetChar(ordinal);
+    public override long GetChars(int ordinal, long dataOffset, char[]? buffer, int bufferOffset, int length) => _Reader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+    public override DateTime GetDateTime(int ordinal) => _Reader.GetDateTime(ordinal);
+    public override decimal GetDecimal(int ordinal) => _Reader.GetDecimal(ordinal);
+    public override double GetDouble(int ordinal) => _Reader.GetDouble(ordinal);
+    public override float GetFloat(int ordinal) => _Reader.GetFloat(ordinal);
+    public override Guid GetGuid(int ordinal) => _Reader.GetGuid(ordinal);
+    public override short GetInt16(int ordinal) => _Reader.GetInt16(ordinal);
+    public override int GetInt32(int ordinal) => _Reader.GetInt32(ordinal);
+    public override long GetInt64(int ordinal) => _Reader.GetInt64(ordinal);
+    public override string GetString(int ordinal) => _Reader.GetString(ordinal);
+
+    public override IEnumerator GetEnumerator() => new DbEnumerator(this);
+
+    public override void Close() => _Reader.Close();
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            _Reader.Dispose();
+        base.Dispose(disposing);
+    }
+}
