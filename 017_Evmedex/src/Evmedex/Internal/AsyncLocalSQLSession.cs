@@ -6,8 +6,8 @@ namespace Evmedex.Internal;
 
 /// <summary>
 /// Runs work against one local database one batch at a time. The first caller to set _Loading opens
-/// a session, drains the queue, then runs its own action; callers arriving meanwhile are queued for
-/// the next session opened.
+/// a session, drains the queue, then runs its own action; callers arriving meanwhile are queued and
+/// run, in order, on the next session opened once that one is released.
 /// </summary>
 sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
 {
@@ -37,12 +37,12 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
 
     /// <summary>
     /// The caller that acquires the flag does not wait for queued actions on other threads; it runs
-    /// them synchronously before its own action.
+    /// them, one after another, before its own action.
     /// </summary>
-    public Task Wait(Func<ILocalSQLSession, Task> action)
+    public async Task Wait(Func<ILocalSQLSession, Task> action)
     {
         // Only the caller that moves _Loading from 0 to 1 opens a session; every other caller
-        // enqueues and returns at once.
+        // enqueues its action and waits for it to run.
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
             ILocalSQLSession session = GetSession();
@@ -52,20 +52,11 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
                 // session first.
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    // The returned task is not awaited, so the finally block disposes the session
-                    // once the action's synchronous part returns.
-                    return action(session);
-                }
-                catch (Exception e)
-                {
-                    // A synchronous throw from the action becomes a faulted task, so both failure
-                    // modes reach the caller the same way and the finally block still runs.
-                    return Task.FromException(e);
-                }
+                // The action is awaited, so the finally block disposes the session only once it
+                // has completed; a throw from the action reaches the caller as a faulted task.
+                await action(session).ConfigureAwait(false);
             }
             finally
             {
@@ -73,16 +64,45 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
                 // The flag is released only after disposal, so no second session for this runner
                 // is opened while this one is still open.
                 Interlocked.Exchange(ref _Loading, 0);
+                // Actions queued while this session was held run now, on a session of their own.
+                await RunQueued().ConfigureAwait(false);
             }
+            return;
         }
-        // Reached only while another caller holds the session; the returned task completes when a
-        // later session drains the queue.
+        // Reached only while another caller holds the session; the action runs once the holder
+        // releases it (or here, if it already has).
         SessionAction result = new(action);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        await result.Result.ConfigureAwait(false);
     }
 
-    public Task Wait<TA>(TA arg, Func<ILocalSQLSession, TA, Task> action)
+    /// <summary>
+    /// Runs the queued actions on a session of its own while no caller holds one. Every caller
+    /// that releases the flag or queues an action comes here, so an action queued just as the
+    /// holder released its session still runs.
+    /// </summary>
+    private async Task RunQueued()
+    {
+        while (!_Actions.IsEmpty && Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
+        {
+            ILocalSQLSession session = GetSession();
+            try
+            {
+                while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
+                {
+                    await sessionAction.Run(session).ConfigureAwait(false);
+                }
+            }
+            finally
+            {
+                session.Dispose();
+                Interlocked.Exchange(ref _Loading, 0);
+            }
+        }
+    }
+
+    public async Task Wait<TA>(TA arg, Func<ILocalSQLSession, TA, Task> action)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -91,29 +111,25 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return action(session, arg);
-                }
-                catch (Exception e)
-                {
-                    return Task.FromException(e);
-                }
+                await action(session, arg).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
+            return;
         }
         SessionAction<TA> result = new(arg, action);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        await result.Result.ConfigureAwait(false);
     }
 
-    public Task<T> Wait<T>(Func<ILocalSQLSession, Task<T>> func)
+    public async Task<T> Wait<T>(Func<ILocalSQLSession, Task<T>> func)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -122,29 +138,24 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return func(session);
-                }
-                catch (Exception e)
-                {
-                    return Task.FromException<T>(e);
-                }
+                return await func(session).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
         }
         FullySessionAction<T> result = new(func);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        return await result.Result.ConfigureAwait(false);
     }
 
-    public Task<T> Wait<TA, T>(TA arg, Func<ILocalSQLSession, TA, Task<T>> func)
+    public async Task<T> Wait<TA, T>(TA arg, Func<ILocalSQLSession, TA, Task<T>> func)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -153,29 +164,24 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return func(session, arg);
-                }
-                catch (Exception e)
-                {
-                    return Task.FromException<T>(e);
-                }
+                return await func(session, arg).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
         }
         FullySessionAction<TA, T> result = new(arg, func);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        return await result.Result.ConfigureAwait(false);
     }
 
-    public ValueTask Wait(Func<ILocalSQLSession, ValueTask> action)
+    public async ValueTask Wait(Func<ILocalSQLSession, ValueTask> action)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -184,29 +190,25 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return action(session);
-                }
-                catch (Exception e)
-                {
-                    return ValueTask.FromException(e);
-                }
+                await action(session).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
+            return;
         }
         ValueSessionAction result = new(action);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        await result.Result.ConfigureAwait(false);
     }
 
-    public ValueTask Wait<TA>(TA arg, Func<ILocalSQLSession, TA, ValueTask> action)
+    public async ValueTask Wait<TA>(TA arg, Func<ILocalSQLSession, TA, ValueTask> action)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -215,29 +217,25 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return action(session, arg);
-                }
-                catch (Exception e)
-                {
-                    return ValueTask.FromException(e);
-                }
+                await action(session, arg).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
+            return;
         }
         ValueSessionAction<TA> result = new(arg, action);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        await result.Result.ConfigureAwait(false);
     }
 
-    public ValueTask<T> Wait<T>(Func<ILocalSQLSession, ValueTask<T>> func)
+    public async ValueTask<T> Wait<T>(Func<ILocalSQLSession, ValueTask<T>> func)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -246,29 +244,24 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return func(session);
-                }
-                catch (Exception e)
-                {
-                    return ValueTask.FromException<T>(e);
-                }
+                return await func(session).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
         }
         ValueFullySessionAction<T> result = new(func);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        return await result.Result.ConfigureAwait(false);
     }
 
-    public ValueTask<T> Wait<TA, T>(TA arg, Func<ILocalSQLSession, TA, ValueTask<T>> func)
+    public async ValueTask<T> Wait<TA, T>(TA arg, Func<ILocalSQLSession, TA, ValueTask<T>> func)
     {
         if (Interlocked.CompareExchange(ref _Loading, 1, 0) == 0)
         {
@@ -277,25 +270,20 @@ sealed class AsyncLocalSQLSession : IAsyncLocalSQLSession
             {
                 while (_Actions.TryDequeue(out SessionActionBase? sessionAction))
                 {
-                    sessionAction.Run(session);
+                    await sessionAction.Run(session).ConfigureAwait(false);
                 }
-                try
-                {
-                    return func(session, arg);
-                }
-                catch (Exception e)
-                {
-                    return ValueTask.FromException<T>(e);
-                }
+                return await func(session, arg).ConfigureAwait(false);
             }
             finally
             {
                 session.Dispose();
                 Interlocked.Exchange(ref _Loading, 0);
+                await RunQueued().ConfigureAwait(false);
             }
         }
         ValueFullySessionAction<TA, T> result = new(arg, func);
         _Actions.Enqueue(result);
-        return result.Result;
+        await RunQueued().ConfigureAwait(false);
+        return await result.Result.ConfigureAwait(false);
     }
 }

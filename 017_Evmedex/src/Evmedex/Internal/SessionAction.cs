@@ -4,7 +4,7 @@ namespace Evmedex.Internal;
 
 /// <summary>
 /// Base for a deferred unit of work that is queued while the owning runner is busy and run later,
-/// synchronously, against whatever session the next caller opens.
+/// awaited in turn, against whatever session is opened next.
 /// </summary>
 abstract class SessionActionBase
 {
@@ -12,7 +12,7 @@ abstract class SessionActionBase
     /// Must complete its own Result task instead of throwing, because the drain loop runs every
     /// queued action in turn and a throw would leave the rest of the queue unrun.
     /// </summary>
-    public abstract void Run(ILocalSQLSession session);
+    public abstract Task Run(ILocalSQLSession session);
 }
 
 /// <summary>
@@ -30,14 +30,13 @@ sealed class SessionAction(Func<ILocalSQLSession, Task> action) : SessionActionB
 
     public Task Result => _Source.Task;
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            // Blocks until the action's task finishes, because the session is disposed once the
-            // drain loop and the current caller's action return, so the action must not outlive
-            // this call.
-            _Action(session).ConfigureAwait(false).GetAwaiter().GetResult();
+            // The drain loop awaits this before it moves on or disposes the session, so the action
+            // has the session to itself until its task finishes.
+            await _Action(session).ConfigureAwait(false);
             _Source.SetResult();
         }
         catch (Exception e)
@@ -61,11 +60,11 @@ sealed class SessionAction<TA>(TA arg, Func<ILocalSQLSession, TA, Task> action) 
 
     public Task Result => _Source.Task;
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            _Action(session, _Arg).ConfigureAwait(false).GetAwaiter().GetResult();
+            await _Action(session, _Arg).ConfigureAwait(false);
             _Source.SetResult();
         }
         catch (Exception e)
@@ -85,11 +84,11 @@ sealed class FullySessionAction<T>(Func<ILocalSQLSession, Task<T>> action) : Ses
 
     public Task<T> Result => _Source.Task;
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            T result = _Action(session).ConfigureAwait(false).GetAwaiter().GetResult();
+            T result = await _Action(session).ConfigureAwait(false);
             _Source.SetResult(result);
         }
         catch (Exception e)
@@ -107,11 +106,11 @@ sealed class FullySessionAction<TA, T>(TA arg, Func<ILocalSQLSession, TA, Task<T
 
     public Task<T> Result => _Source.Task;
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            T result = _Action(session, _Arg).ConfigureAwait(false).GetAwaiter().GetResult();
+            T result = await _Action(session, _Arg).ConfigureAwait(false);
             _Source.SetResult(result);
         }
         catch (Exception e)
@@ -135,11 +134,11 @@ sealed class ValueSessionAction(Func<ILocalSQLSession, ValueTask> action) : Sess
     /// </summary>
     public ValueTask Result => new(_Source.Task);
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            _Action(session).ConfigureAwait(false).GetAwaiter().GetResult();
+            await _Action(session).ConfigureAwait(false);
             _Source.SetResult();
         }
         catch (Exception e)
@@ -158,11 +157,11 @@ sealed class ValueSessionAction<TA>(TA arg, Func<ILocalSQLSession, TA,
 
     public ValueTask Result => new(_Source.Task);
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            _Action(session, _Arg).ConfigureAwait(false).GetAwaiter().GetResult();
+            await _Action(session, _Arg).ConfigureAwait(false);
             _Source.SetResult();
         }
         catch (Exception e)
@@ -179,11 +178,11 @@ sealed class ValueFullySessionAction<T>(Func<ILocalSQLSession, ValueTask<T>> act
 
     public ValueTask<T> Result => new(_Source.Task);
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            T result = _Action(session).ConfigureAwait(false).GetAwaiter().GetResult();
+            T result = await _Action(session).ConfigureAwait(false);
             _Source.SetResult(result);
         }
         catch (Exception e)
@@ -201,11 +200,11 @@ sealed class ValueFullySessionAction<TA, T>(TA arg, Func<ILocalSQLSession, TA, V
 
     public ValueTask<T> Result => new(_Source.Task);
 
-    public override void Run(ILocalSQLSession session)
+    public override async Task Run(ILocalSQLSession session)
     {
         try
         {
-            T result = _Action(session, _Arg).ConfigureAwait(false).GetAwaiter().GetResult();
+            T result = await _Action(session, _Arg).ConfigureAwait(false);
             _Source.SetResult(result);
         }
         catch (Exception e)

@@ -49,7 +49,7 @@ public static class Extensions
 
         // The factory shares the lifetime chosen for the providers, so a singleton factory and
         // scoped providers never mix through this method.
-        services.Add(new ServiceDescriptor(typeof(IDataProviderFactory), sp => new DataProviderFactory(sp), lifetime));
+        services.Add(new ServiceDescriptor(typeof(IDataProviderFactory), sp => new Evmedex.Internal.DataProviderFactory(sp), lifetime));
 
         return services;
     }
