@@ -114,8 +114,9 @@ internal sealed class BulkCopyDataLoadingJobExecutor : IDataLoadingJobExecutor<I
     }
 
     /// <summary>
-    /// Async counterpart of Execute, awaiting each bulk insert with the token inside the per-row
-    /// callback.
+    /// Async counterpart of Execute: the reads and the last insert are awaited with the token, while
+    /// the batch inserts inside the per-row callback stay synchronous, because the callback returns
+    /// no task.
     /// </summary>
     public async Task ExecuteAsync(IDataLoadingJobExecutingContext context,
         IBulkCopyDataLoadingJobInfo jobInfo, CancellationToken cancellationToken)
@@ -167,7 +168,7 @@ internal sealed class BulkCopyDataLoadingJobExecutor : IDataLoadingJobExecutor<I
                 {
                     action.OnExecutor(readingExecutor);
                 }
-                await readingExecutor.ExecuteAsync(async r =>
+                await readingExecutor.ExecuteAsync(r =>
                 {
                     var row = dataTable.NewRow();
                     foreach (var action in rowActions)
@@ -186,8 +187,8 @@ internal sealed class BulkCopyDataLoadingJobExecutor : IDataLoadingJobExecutor<I
                     // reaches PaceSize.
                     if (rows.Count >= jobInfo.Destination.PaceSize)
                     {
-                        await desConnection.Session.InsertBulkByAsync(jobInfo.Destination.Table,
-                            rows.ToArray(), s => false, s => true, cancellationToken);
+                        desConnection.Session.InsertBulkBy(jobInfo.Destination.Table,
+                            rows.ToArray(), s => false, s => true);
                         total += rows.Count;
                         rows.Clear();
                         dataTable.Rows.Clear();

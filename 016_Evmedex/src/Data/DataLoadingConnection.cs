@@ -14,8 +14,9 @@ sealed class DataLoadingConnection : IDataLoadingConnection
     {
         ConnectionInfo = connectionInfo;
         // The provider is resolved at construction, so an unknown provider name fails as soon as
-        // the connection is built.
-        _Provider = dataProviderFactory.GetProvider(connectionInfo.Provider);
+        // the connection is built. The name may be a local provider's or a server provider's.
+        _Provider = (ISQLSessionBuilderProvider?)dataProviderFactory.GetLocalProvider(connectionInfo.Provider)
+            ?? dataProviderFactory.GetRequiredDbProvider(connectionInfo.Provider);
     }
 
     /// <inheritdoc />
@@ -29,7 +30,9 @@ sealed class DataLoadingConnection : IDataLoadingConnection
     /// <summary>
     /// 会话。
     /// </summary>
-    public ISQLSession Session => _Session ?? (_Session = _Provider.GetSessionBuilder(ConnectionInfo.ConnectionString).GetSession());
+    public ISQLSession Session => _Session ?? (_Session = _Provider is ILocalSQLSessionBuilderProvider local
+        ? local.Get(ConnectionInfo.ConnectionString).GetSession()
+        : ((IDbSQLSessionBuilderProvider)_Provider).Get(ConnectionInfo.ConnectionString).GetSession());
 
     /// <inheritdoc />
     public void Dispose()

@@ -50,14 +50,14 @@ sealed class DataRowAction
         // A not-null column is read without a null check.
         if (NotNull)
         {
-            row[Index] = DataType.Accessor.Read(reader, Index);
+            row[Index] = DataType.Accessor.Read(reader, ReaderIndex);
         }
         else
         {
             // On null the cell is not assigned, so it keeps whatever value it already held.
-            if (!reader.IsDBNull(Index))
+            if (!reader.IsDBNull(ReaderIndex))
             {
-                row[Index] = DataType.Accessor.Read(reader, Index);
+                row[Index] = DataType.Accessor.Read(reader, ReaderIndex);
             }
         }
     }

@@ -89,8 +89,8 @@ internal sealed class SQLDataLoadingJobExecutor : IDataLoadingJobExecutor<ISQLDa
         context.Logger.LogInformation($"作业{jobInfo.Comment ?? jobInfo.Id}共写入{total}逻辑行数据");
     }
     /// <summary>
-    /// Async counterpart of Execute; the row callback is async and awaits each write and commit
-    /// with the token.
+    /// Async counterpart of Execute: the reads are awaited with the token, while the writes and
+    /// commits inside the per-row callback stay synchronous, because the callback returns no task.
     /// </summary>
     public async Task ExecuteAsync(IDataLoadingJobExecutingContext context,
         ISQLDataLoadingJobInfo jobInfo, CancellationToken cancellationToken)
@@ -132,7 +132,7 @@ internal sealed class SQLDataLoadingJobExecutor : IDataLoadingJobExecutor<ISQLDa
             {
                 action.OnExecutor(readingExecutor);
             }
-            await readingExecutor.ExecuteAsync(async r =>
+            await readingExecutor.ExecuteAsync(r =>
             {
                 foreach (var writer in jobInfo.Destination.Writers)
                 {
@@ -141,12 +141,12 @@ internal sealed class SQLDataLoadingJobExecutor : IDataLoadingJobExecutor<ISQLDa
                     {
                         action.OnReader(writingExecutor, r);
                     }
-                    await writingExecutor.ExecuteAsync(cancellationToken);
+                    writingExecutor.Execute();
                     changes++;
                     if (changes >= 8000)
                     {
                         total += changes;
-                        await desConnection.Session.CommitAsync(cancellationToken);
+                        desConnection.Session.Commit();
                         context.Logger.LogInformation($"已写入{changes}逻辑行数据");
                         changes = 0;
                     }

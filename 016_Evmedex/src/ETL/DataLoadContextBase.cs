@@ -27,7 +27,7 @@ namespace Evmedex.ETL
         #endregion
 
         readonly IModeler _Modeller;
-        readonly ISQLSessionBuilder _SessionBuilder;
+        readonly Func<ISQLSession> _SessionBuilder;
 
         readonly bool _IsSqlServer;
 
@@ -40,10 +40,19 @@ namespace Evmedex.ETL
         public DatabaseUnit(IDataProviderFactory dataProviderFactory, int id, string name, string connectionString)
         {
             this.Id = id;
-            var provider = dataProviderFactory.GetProvider(name);
-            this._SessionBuilder = provider.GetSessionBuilder(connectionString);
+            var provider = (ISQLSessionBuilderProvider?)dataProviderFactory.GetLocalProvider(name) ?? dataProviderFactory.GetRequiredDbProvider(name);
+            if (provider is ILocalSQLSessionBuilderProvider local)
+            {
+                var builder = local.Get(connectionString);
+                this._SessionBuilder = () => builder.GetSession();
+            }
+            else
+            {
+                var builder = ((IDbSQLSessionBuilderProvider)provider).Get(connectionString);
+                this._SessionBuilder = () => builder.GetSession();
+            }
             // The provider name decides whether each Session access builds a new session.
-            _IsSqlServer = string.Equals(provider.Name, "SqlServer", StringComparison.OrdinalIgnoreCase);
+            _IsSqlServer = string.Equals(((INamed)provider).Name, "SqlServer", StringComparison.OrdinalIgnoreCase);
             this._Modeller = provider.Modeler;
         }
         /// <summary>
@@ -66,7 +75,7 @@ namespace Evmedex.ETL
         {
             // The first access always builds a session.
             if (_Session is null)
-                return _Session = _SessionBuilder.GetSession();
+                return _Session = _SessionBuilder();
 
             // For SqlServer, every access disposes the previous session and builds a new one. Code
             // that reads Session twice therefore gets two different sessions, and work pending on
@@ -74,7 +83,7 @@ namespace Evmedex.ETL
             if (_IsSqlServer)
             {
                 _Session?.Dispose();
-                return _Session = _SessionBuilder.GetSession();
+                return _Session = _SessionBuilder();
             }
             return _Session;
         }

@@ -161,7 +161,7 @@ namespace Evmedex.ETL
                             }
                             else if (src.TablePattern is not null)
                             {
-                                string[] tables = context.GetSourceTables(sourceData.Key);
+                                string[] tables = context.GetSourceTables(sourceData.Key).ToArray();
                                 foreach (string tbl in tables)
                                 {
                                     var match = src.TablePattern.Match(tbl);

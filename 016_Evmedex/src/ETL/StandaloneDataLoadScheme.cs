@@ -52,7 +52,7 @@ namespace Evmedex.ETL
         public StandaloneDataSourceCollection(XElement e)
         {
             var ns = e.Name.Namespace;
-            _DataSources = IdentifiedFor<IDataSource, int>(e.Elements(ns + "source").Select(e1 => new StandaloneDataSource(e1)), true);
+            _DataSources = Collection.IdentifiedFor<IDataSource, int>(e.Elements(ns + "source").Select(e1 => new StandaloneDataSource(e1)), true);
         }
 
         #region IDataSourceCollection
@@ -113,7 +113,7 @@ namespace Evmedex.ETL
         public StandaloneDataLoadTaskCollection(IDataSourceCollection dataSources, XElement e)
         {
             var ns = e.Name.Namespace;
-            _Tasks = NamedFor<IDataLoadTask>(e.Elements(ns + "task").Select(e1 => new StandaloneDataLoadTask(dataSources, e1)), true, true);
+            _Tasks = Collection.NamedFor<IDataLoadTask>(e.Elements(ns + "task").Select(e1 => new StandaloneDataLoadTask(dataSources, e1)), true, true);
         }
 
         #region IReadOnlyCollection<IDataLoadTask>
