@@ -100,11 +100,11 @@ namespace Evmedex.ETL
         /// </summary>
         public IEnumerable<string> GetTables()
         {
-            // The first call reads the schema through Session and caches the names in order. Later
-            // calls return the cache.
+            // The first call reads the schema through Session and caches the names, sorted as Load
+            // searches them (ordinal, ignoring case). Later calls return the cache.
             return _Tables ??= _Modeller.GetDatabaseInfo(Session, hb => { })
                 .Schemas.SelectMany(s => s.Tables.Select(t => GetTableName(s, t)))
-                .OrderBy(t => t).ToArray();
+                .OrderBy(t => t, StringComparer.OrdinalIgnoreCase).ToArray();
         }
         /// <summary>
         /// 解析类型
