@@ -10,14 +10,36 @@ internal sealed class TDengineConnectionStringBuilder : ConnectionStringBuilderB
 {
     /// <inheritdoc />
     public ConnectionInfoPart[] Parts => [
-        new (ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.BothOnce),
-        new (ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.OnceAtBack),
-        new (ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.BothOnce),
-        new (ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.BothOnce),
-        new (ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.BothOnce),
-        new (ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.OnceAtBack),
-        new (ConnectionInfoPartLayout.Create("Protocol", "协议", ConnectionInfoPartType.String), ConnectionInfoPartRedundancy.OnceAtBack),
+        new (ConnectionInfoPartLayout.Host, ConnectionInfoPartRedundancy.Required),
+        new (ConnectionInfoPartLayout.Port, ConnectionInfoPartRedundancy.Used),
+        new (ConnectionInfoPartLayout.Database, ConnectionInfoPartRedundancy.Required),
+        new (ConnectionInfoPartLayout.User, ConnectionInfoPartRedundancy.Required),
+        new (ConnectionInfoPartLayout.Password, ConnectionInfoPartRedundancy.Required),
+        new (ConnectionInfoPartLayout.Timeout, ConnectionInfoPartRedundancy.Used),
+        new (ConnectionInfoPartLayout.Create("Protocol", "协议", ConnectionInfoPartType.String), ConnectionInfoPartRedundancy.Used),
     ];
+
+    /// <summary>
+    /// Writes the form Parse reads: "Host=h:port;Db=d;User=u;Password=p", then Protocol and
+    /// Timeout when set. Host, database, user and password are required.
+    /// </summary>
+    public string Build(IConnectionInfo connectionInfo)
+    {
+        var check = CheckConnectionInfo(this, connectionInfo);
+        if (!check.IsSuccess)
+            throw check.Exception;
+        var builder = new StringBuilder("Host=").Append(connectionInfo.Host());
+        if (connectionInfo.Port() is int port)
+            builder.Append(':').Append(port);
+        builder.Append(";Db=").Append(connectionInfo.Database())
+            .Append(";User=").Append(connectionInfo.User())
+            .Append(";Password=").Append(connectionInfo.Password());
+        if (connectionInfo.Property("Protocol") is string protocol)
+            builder.Append(";Protocol=").Append(protocol);
+        if (connectionInfo.Timeout() is int timeout)
+            builder.Append(";Timeout=").Append(timeout);
+        return builder.ToString();
+    }
 
     /// <inheritdoc />
     public IConnectionInfo Parse(string connectionString) => SplitConnectionString(connectionString, (b, k, v) =>
@@ -36,7 +58,7 @@ internal sealed class TDengineConnectionStringBuilder : ConnectionStringBuilderB
             b.SetHost(hp[0]);
         }
         else if (k.Equals("Protocol", StringComparison.OrdinalIgnoreCase))
-            b.SetServer(v);
+            b.SetProperty("Protocol", v);
         else if (k.Equals("Db", StringComparison.OrdinalIgnoreCase))
             b.SetDatabase(v);
         else if (k.Equals("Password", StringComparison.OrdinalIgnoreCase))
@@ -97,11 +119,11 @@ internal sealed class TDengineConnectionStringBuilder : ConnectionStringBuilderB
         var builder = Parse(connectionString);
         var user = builder.User();
         var addr = builder.Host();
-        // The host is split again in case the parsed host still carries a port; with no port, the
-        // port is set to 6030.
+        // Parse has split the port off the host; the host is split again in case it still carries
+        // one. With no port, the port is 6030.
         var hostport = addr.Split([',', ':'], 2);
         var host = addr;
-        var port = 6030;
+        var port = builder.Port() ?? 6030;
         if (hostport.Length == 2 && !string.IsNullOrEmpty(hostport[1]))
         {
             host = hostport[0];

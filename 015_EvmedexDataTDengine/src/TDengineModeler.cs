@@ -138,7 +138,7 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
         // CHILD_TABLE, so this holds only for rows that report no super table.
         foreach (var tbl in tables.Where(t => t.STable is null))
         {
-            TableDefinition table = schema.Tables.Add(tbl.Name, tbl.Name, comment: tbl.Comment);
+            TableDefinition table = schema.Tables.Add(tbl.Name, tbl.Name, tbl.Name, tbl.Comment!);
             table.Properties.Add("created_time", tbl.CreateTime);
             table.Properties.Add("uid", tbl.UID);
             table.Properties.Add("vgroup_id", tbl.VGroupId);
@@ -159,13 +159,13 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
                 t.TTL,
                 t.Comment,
             })
-            .MapBy(t => t.Name, StringComparer.OrdinalIgnoreCase),
+            .MapBy(t => t.Name, false, StringComparer.OrdinalIgnoreCase),
         })
-        .MapBy(tg => tg.STable, StringComparer.OrdinalIgnoreCase);
+        .MapBy(tg => tg.STable, false, StringComparer.OrdinalIgnoreCase);
         foreach (var stableinfo in stables)
         {
             string name = stableinfo.Name;
-            TableSetDefinition tableSet = schema.TableSets.Add(name, name, name);
+            TableSetDefinition tableSet = schema.TableSets.Add(name, name, name, stableinfo.Comment!);
             int cindex = 0;
             // The super table name is put in backticks, so names that are keywords or hold special
             // characters still parse.
@@ -182,13 +182,13 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
                     {
                         // cindex counts only data columns, so tags leave no gaps in the column
                         // positions.
-                        ColumnDefinition column = tableSet.Columns.Add(cindex++, name, name, name, fieldType);
+                        ColumnDefinition column = tableSet.Columns.Add(cindex++, name, name, name, fieldType, null!);
                         // The first non-tag column from DESCRIBE becomes the ascending primary
                         // key. Tags are counted apart, so a tag listed before it does not take
                         // that place.
                         if (tableSet.Columns.Count == 1)
                         {
-                            tableSet.AddPrimaryKeyColumn(column, Ordering.ASC);
+                            tableSet.AddPrimaryKeyColumn(column, Ordering.Ascent);
                         }
                     }
                 })

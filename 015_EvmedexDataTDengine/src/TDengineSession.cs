@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
+using Evmedex.Collections;
 using Evmedex.Data.TDengine.Taos;
 
 namespace Evmedex.Data.TDengine;
@@ -156,10 +157,9 @@ internal sealed class TDengineSession : SQLSessionBase, IDbSQLSession
     /// <inheritdoc />
     public IDbSQLSession ChangeDatabase(string database)
     {
-        // Builds a separate session with the same host, port, user and password and the new
-        // database name; the protocol, time zone, SSL and timeout settings are not carried over,
-        // and this session is left unchanged.
-        var session = new TDengineSession(_SessionBuilder, new TDengineInfo(_TDengineInfo.Host, _TDengineInfo.Port, _TDengineInfo.User, _TDengineInfo.Password, database));
+        // Builds a separate session with the same host, port, user, password and protocol and the
+        // new database name; this session is left unchanged.
+        var session = new TDengineSession(_SessionBuilder, new TDengineInfo(_TDengineInfo.Host, _TDengineInfo.Port, _TDengineInfo.User, _TDengineInfo.Password, database, _TDengineInfo.Protocol!));
         session.EnsureConnect();
         // Switching database after connecting as well keeps the open connection on the requested
         // database.

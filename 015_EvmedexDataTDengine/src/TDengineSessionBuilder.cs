@@ -8,9 +8,9 @@ internal sealed class TDengineSessionBuilder(TDengineSessionBuilderProvider prov
     private readonly TDengineInfo _TDengineInfo = tdengineInfo;
 
     /// <summary>
-    /// Interval is the only feature this builder reports.
+    /// Backup (backup and restore of super tables) is the only feature this builder reports.
     /// </summary>
-    public DatabaseFeatures Features => DatabaseFeatures.Interval;
+    public DatabaseFeatures Features => DatabaseFeatures.Backup;
 
     public IDbSQLSessionBuilderProvider Provider { get; } = provider;
 

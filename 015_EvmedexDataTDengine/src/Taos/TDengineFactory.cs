@@ -273,7 +273,7 @@ namespace Evmedex.Data.TDengine.Taos
             }
             nint source = Marshal.AllocHGlobal(TDengineConstant.Int8Size);
             byte[] value2 = BitConverter.GetBytes((short)val);
-            Marshal.Copy(value2, 0, source, value2.Length);
+            Marshal.Copy(value2, 0, source, TDengineConstant.Int8Size);
             occupancies.Add(source);
             return new TAOS_MULTI_BIND
             {
