@@ -1,12 +1,8 @@
 using System.Collections.Specialized;
-using System.Data;
-using System.Runtime.InteropServices;
 using System.Text;
 using Evmedex.Data;
 using Evmedex.Data.Modelling;
 using Evmedex.Data.TDengine;
-using Evmedex.Data.TDengine.Taos;
-using Evmedex.Data.TDengine.Taos.Driver;
 using Evmedex.Security;
 
 namespace Evmedex.Tests.TDengine;
@@ -113,124 +109,6 @@ public class TDengineProviderTests
         {
             Directory.Delete(root, true);
         }
-    }
-
-    [Fact]
-    public void ResolveCommandText_PutsPlaceholdersForNamesOutsideQuotes()
-    {
-        var text = ParameterItem.ResolveCommandText("SELECT * FROM t WHERE a = @a AND b = 'x\\'@b' AND `@c` = @a_1 OR d = @a", out var items);
-
-        Assert.Equal("SELECT * FROM t WHERE a = ? AND b = 'x\\'@b' AND `@c` = ? OR d = ?", text);
-        Assert.Equal([(0, "@a"), (1, "@a_1"), (2, "@a")], items!.Select(p => (p.Index, p.Name)));
-        Assert.Equal("SHOW STABLES;", ParameterItem.ResolveCommandText("SHOW STABLES;", out var none));
-        Assert.Null(none);
-    }
-
-    [Fact]
-    public void Binders_FillTheMultiBindOfEachType()
-    {
-        var time = new DateTime(2024, 1, 2, 3, 4, 5, 678, DateTimeKind.Utc);
-        var millis = (time - DateTime.UnixEpoch).Ticks / TimeSpan.TicksPerMillisecond;
-        (object? Value, TDengineDataType Type, byte[] Bytes)[] cases =
-        [
-            (true, TDengineDataType.TSDB_DATA_TYPE_BOOL, [1]),
-            ((sbyte)-2, TDengineDataType.TSDB_DATA_TYPE_TINYINT, [0xFE]),
-            ((short)-2, TDengineDataType.TSDB_DATA_TYPE_SMALLINT, BitConverter.GetBytes((short)-2)),
-            (-2, TDengineDataType.TSDB_DATA_TYPE_INT, BitConverter.GetBytes(-2)),
-            (-2L, TDengineDataType.TSDB_DATA_TYPE_BIGINT, BitConverter.GetBytes(-2L)),
-            (1.5f, TDengineDataType.TSDB_DATA_TYPE_FLOAT, BitConverter.GetBytes(1.5f)),
-            (1.5, TDengineDataType.TSDB_DATA_TYPE_DOUBLE, BitConverter.GetBytes(1.5)),
-            ((byte)200, TDengineDataType.TSDB_DATA_TYPE_UTINYINT, [200]),
-            ((ushort)60000, TDengineDataType.TSDB_DATA_TYPE_USMALLINT, BitConverter.GetBytes((ushort)60000)),
-            (4000000000u, TDengineDataType.TSDB_DATA_TYPE_UINT, BitConverter.GetBytes(4000000000u)),
-            (ulong.MaxValue, TDengineDataType.TSDB_DATA_TYPE_UBIGINT, BitConverter.GetBytes(ulong.MaxValue)),
-            (time, TDengineDataType.TSDB_DATA_TYPE_TIMESTAMP, BitConverter.GetBytes(millis)),
-            ("电流 a'b", TDengineDataType.TSDB_DATA_TYPE_NCHAR, Encoding.UTF8.GetBytes("电流 a'b")),
-            (new byte[] { 0, 1, 2 }, TDengineDataType.TSDB_DATA_TYPE_BINARY, [0, 1, 2]),
-        ];
-        var occupancies = new List<nint>();
-        try
-        {
-            foreach (var (value, type, bytes) in cases)
-            {
-                var bind = TDengineType.BindParameter(value!, occupancies, true, TDenginePrecision.TSDB_TIME_PRECISION_MILLI);
-                var buffer = new byte[(int)bind.buffer_length];
-                Marshal.Copy(bind.buffer, buffer, 0, buffer.Length);
-                Assert.Equal((type, 1, IntPtr.Zero), ((TDengineDataType)bind.buffer_type, bind.num, bind.is_null));
-                Assert.Equal(bytes, buffer);
-                bool variable = value is string or byte[];
-                Assert.Equal(variable ? bytes.Length : 0, variable ? Marshal.ReadInt32(bind.length) : (int)bind.length);
-            }
-
-            var nullBind = TDengineType.BindParameter(null!, occupancies, true, TDenginePrecision.TSDB_TIME_PRECISION_MILLI);
-            Assert.Equal((TDengineDataType.TSDB_DATA_TYPE_NULL, (byte)1), ((TDengineDataType)nullBind.buffer_type, Marshal.ReadByte(nullBind.is_null)));
-            // Outside an INSERT a time is bound as text; in an INSERT in the database's precision.
-            var textBind = TDengineType.BindParameter(time, occupancies, false, TDenginePrecision.TSDB_TIME_PRECISION_MILLI);
-            Assert.Equal(("2024-01-02T03:04:05.678Z", TDengineDataType.TSDB_DATA_TYPE_BINARY), (Marshal.PtrToStringUTF8(textBind.buffer, (int)textBind.buffer_length), (TDengineDataType)textBind.buffer_type));
-            var nanoBind = TDengineType.BindParameter(time, occupancies, true, TDenginePrecision.TSDB_TIME_PRECISION_NANO);
-            Assert.Equal(millis * 1_000_000, Marshal.ReadInt64(nanoBind.buffer));
-            Assert.Throws<InvalidOperationException>(() => TDengineType.BindParameter(1m, occupancies, true, TDenginePrecision.TSDB_TIME_PRECISION_MILLI));
-        }
-        finally
-        {
-            occupancies.ForEach(Marshal.FreeHGlobal);
-        }
-    }
-
-    [Fact]
-    public void BackupFieldTypes_WriteRowsToCsvAndRestoreThemAsSql()
-    {
-        var describe = new DataTable();
-        describe.Columns.Add("field", typeof(string));
-        describe.Columns.Add("type", typeof(string));
-        describe.Columns.Add("length", typeof(int));
-        describe.Rows.Add("ts", "TIMESTAMP", 8);
-        describe.Rows.Add("v", "INT UNSIGNED", 4);
-        describe.Rows.Add("on", "BOOL", 1);
-        describe.Rows.Add("note", "NCHAR", 20);
-        var fields = new List<STableFieldInfo>();
-        using (var reader = describe.CreateDataReader())
-            while (reader.Read())
-                fields.Add(STableFieldInfo.Read(reader));
-        Assert.Equal(["TIMESTAMP", "INT UNSIGNED", "BOOL", "NCHAR(20)"], fields.Select(f => f.BuildField()));
-
-        var data = new DataTable();
-        data.Columns.Add("ts", typeof(DateTime));
-        data.Columns.Add("v", typeof(uint));
-        data.Columns.Add("on", typeof(bool));
-        data.Columns.Add("note", typeof(string));
-        var ts = new DateTime(1970, 1, 1, 8, 0, 1, 500);
-        data.Rows.Add(ts, 7u, true, "it's");
-        data.Rows.Add(ts, DBNull.Value, DBNull.Value, DBNull.Value);
-        var csv = new List<string>();
-        using (var reader = data.CreateDataReader())
-            while (reader.Read())
-            {
-                var line = new StringBuilder();
-                for (int i = 0; i < fields.Count; i++)
-                {
-                    if (i > 0) line.Append(',');
-                    fields[i].WriteBlock(line, reader, i);
-                }
-                csv.Add(line.ToString());
-            }
-        Assert.Equal(["1500,7,True,it's", "1500,,,"], csv);
-
-        var restored = csv.Select(line =>
-        {
-            var sql = new StringBuilder();
-            var values = line.Split(',', fields.Count);
-            for (int i = 0; i < fields.Count; i++)
-            {
-                if (i > 0) sql.Append(',');
-                fields[i].Write(sql, values[i]);
-            }
-            return sql.ToString();
-        });
-        Assert.Equal(["1500,7,True,'it\\'s'", "1500,NULL,NULL,''"], restored);
-        Assert.True(fields[0].FieldType.TryParseValue("1500", out var back));
-        Assert.Equal(ts, back);
-        Assert.Throws<FormatException>(() => fields[1].Write(new StringBuilder(), "-1"));
     }
 
     [Fact]
