@@ -34,10 +34,54 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
         return alias + '.' + column;
     }
 
+    /// <summary>
+    /// Writes one statement a line, in the form the backup writes: "CREATE STABLE IF NOT EXISTS n
+    /// (c1 t1,c2 t2) TAGS (g1 t3);" for each table set, "CREATE TABLE IF NOT EXISTS s USING n TAGS
+    /// (v1);" for each of its subtables, with the values in the order of the set's tags (NULL for
+    /// one it lacks), and "CREATE TABLE IF NOT EXISTS t (c1 t1);" for each plain table. Schemas
+    /// are left out, since table symbols carry none.
+    /// </summary>
     public void BuildScript(DatabaseDefinition database, StringBuilder scriptBuilder)
     {
-        throw new NotSupportedException();
+        static string Field(DataType dataType) => dataType is STableFieldType fieldType ? fieldType.BuildField() : dataType.Name;
+
+        foreach (SchemaDefinition schema in database.Schemas)
+        {
+            foreach (TableSetDefinition tableSet in schema.TableSets)
+            {
+                scriptBuilder.Append("CREATE STABLE IF NOT EXISTS `").Append(tableSet.Name).Append("` (")
+                    .AppendJoin(',', tableSet.Columns.OrderBy(c => c.Index).Select(c => $"`{c.Name}` {Field(c.DataType)}"))
+                    .Append(") TAGS (")
+                    .AppendJoin(',', tableSet.Tags.Select(t => $"`{t.Name}` {Field(t.DataType)}"))
+                    .Append(");").AppendLine();
+                foreach (SubtableDefinition subtable in tableSet.Subtables)
+                {
+                    scriptBuilder.Append("CREATE TABLE IF NOT EXISTS `").Append(subtable.Name).Append("` USING `").Append(tableSet.Name).Append("` TAGS (")
+                        .AppendJoin(',', tableSet.Tags.Select(t => Literal(subtable.TagValues.FirstOrDefault(v => v.Tag == t)?.Value)))
+                        .Append(");").AppendLine();
+                }
+            }
+            foreach (TableDefinition table in schema.Tables)
+            {
+                scriptBuilder.Append("CREATE TABLE IF NOT EXISTS `").Append(table.Name).Append("` (")
+                    .AppendJoin(',', table.Columns.OrderBy(c => c.Index).Select(c => $"`{c.Name}` {Field(c.DataType)}"))
+                    .Append(");").AppendLine();
+            }
+        }
     }
+
+    /// <summary>
+    /// A tag value as an SQL literal: text and times quoted, with backslashes and quotes escaped as
+    /// GetDatabaseInfo escapes the database name.
+    /// </summary>
+    private static string Literal(object? value) => value switch
+    {
+        null or DBNull => "NULL",
+        bool b => b ? "true" : "false",
+        DateTime dt => $"'{dt:yyyy-MM-dd HH:mm:ss.fff}'",
+        IFormattable f => f.ToString(null, System.Globalization.CultureInfo.InvariantCulture),
+        _ => "'" + value.ToString()!.Replace("\\", "\\\\").Replace("'", "\\'") + "'",
+    };
 
     /// <summary>
     /// The schema is dropped and the table name is returned unquoted.

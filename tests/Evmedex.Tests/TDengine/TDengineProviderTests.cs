@@ -112,6 +112,33 @@ public class TDengineProviderTests
     }
 
     [Fact]
+    public void BuildScript_WritesSuperTablesWithTagsTheirSubtablesAndPlainTables()
+    {
+        var modeler = Provider().Modeler;
+        ColumnDataType Type(string description) => modeler.ResolveDataType(description, false, true).Result!;
+        var schema = new DataScheme(modeler).Databases.Add("power", "power").Schemas.Add("default", "default");
+        var meters = schema.TableSets.Add("meters", "meters", "meters", null!);
+        meters.Columns.Add(0, "ts", "ts", "ts", Type("TIMESTAMP"), null!);
+        meters.Columns.Add(1, "current", "current", "current", Type("FLOAT"), null!);
+        var location = meters.Tags.Add("location", "location", Type("NCHAR(20)"));
+        var group = meters.Tags.Add("group_id", "group_id", Type("INT"));
+        var d1001 = meters.Subtables.Add("d1001", "d1001");
+        d1001.TagValues.Add(location, "it's");
+        d1001.TagValues.Add(group, 2);
+        schema.Tables.Add("log", "log", "log", null!).Columns.Add(0, "ts", "ts", "ts", Type("TIMESTAMP"), null!);
+
+        var script = new StringBuilder();
+        modeler.BuildScript(schema.Database, script);
+
+        Assert.Equal("""
+            CREATE STABLE IF NOT EXISTS `meters` (`ts` TIMESTAMP,`current` FLOAT) TAGS (`group_id` INT,`location` NCHAR(20));
+            CREATE TABLE IF NOT EXISTS `d1001` USING `meters` TAGS (2,'it\'s');
+            CREATE TABLE IF NOT EXISTS `log` (`ts` TIMESTAMP);
+
+            """.ReplaceLineEndings(), script.ToString());
+    }
+
+    [Fact]
     public void ResolveDataType_ReadsTDengineTypeDescriptions()
     {
         var modeler = Provider().Modeler;
