@@ -7,26 +7,10 @@ namespace Evmedex.Tests.Core;
 [Collection("SecurityContext")]
 public class SecurityContextTests
 {
-    /// <summary>The caller's algorithm: SHA-256 of user and password, and a XOR with the user's name.</summary>
-    private sealed class XorAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => SHA256.HashData(Encoding.UTF8.GetBytes(userName + ":" + password));
-
-        public byte[] EncryptPassword(string userName, string password) => Xor(userName, Encoding.UTF8.GetBytes(password));
-
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(Xor(userName, cipherPassword));
-
-        private static byte[] Xor(string userName, byte[] data)
-        {
-            var key = Encoding.UTF8.GetBytes(userName);
-            return data.Select((b, i) => (byte)(b ^ key[i % key.Length])).ToArray();
-        }
-    }
-
     [Fact]
     public void RegisteredAlgorithm_HashesEncryptsAndDecrypts()
     {
-        SecurityContext.RegisterAlgorithm(new XorAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
 
         var hash = SecurityContext.HashPassword("ann", "s3cret");
         Assert.Equal(Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes("ann:s3cret"))), hash);
@@ -48,7 +32,7 @@ public class SecurityContextTests
         }
         finally
         {
-            SecurityContext.RegisterAlgorithm(new XorAlgorithm());
+            SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         }
     }
 

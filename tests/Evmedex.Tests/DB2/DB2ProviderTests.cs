@@ -8,28 +8,13 @@ using Evmedex.Security;
 namespace Evmedex.Tests.DB2;
 
 /// <summary>
-/// Runs apart from the other classes: the connection-string test registers the password algorithm,
-/// which is process-wide.
-/// </summary>
-[CollectionDefinition(nameof(DB2ProviderTests), DisableParallelization = true)]
-public sealed class DB2Collection { }
-
-/// <summary>
 /// No DB2 server runs here. These tests cover what the provider does without one; the jobs that
 /// need a server are driven through the public calls up to the connection, where they must fail.
 /// A session needs the native client: LD_LIBRARY_PATH must name clidriver/lib of the test output.
 /// </summary>
-[Collection(nameof(DB2ProviderTests))]
+[Collection("SecurityContext")]
 public class DB2ProviderTests
 {
-    /// <summary>Keeps the password as its UTF-8 bytes.</summary>
-    private sealed class PlainAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public byte[] EncryptPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(cipherPassword);
-    }
-
     private static IDbSQLSessionBuilderProvider Provider()
         => DataProviderFactory.Create(c => c.UseDB2()).GetRequiredDbProvider("db2");
 
@@ -60,7 +45,7 @@ public class DB2ProviderTests
     [Fact]
     public void ConnectionString_IsBuiltFromPartsAndParsedBack()
     {
-        SecurityContext.RegisterAlgorithm(new PlainAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         var builder = Provider().ConnectionStringBuilder;
 
         var text = builder.Build(builder.Build(b => b.SetHost("db2.test").SetPort(50000).SetDatabase("SAMPLE").SetUser("db2inst1").SetPassword("secret")));

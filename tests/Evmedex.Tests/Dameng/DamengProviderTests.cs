@@ -7,28 +7,13 @@ using Evmedex.Security;
 namespace Evmedex.Tests.Dameng;
 
 /// <summary>
-/// Runs apart from the other classes: the connection-string test registers the password algorithm,
-/// which is process-wide.
-/// </summary>
-[CollectionDefinition(nameof(DamengProviderTests), DisableParallelization = true)]
-public sealed class DamengCollection { }
-
-/// <summary>
 /// No Dameng server can run here and its client is the stand-in stubs/Dm, whose connections never
 /// open. These tests cover what the provider does without a server; the jobs that need one are
 /// driven through the public calls up to the connection, where they must fail.
 /// </summary>
-[Collection(nameof(DamengProviderTests))]
+[Collection("SecurityContext")]
 public class DamengProviderTests
 {
-    /// <summary>Keeps the password as its UTF-8 bytes.</summary>
-    private sealed class PlainAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public byte[] EncryptPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(cipherPassword);
-    }
-
     private static IDbSQLSessionBuilderProvider Provider()
         => DataProviderFactory.Create(c => c.UseDameng()).GetRequiredDbProvider("dameng");
 
@@ -56,7 +41,7 @@ public class DamengProviderTests
     [Fact]
     public void ConnectionString_IsBuiltFromPartsAndParsedBack()
     {
-        SecurityContext.RegisterAlgorithm(new PlainAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         var builder = Provider().ConnectionStringBuilder;
 
         var text = builder.Build(builder.Build(b => b.SetHost("db1").SetPort(5237).SetDatabase("MAIN").SetUser("SYSDBA").SetPassword("secret").SetTimeout(30)));

@@ -7,26 +7,10 @@ namespace Evmedex.Tests.Data;
 [Collection("SecurityContext")]
 public class ProviderTests
 {
-    /// <summary>The caller's algorithm: a XOR with the user's name.</summary>
-    private sealed class XorAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(userName + ":" + password);
-
-        public byte[] EncryptPassword(string userName, string password) => Xor(userName, Encoding.UTF8.GetBytes(password));
-
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(Xor(userName, cipherPassword));
-
-        private static byte[] Xor(string userName, byte[] data)
-        {
-            var key = Encoding.UTF8.GetBytes(userName);
-            return data.Select((b, i) => (byte)(b ^ key[i % key.Length])).ToArray();
-        }
-    }
-
     [Fact]
     public void ConnectionString_BuildsParsesAndSerializesWithACipheredPassword()
     {
-        SecurityContext.RegisterAlgorithm(new XorAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         IConnectionStringBuilder builder = new TestConnectionStringBuilder();
 
         var info = builder.Build(b => b.SetHost("db").SetPort(5433).SetDatabase("shop").SetUser("ann").SetPassword("s3cret"));

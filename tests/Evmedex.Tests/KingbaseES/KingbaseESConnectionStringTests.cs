@@ -11,18 +11,10 @@ namespace Evmedex.Tests.KingbaseES;
 [Collection("SecurityContext")]
 public class KingbaseESConnectionStringTests
 {
-	/// <summary>The caller's algorithm, which connection info needs to hold a password.</summary>
-	private sealed class PlainAlgorithm : ISecurityAlgorithm
-	{
-		public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-		public byte[] EncryptPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-		public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(cipherPassword);
-	}
-
 	[Fact]
 	public void PortIsWrittenAfterTheHostUnlessItIsTheDefault()
 	{
-		SecurityContext.RegisterAlgorithm(new PlainAlgorithm());
+		SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
 		var builder = KingbaseESServer.Provider.ConnectionStringBuilder;
 		string Build(int port) => builder.Build(builder.Build(b => b.SetHost("db").SetPort(port).SetDatabase("test").SetUser("system").SetPassword("secret")));
 

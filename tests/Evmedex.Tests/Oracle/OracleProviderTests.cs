@@ -11,27 +11,12 @@ namespace Evmedex.Tests.Oracle;
 /// No Oracle server runs here: the jobs that need one are driven against a closed port on this
 /// machine and must fail only when the driver connects.
 /// </summary>
+[Collection("SecurityContext")]
 public class OracleProviderTests
 {
-    /// <summary>The caller's password algorithm, which connection info needs: a XOR with the user's name.</summary>
-    private sealed class XorAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => Xor(userName, Encoding.UTF8.GetBytes(password));
-
-        public byte[] EncryptPassword(string userName, string password) => Xor(userName, Encoding.UTF8.GetBytes(password));
-
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(Xor(userName, cipherPassword));
-
-        private static byte[] Xor(string userName, byte[] data)
-        {
-            var key = Encoding.UTF8.GetBytes(userName);
-            return data.Select((b, i) => (byte)(b ^ key[i % key.Length])).ToArray();
-        }
-    }
-
     private static IDbSQLSessionBuilderProvider Provider()
     {
-        SecurityContext.RegisterAlgorithm(new XorAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         return DataProviderFactory.Create(c => c.UseOracle()).GetRequiredDbProvider("Oracle");
     }
 

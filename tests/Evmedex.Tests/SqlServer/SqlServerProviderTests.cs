@@ -12,21 +12,11 @@ namespace Evmedex.Tests.SqlServer;
 
 // Connection info keeps passwords through the caller's registered algorithm, a global that a core
 // test unsets for a moment: this class runs apart from the others.
-[CollectionDefinition(nameof(SqlServerProviderTests), DisableParallelization = true)]
-public class SqlServerCollection;
-
 // No SQL Server runs here: what needs one is driven up to the connection, which must be the only
 // thing that fails (127.0.0.1, port 1, where nothing listens).
-[Collection(nameof(SqlServerProviderTests))]
+[Collection("SecurityContext")]
 public class SqlServerProviderTests
 {
-    private sealed class PlainAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public byte[] EncryptPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(cipherPassword);
-    }
-
     [TableDefinition("sqlserver_item")]
     public sealed class Item
     {
@@ -63,7 +53,7 @@ public class SqlServerProviderTests
     [Fact]
     public void ConnectionString_BuiltFromParts_ParsesBack()
     {
-        SecurityContext.RegisterAlgorithm(new PlainAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         var csb = Provider.ConnectionStringBuilder;
         var cs = csb.Build(csb.Build(b => b.SetHost("db.local").SetPort(14330).SetDatabase("shop")
             .SetUser("sa").SetPassword("s3cret").SetTimeout(5)));

@@ -7,30 +7,12 @@ using Evmedex.Security;
 
 namespace Evmedex.Tests.TDengine;
 
-/// <summary>
-/// No TDengine server or client library is here: the driver's transport is a stand-in
-/// (stubs/TDengine) that fails to connect. These tests cover what runs without a server and drive
-/// the jobs that need one up to that connection.
-/// Runs apart from the other classes: connection strings need the password algorithm, which is
-/// process-wide.
-/// </summary>
-[CollectionDefinition(nameof(TDengineProviderTests), DisableParallelization = true)]
-public sealed class TDengineCollection { }
-
-[Collection(nameof(TDengineProviderTests))]
+[Collection("SecurityContext")]
 public class TDengineProviderTests
 {
-    /// <summary>Keeps the password as its UTF-8 bytes.</summary>
-    private sealed class PlainAlgorithm : ISecurityAlgorithm
-    {
-        public byte[] HashPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public byte[] EncryptPassword(string userName, string password) => Encoding.UTF8.GetBytes(password);
-        public string DecryptPassword(string userName, byte[] cipherPassword) => Encoding.UTF8.GetString(cipherPassword);
-    }
-
     private static IDbSQLSessionBuilderProvider Provider()
     {
-        SecurityContext.RegisterAlgorithm(new PlainAlgorithm());
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
         return DataProviderFactory.Create(c => c.UseTDengine()).GetRequiredDbProvider("TDengine");
     }
 
