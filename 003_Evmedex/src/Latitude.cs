@@ -53,19 +53,13 @@ namespace Evmedex
                 letter = 'S';
             }
 
-            int degree = (int)Math.Floor(_value);
-
-            _value -= degree;
-            _value *= 60.0;
-
-            int minute = (int)Math.Floor(_value);
-
-            _value -= minute;
-            _value *= 60.0;
-
-            // Seconds are kept in tenths and printed with one decimal.
-            int second = (int)Math.Round(_value * 10.0);
-            return $"{degree}°{minute}′{0.1 * second}″{letter}";
+            // The whole value is rounded to tenths of a second first, so 59.96″ carries into the
+            // minute and 60′ into the degree; the tenths print with one decimal at most.
+            long tenths = (long)Math.Round(_value * 36000.0);
+            int degree = (int)(tenths / 36000);
+            int minute = (int)(tenths / 600 % 60);
+            int second = (int)(tenths % 600);
+            return $"{degree}°{minute}′{second / 10.0}″{letter}";
         }
 
         #endregion

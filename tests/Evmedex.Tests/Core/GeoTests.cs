@@ -19,6 +19,24 @@ public class GeoTests
     }
 
     [Theory]
+    [InlineData(39.9, "39°54′0″N")]
+    [InlineData(0.0000833, "0°0′0.3″N")]
+    public void Latitude_TextCarriesRoundedSecondsAndReadsBack(double value, string expected)
+    {
+        Assert.Equal(expected, ((Latitude)value).ToString());
+        Assert.True(Latitude.TryLatitude(expected, out var again));
+        Assert.Equal(expected, again.ToString());
+    }
+
+    [Fact]
+    public void Longitude_TextCarriesRoundedSecondsAndReadsBack()
+    {
+        Assert.Equal("73°18′0″W", ((Longitude)(-73.3)).ToString());
+        Assert.True(Longitude.TryLongitude("73°18′0″W", out var again));
+        Assert.Equal("73°18′0″W", again.ToString());
+    }
+
+    [Theory]
     [InlineData("73°30′36″W", -73.51)]
     [InlineData("W73°30′36″", -73.51)]
     [InlineData("120º0'0\"e", 120.0)]
