@@ -146,10 +146,6 @@ internal sealed class SQLiteExecutor : IExecutor
     {
         if (!value.HasValue) return this.AddNullParameter(name);
         var fullName = string.Format("@{0}", name);
-        // Besides binding @name, this also uses a positional slot, so every later positional index
-        // shifts by one. The long and short overloads below do the same. The other named overloads
-        // do not.
-        _ParamNames.Add(fullName);
         this._Parameters.Add(new SqliteParameter(fullName, DbType.Int32) {Value = value.Value});
         return this;
     }
@@ -158,7 +154,6 @@ internal sealed class SQLiteExecutor : IExecutor
     {
         if (!value.HasValue) return this.AddNullParameter(name);
         var fullName = string.Format("@{0}", name);
-        _ParamNames.Add(fullName);
         this._Parameters.Add(new SqliteParameter(fullName, DbType.Int64) {Value = value.Value});
         return this;
     }
@@ -167,7 +162,6 @@ internal sealed class SQLiteExecutor : IExecutor
     {
         if (!value.HasValue) return this.AddNullParameter(name);
         var fullName = string.Format("@{0}", name);
-        _ParamNames.Add(fullName);
         this._Parameters.Add(new SqliteParameter(fullName, DbType.Int16) {Value = value.Value});
         return this;
     }

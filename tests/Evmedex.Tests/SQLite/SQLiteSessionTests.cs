@@ -47,6 +47,9 @@ public sealed class SQLiteSessionTests : IDisposable
 
             Assert.Equal(["Ann", "Bob"], session.NewExecutor("SELECT name FROM person WHERE age > {0} ORDER BY id").AddParameter(30).Read(r => r.GetString(0)));
             Assert.Equal("Bob", session.NewExecutor("SELECT name FROM person WHERE id = @id").AddParameter("id", 2L).ReadFirst(r => r.GetString(0)));
+            // A named int takes no positional slot: {0} stays the positional 1.
+            var minAge = 30;
+            Assert.Equal(["Ann"], session.NewExecutor("SELECT name FROM person WHERE age > @min AND id <= {0}").AddParameter("min", minAge).AddParameter(1).Read(r => r.GetString(0)));
             Assert.Equal(3L, session.NewExecutor("SELECT COUNT(*) FROM person").ReadScalar<long>());
             Assert.Null(session.NewExecutor("SELECT age FROM person WHERE name = {0}").AddParameter("Cy").ReadScalar<object>());
             var collector = new NameCollector();
