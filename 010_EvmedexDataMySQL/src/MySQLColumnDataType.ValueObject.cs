@@ -34,9 +34,12 @@ internal sealed partial class MySQLColumnDataType : ColumnDataType
     public bool IsUnique { get; }
 
     /// <summary>
-    /// The column's type text as the modeler's CREATE TABLE writes it, e.g. "varchar (20) NOT NULL".
+    /// The column's type text that the modeler's CREATE TABLE writes before its own null and
+    /// auto-increment clauses, e.g. "varchar(20)" or "int unsigned".
     /// </summary>
-    public override string ToString() => MySQLDataType.ToString(this)!;
+    public override string ToString() => Name
+        + (MySQLDataType.HasScale ? $"({Size},{Scale})" : MySQLDataType.HasSize ? $"({Size})" : string.Empty)
+        + (IsUnsigned ? " unsigned" : string.Empty) + (IsZeroFill ? " zerofill" : string.Empty) + (IsUnique ? " unique" : string.Empty);
 }
 
 internal sealed partial class MySQLColumnDataType : ColumnDataType

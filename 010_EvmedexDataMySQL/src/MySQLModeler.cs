@@ -145,9 +145,8 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
                         if (i < relation.ReferenceTo.Length - 1)
                             scriptBuilder.Append(',');
                     }
+                    // MySQL keeps no comment on a foreign key, so a relation's comment is not written.
                     scriptBuilder.Append(')');
-                    if (!string.IsNullOrEmpty(relation.Comment))
-                        scriptBuilder.AppendFormat(" COMMENT = `{0}`", relation.Comment);
                     scriptBuilder.AppendLine(";");
                 }
             }

@@ -28,7 +28,7 @@ public class MySQLModelerTests
                     </columns>
                     <primaryKey name="PK_child"><columns><column index="3" /></columns></primaryKey>
                     <relations>
-                      <relation name="mysql_p2_fk" symbol="mysql_p2_fk" table="mysql_p2_parent" columns="2" references="1" />
+                      <relation name="mysql_p2_fk" symbol="mysql_p2_fk" table="mysql_p2_parent" columns="2" references="1" comment="placed by" />
                     </relations>
                   </table>
                 </tables>
@@ -45,6 +45,9 @@ public class MySQLModelerTests
         var scheme = DataScheme.Load(new MemoryStream(Encoding.UTF8.GetBytes(Scheme)), modeler);
         var script = new StringBuilder();
         modeler.BuildScript(scheme.Databases.Single(), script);
+        // Each column clause is written once; the relation's comment is left out.
+        Assert.Contains("\t`id` int NOT NULL AUTO_INCREMENT,", script.ToString());
+        Assert.Contains("\t`code` varchar(10) NOT NULL,", script.ToString());
 
         using var session = MySQLServer.Open();
         session.NewExecutor("DROP TABLE IF EXISTS mysql_p2_child, mysql_p2_parent").Execute();
