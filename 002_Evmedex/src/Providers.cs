@@ -57,7 +57,8 @@ namespace Evmedex
                         // compilation resolvers only accept that type. The app base folder is
                         // tried first, then reference assembly paths, then the package cache.
                         var runtimeAssetGroups = new CompilationLibrary(runtimeLibrary.Type, runtimeLibrary.Name, runtimeLibrary.Version, runtimeLibrary.Hash,
-                            runtimeLibrary.RuntimeAssemblyGroups.SelectMany(g => g.AssetPaths), runtimeLibrary.Dependencies, runtimeLibrary.Serviceable);
+                            runtimeLibrary.RuntimeAssemblyGroups.SelectMany(g => g.AssetPaths), runtimeLibrary.Dependencies, runtimeLibrary.Serviceable,
+                            runtimeLibrary.Path, runtimeLibrary.HashPath);
 
                         resolver.TryResolveAssemblyPaths(runtimeAssetGroups, assLst);
 

@@ -110,7 +110,9 @@ public static class Extensions
                     runtimeLibrary.Hash,
                     runtimeLibrary.RuntimeAssemblyGroups.SelectMany(g => g.AssetPaths),
                     runtimeLibrary.Dependencies,
-                    runtimeLibrary.Serviceable), assemblies);
+                    runtimeLibrary.Serviceable,
+                    runtimeLibrary.Path,
+                    runtimeLibrary.HashPath), assemblies);
 
                     // Only the first resolved path is loaded; any further candidates for the same
                     // library are ignored.
