@@ -329,11 +329,12 @@ namespace Evmedex.Collections
       /// <since>4/757/2</since>
       public bool TryGet(TK key, out TE entity)
       {
-         // A miss is not only a failed lookup: it calls the creation function and, if that returns
-         // non-null, inserts the new entity and reports true.
+         // A miss is not only a failed lookup: when a creation function is set it calls it and, if
+         // that returns non-null, inserts the new entity and reports true.
          if (Find(key, out var pos)) { entity = _List[pos]; return true; }
          else
          {
+            if (_Creation == null) { entity = default; return false; }
             entity = _Creation(key);
             // A null from the creation function leaves the collection unchanged and gives false
             // with entity set to null.
@@ -586,11 +587,12 @@ namespace Evmedex.Collections
       /// <since>4/757/2</since>
       public bool TryGet(TK1 key1, TK2 key2, out TE result)
       {
-         // On a miss this calls the creation function and inserts the result. Only a null result
-         // gives false.
+         // On a miss this calls the creation function, if set, and inserts the result. Only a
+         // null result or no function gives false.
          if (Find(key1, key2, out var pos)) { result = _List[pos]; return true; }
          else
          {
+            if (_Creation == null) { result = default; return false; }
             result = _Creation(key1, key2);
             if (result != null) { _List.Insert(pos, result); return true; }
             else return false;
@@ -826,6 +828,7 @@ namespace Evmedex.Collections
          }
          else
          {
+            if (_Creation == null) { result = default; return false; }
             result = _Creation(key1, key2, key3);
             // A null created value leaves the collection unchanged and returns false.
             if (result != null)
@@ -1061,6 +1064,7 @@ namespace Evmedex.Collections
          }
          else
          {
+            if (_Creation == null) { result = default; return false; }
             result = _Creation(key1, key2, key3, key4);
             if (result != null)
             { _List.Insert(pos, result); return true; }
