@@ -178,10 +178,10 @@ public sealed class Set<T> :
     }
 
     public static bool operator ==(Set<T> set1, Set<T> set2) =>
-        Set<T>.Equals(set1, set2);
+        ReferenceEquals(set1, set2) || (set1 is not null && set2 is not null && Set<T>.Equals(set1, set2));
 
     public static bool operator !=(Set<T> set1, Set<T> set2) =>
-        !Set<T>.Equals(set1, set2);
+        !(set1 == set2);
 
     /// <summary>
     /// Starts from the larger operand's items and inserts the smaller one's through Add, which
