@@ -73,10 +73,9 @@ namespace Evmedex.Hierarchizations
             where TK : struct, IComparable<TK>
         {
             int ordinal = 0;
-            // The ordinal is taken from a captured counter inside a lazy Select. Each enumeration
-            // of temps runs the lambdas again and keeps counting. The OrderBy below only gives
-            // input order if the wrappers that were built are the ones read back.
-            var temps = sources.Select(s => new IdentifiedNodeWrapper<S, T, TK>(idGetter(s), parentIdGetter(s), s, ordinal++));
+            // The ordinal is taken from a captured counter. temps is built into a list once, so the
+            // lambdas run once per record and the OrderBy below reads back the wrappers in ids.
+            var temps = sources.Select(s => new IdentifiedNodeWrapper<S, T, TK>(idGetter(s), parentIdGetter(s), s, ordinal++)).ToList();
             var ids = CollectionExtension.IdentifiedFor(temps, true);
             // Build finds the parent's Node on its own and caches it in Target, so parents may
             // appear after their children in the input. A chain of parent ids that loops back on
@@ -89,7 +88,7 @@ namespace Evmedex.Hierarchizations
             bool ignoreCase)
         {
             int ordinal = 0;
-            var temps = sources.Select(s => new NamedNodeWrapper<S, T>(nameGetter(s), parentNameGetter(s), s, ordinal++));
+            var temps = sources.Select(s => new NamedNodeWrapper<S, T>(nameGetter(s), parentNameGetter(s), s, ordinal++)).ToList();
             var ids = CollectionExtension.NamedFor(temps, true, ignoreCase);
             return temps.OrderBy(w => w.Ordinal).Select(w => w.Build(ids, creator, relativizer));
         }
