@@ -63,12 +63,11 @@ namespace Evmedex.Collections
 		}
 
 		/// <summary>
-		/// Equal Values must hash alike, which holds for numeric strings; a non-numeric Value
-		/// throws FormatException and a null Value hashes to 0.
+		/// Equal Values must hash alike; a null Value hashes to 0.
 		/// </summary>
 		public int GetHashCode( SelectableListItem obj )
 		{
-			return Convert.ToInt32( obj.Value );
+			return obj.Value?.GetHashCode() ?? 0;
 		}
 	}
 
@@ -82,9 +81,12 @@ namespace Evmedex.Collections
 		/// </summary>
 		public static ListItem[] GetListItems( this Type enumType )
 		{
-			if( _CachedListItems.ContainsKey( enumType ) )
+			lock( _CachedListItems )
 			{
-				return _CachedListItems[ enumType ];
+				if( _CachedListItems.TryGetValue( enumType, out var cached ) )
+				{
+					return cached;
+				}
 			}
 
 			var attrType = typeof( DescriptionAttribute );
@@ -96,7 +98,10 @@ namespace Evmedex.Collections
 				.Select( x => new ListItem{ Key=x.Key, Caption=(x.Attribute.Description??x.Field.Name) } )
 				.ToArray();
 
-			_CachedListItems.Add( enumType, items );
+			lock( _CachedListItems )
+			{
+				_CachedListItems[ enumType ] = items;
+			}
 			return items;
 		}
 
