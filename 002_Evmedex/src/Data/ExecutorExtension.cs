@@ -41,7 +41,7 @@ namespace Evmedex.Data
         {
             // A null array becomes a null parameter under the given name. Otherwise the whole
             // array is passed, offset 0 to its Length.
-            return value != null ? executor.AddBlobParameter(value, 0, value.Length) : executor.AddNullParameter(name);
+            return value != null ? executor.AddParameter(name, (object)value) : executor.AddNullParameter(name);
         }
 
         /// <summary>
@@ -174,19 +174,19 @@ namespace Evmedex.Data
                         // a plain long property is rejected. Any other underlying type throws
                         // ArgumentException.
                         if (uType == typeof(int))
-                            executor.AddParameter((int?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (int?)pi.GetValue(value, null));
                         else if (uType == typeof(double))
-                            executor.AddParameter((double?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (double?)pi.GetValue(value, null));
                         else if (uType == typeof(long))
-                            executor.AddParameter((long?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (long?)pi.GetValue(value, null));
                         else if (uType == typeof(DateTime))
-                            executor.AddParameter((DateTime?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (DateTime?)pi.GetValue(value, null));
                         else if (uType == typeof(bool))
-                            executor.AddParameter((bool?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (bool?)pi.GetValue(value, null));
                         else if (uType == typeof(float))
-                            executor.AddParameter((float?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (float?)pi.GetValue(value, null));
                         else if (uType == typeof(decimal))
-                            executor.AddParameter((decimal?)pi.GetValue(value, null));
+                            executor.AddParameter(pName, (decimal?)pi.GetValue(value, null));
                         else
                             throw new ArgumentException(string.Format("无法识别的可空类型：{0}", uType.FullName));
                     }
