@@ -395,6 +395,7 @@ namespace Evmedex.Data
                     // The converter receives the MemoryStream while it is still open. It is
                     // disposed as soon as the converter returns, so the converter must not keep
                     // it.
+                    stream.Position = 0;
                     return converter(stream);
                 }
             }
@@ -865,7 +866,7 @@ namespace Evmedex.Data
         {
             if (value == null) return executor.AddNullParameter(name);
 
-            return executor.AddBlobParameter(value, 0, value.Length);
+            return executor.AddParameter(name, (object)value);
         }
 
         /// <summary>
@@ -983,31 +984,31 @@ namespace Evmedex.Data
 
                         if (prop1 == typeof(int))
                         {
-                            executor.AddParameter((int?)prop.GetValue(value));
+                            executor.AddParameter(name, (int?)prop.GetValue(value));
                         }
                         else if (prop1 == typeof(double))
                         {
-                            executor.AddParameter((double?)prop.GetValue(value));
+                            executor.AddParameter(name, (double?)prop.GetValue(value));
                         }
                         else if (prop1 == typeof(long))
                         {
-                            executor.AddParameter((long?)prop.GetValue(value));
+                            executor.AddParameter(name, (long?)prop.GetValue(value));
                         }
                         else if (prop1 == typeof(DateTime))
                         {
-                            executor.AddParameter((DateTime?)prop.GetValue(value));
+                            executor.AddParameter(name, (DateTime?)prop.GetValue(value));
                         }
                         else if (prop1 == typeof(bool))
                         {
-                            executor.AddParameter((bool?)prop.GetValue(value));
+                            executor.AddParameter(name, (bool?)prop.GetValue(value));
                         }
                         else if (prop1 == typeof(float))
                         {
-                            executor.AddParameter((float?)prop.GetValue(value));
+                            executor.AddParameter(name, (float?)prop.GetValue(value));
                         }
                         else if (prop1 == typeof(decimal))
                         {
-                            executor.AddParameter((decimal?)prop.GetValue(value));
+                            executor.AddParameter(name, (decimal?)prop.GetValue(value));
                         }
                         else {
                             throw new ArgumentException($"无法识别的可空类型：{prop1.FullName}");
