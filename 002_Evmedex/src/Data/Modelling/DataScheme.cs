@@ -88,6 +88,7 @@ namespace Evmedex.Data.Modelling {
                         if (table.Properties.Count > 0) {
                             xtable.Add(new XElement(ns + "properties"
                                 , table.Properties.AllKeys
+                                    .Where(k => table.Properties[k] != null)
                                     .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", table.Properties[k])))
                                 ));
                         }
@@ -197,6 +198,7 @@ namespace Evmedex.Data.Modelling {
                         if (view.Properties.Count > 0) {
                             xview.Add(new XElement(ns + "properties"
                                 , view.Properties.AllKeys
+                                    .Where(k => view.Properties[k] != null)
                                     .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", view.Properties[k])))
                                 ));
                         }
@@ -385,6 +387,7 @@ namespace Evmedex.Data.Modelling {
                             if (subtable.Properties.Count > 0) {
                                 xSubTable.Add(new XElement(ns + "properties"
                                     , subtable.Properties.AllKeys
+                                        .Where(k => subtable.Properties[k] != null)
                                         .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", subtable.Properties[k])))
                                     ));
                             }
@@ -466,7 +469,7 @@ namespace Evmedex.Data.Modelling {
                             var pkName = primaryKeyElm.ReadAttribute("name");
                             var keyMembers = new List<PrimaryKeyMember>();
                             foreach (var memberElm in primaryKeyElm.Element(ns + "columns").Elements(ns + "column")) {
-                                var find = tableDef.Columns[memberElm.Attribute<int>("index", s => Int32.Parse(s))];
+                                var find = tableDef.Columns.FirstOrDefault(c => c.Name == memberElm.ReadAttribute("name"));
                                 if (find != null) {
                                     var ordering = Ordering.Ascent;
                                     if (memberElm.Attribute<bool>("descent", s => Boolean.Parse(s))) {
@@ -628,13 +631,14 @@ namespace Evmedex.Data.Modelling {
                     var table = tableTuple.Item1;
                     var relationsElms = tableTuple.Item2;
                     var relations = table.Relations;
-                    foreach (var relationElm in relationsElms.Elements("relation")) {
+                    var byIndex = relationsElms.Parent.Name == ns + "tableset";
+                    foreach (var relationElm in relationsElms.Elements(ns + "relation")) {
                         // An absent schema attribute falls back to the default schema.
                         var schema = relationElm.Attribute<SchemaDefinition>("schema", s => databaseDef.Schemas[s], defaultSchema);
                         var rt = relationElm.Attribute<TableDefinition>("table", s => schema.Tables[s], null);
                         relations.Add(relationElm.ReadAttribute("name"), relationElm.ReadAttribute("symbol"),
-                            relationElm.ReadAttribute("columns").Split(separator).Select(c => tableTuple.Item1.Columns[Int32.Parse(c)]).ToArray(),
-                            relationElm.ReadAttribute("references").Split(separator).Select(c => rt.Columns[Int32.Parse(c)]).ToArray(),
+                            relationElm.ReadAttribute("columns").Split(separator).Select(c => byIndex ? tableTuple.Item1.Columns[Int32.Parse(c)] : tableTuple.Item1.Columns.FirstOrDefault(x => x.Name == c)).ToArray(),
+                            relationElm.ReadAttribute("references").Split(separator).Select(c => byIndex ? rt.Columns[Int32.Parse(c)] : rt.Columns.FirstOrDefault(x => x.Name == c)).ToArray(),
                             relationElm.ReadAttribute("comment")
                             );
                     }
