@@ -102,10 +102,9 @@ namespace Evmedex.Data.Modelling
 
         public DataType CastType {get;}
         /// <summary>
-        /// The cast wraps Default.BuildConstraint(), which is null, rather than Source. With
-        /// CastType "int" this gives "CAST( AS int)".
+        /// The cast wraps the value of Source.
         /// </summary>
-        public override string BuildConstraint() => $"CAST({Default.BuildConstraint()} AS {CastType.Name})";
+        public override string BuildConstraint() => $"CAST({Source.Value} AS {CastType.Name})";
     }
     public class FunctionDefaultValue : DefaultValue
     {
