@@ -100,17 +100,19 @@ public static class ModellerExtension
             }
             if (tableFKeys.TryGet(table.Schema.Name, tb, out var tgs))
             {
-                // Only the first foreign key per table is turned into a relation.
-                var fk = tgs.First();
-                // The relation is skipped silently when either end was not modelled.
-                if (database.TryFind(fk.SchemaName, fk.TableName, out var relFromTb) && database.TryFind(fk.RefSchemaName, fk.RefTableName, out var relToTb))
+                // Every foreign key of the table is turned into a relation.
+                foreach (var fk in tgs)
                 {
-                    var cols = relFromTb.Columns.ToDictionary(c => c.Index);
-                    var fkCols = fk.KeyColumns.Select(i => cols[i]).ToArray();
-                    cols = relToTb.Columns.ToDictionary(c => c.Index);
-                    var fkRefCols = fk.RefKeyColumns.Select(i => cols[i]).ToArray();
+                    // The relation is skipped silently when either end was not modelled.
+                    if (database.TryFind(fk.SchemaName, fk.TableName, out var relFromTb) && database.TryFind(fk.RefSchemaName, fk.RefTableName, out var relToTb))
+                    {
+                        var cols = relFromTb.Columns.ToDictionary(c => c.Index);
+                        var fkCols = fk.KeyColumns.Select(i => cols[i]).ToArray();
+                        cols = relToTb.Columns.ToDictionary(c => c.Index);
+                        var fkRefCols = fk.RefKeyColumns.Select(i => cols[i]).ToArray();
 
-                    relFromTb.Relations.Add(fk.Name, fk.Name, fkCols, fkRefCols, fk.Comment);
+                        relFromTb.Relations.Add(fk.Name, fk.Name, fkCols, fkRefCols, fk.Comment);
+                    }
                 }
             }
         }
