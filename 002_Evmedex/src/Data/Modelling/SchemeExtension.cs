@@ -37,10 +37,8 @@ namespace Evmedex.Data.Modelling
 						builder.AppendLine();
 						if( !string.IsNullOrEmpty( ti.Comment ) )
 						{
-							// Comments are written verbatim inside a string literal, so a comment
-							// holding a double quote or backslash yields source that does not
-							// compile.
-							builder.Append( "\t[Description(\"" ).Append( ti.Comment ).Append( "\"), TableDefinition(\"" );
+							// Comments are escaped before being written inside a string literal.
+							builder.Append( "\t[Description(\"" ).Append( EscapeLiteral( ti.Comment ) ).Append( "\"), TableDefinition(\"" );
 						}
 						else
 						{
@@ -55,7 +53,7 @@ namespace Evmedex.Data.Modelling
 						foreach( var ci in ti.Columns.OrderBy( c => c.Index ) )
 						{
 							if( !string.IsNullOrEmpty( ci.Comment ) )
-								builder.Append( "\t\t[Description(\"" ).Append( ci.Comment ).Append( "\"), ColumnDefinition(Name = \"" );
+								builder.Append( "\t\t[Description(\"" ).Append( EscapeLiteral( ci.Comment ) ).Append( "\"), ColumnDefinition(Name = \"" );
 							else
 								builder.Append( "\t\t[ColumnDefinition(Name = \"" );
 							builder.Append( ci.Name )
@@ -114,6 +112,13 @@ namespace Evmedex.Data.Modelling
 				}
 			}
 			return scheme2;
+		}
+
+		private static string EscapeLiteral( string s )
+		{
+			return s.Replace( "\\", "\\\\" ).Replace( "\"", "\\\"" )
+				.Replace( "\r", "\\r" ).Replace( "\n", "\\n" )
+				.Replace( "\u0085", "\\u0085" ).Replace( "\u2028", "\\u2028" ).Replace( "\u2029", "\\u2029" );
 		}
 	}
 }
