@@ -77,7 +77,7 @@ namespace Evmedex.Data.Modelling
         }
 
         /// <summary>
-        /// Only the first subtable touches the schema, and it registers the subtable name mapped to
+        /// Each subtable with a new id touches the schema, registering the subtable name mapped to
         /// the parent table set.
         /// </summary>
         public void Add(SubtableDefinition subtable)
@@ -98,8 +98,9 @@ namespace Evmedex.Data.Modelling
                 }
                 else
                 {
-                    // Later subtables are not name-indexed, so the schema cannot find them by
+                    // Later subtables are name-indexed too, so the schema can find them by
                     // name.
+                    this.TableSet.Schema.AddTable(subtable.Name, this.TableSet);
                     _List.Insert(loc, subtable);
                 }
             }
