@@ -101,7 +101,7 @@ namespace Evmedex.Data.Modelling
                     SubtableRecord subtableRecord = new SubtableRecord(tableInfo.SubtableName, tableInfo.SubtableComment, tableInfo.TagValues);
                     // The key is compared case-insensitively. A repeated name makes Add throw,
                     // which stops Initialize.
-                    _SubtableRecords.Add(tableInfo.SubtableName, subtableRecord);
+                    _SubtableRecords.Add(string.IsNullOrEmpty(tableInfo.SubtableSchema) ? tableInfo.SubtableName : $"{tableInfo.SubtableSchema}.{tableInfo.SubtableName}", subtableRecord);
                 }
                 if(schemaName != null)
                 {
