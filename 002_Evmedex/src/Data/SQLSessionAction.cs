@@ -27,7 +27,7 @@ public sealed class SQLSessionAction
 
     /// <summary>
     /// Placeholders are numbered keys first, then fields: with 2 keys and 3 fields the SET part
-    /// uses {2},{3},{4}, so key builders must write {0} and {1}. The statement ends with ':'.
+    /// uses {2},{3},{4}, so key builders must write {0} and {1}. The statement ends with ';'.
     /// </summary>
     private String BuildSQL()
     {
@@ -67,7 +67,7 @@ public sealed class SQLSessionAction
             }
         }
 
-        return builder.Append(':').ToString();
+        return builder.Append(';').ToString();
     }
 
     public String TableName => _TableName;
