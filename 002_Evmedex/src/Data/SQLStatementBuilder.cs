@@ -1,6 +1,7 @@
 using Evmedex.Utils;
 using System.Linq;
 using System.Data.Common;
+using System.Globalization;
 using System.Numerics;
 using System.Text;
 
@@ -86,11 +87,18 @@ public class SQLStatementBuilder
                     // seconds becomes 1500.
                     builder.Append(t.TotalMilliseconds);
                     break;
+                case Guid g:
+                    builder.Append(_Options.QuotedChar).Append(g).Append(_Options.QuotedChar);
+                    break;
+                case DateOnly d:
+                    builder.Append(_Options.QuotedChar)
+                        .Append(d.ToString(_Options.DateOnlyFormatString))
+                        .Append(_Options.QuotedChar);
+                    break;
                 default:
-                    // Other values rely on StringBuilder's default formatting, which follows the
-                    // current culture. Numbers are therefore not guaranteed to use '.' as the
+                    // Other values are written in the invariant culture, so numbers use '.' as the
                     // decimal separator.
-                    builder.Append(obj);
+                    builder.Append(Convert.ToString(obj, CultureInfo.InvariantCulture));
                     break;
             }
         }
@@ -170,7 +178,7 @@ public class SQLStatementBuilder
         public IExecutor AddParameter(string name, float? value)
         {
             if (!value.HasValue) return AddNullParameter(name);
-            _NamedParameters.Add(name, value);
+            _NamedParameters.Add(name, value.Value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
@@ -191,14 +199,14 @@ public class SQLStatementBuilder
         public IExecutor AddParameter(string name, double? value)
         {
             if (!value.HasValue) return AddNullParameter(name);
-            _NamedParameters.Add(name, value);
+            _NamedParameters.Add(name, value.Value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
         public IExecutor AddParameter(string name, decimal? value)
         {
             if (!value.HasValue) return AddNullParameter(name);
-            _NamedParameters.Add(name, value);
+            _NamedParameters.Add(name, value.Value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
@@ -328,21 +336,21 @@ public class SQLStatementBuilder
         public IExecutor AddParameter(float? value)
         {
             if (!value.HasValue) return AddNullParameter();
-            _Parameters.Add(value);
+            _Parameters.Add(value.Value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
         public IExecutor AddParameter(double? value)
         {
             if (!value.HasValue) return AddNullParameter();
-            _Parameters.Add(value);
+            _Parameters.Add(value.Value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
         public IExecutor AddParameter(decimal? value)
         {
             if (!value.HasValue) return AddNullParameter();
-            _Parameters.Add(value);
+            _Parameters.Add(value.Value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
