@@ -330,8 +330,8 @@ public sealed class Select: IDisplayable
             }
             if (joinSource == null)
                 throw new Exception("未发现联接表或表变量定义：Bodies: " + string.Join(SEP, sources.Select(x => x.Source.Key)) + ", Rendered: " + string.Join(SEP, s_rendered_sources));
-            // Marks nothing as rendered, so a later join naming the same new source fails with the
-            // none-found error.
+            // Marks the joined source as rendered, so later joins may link to it.
+            s_rendered_sources.Add(joinSource.Source.Key);
             AppendTabs(builder, tabs);
             builder.Append(c.Mode).Append(" JOIN ");
             joinSource.Source.BuildBody(builder);
@@ -342,6 +342,23 @@ public sealed class Select: IDisplayable
                 var point = c.Points[i];
                 // Multiple join points are ANDed into one ON clause.
                 builder.Append(i == 0 ? " ON " : " AND ").Append(point.Master, s_with_source).Append(" = ").Append(point.Slave, s_with_source);
+            }
+        }
+
+        // WHERE 
+        if (_Filters.Any())
+        {
+            AppendTabs(builder, tabs);
+            builder.Append("WHERE ");
+            for (int i = 0; i < _Filters.Count; i++)
+            {
+                if (i > 0)
+                    builder.Append(" AND ");
+                // Each filter is parenthesised so OR inside one filter cannot bind across the AND
+                // joining filters.
+                builder.Append('(');
+                _Filters[i].Build(builder, s_with_source);
+                builder.Append(")");
             }
         }
 
@@ -362,23 +379,6 @@ public sealed class Select: IDisplayable
                         builder.Append(", ");
                     column.Body.Build(builder, s_with_source);
                 }
-            }
-        }
-
-        // WHERE 
-        if (_Filters.Any())
-        {
-            AppendTabs(builder, tabs);
-            builder.Append("WHERE ");
-            for (int i = 0; i < _Filters.Count; i++)
-            {
-                if (i > 0)
-                    builder.Append(" AND ");
-                // Each filter is parenthesised so OR inside one filter cannot bind across the AND
-                // joining filters.
-                builder.Append('(');
-                _Filters[i].Build(builder, s_with_source);
-                builder.Append(")");
             }
         }
 
@@ -434,18 +434,29 @@ public sealed class Select: IDisplayable
                 var weights = dependables.Select(c => new { c.Id, Body = c, Weight = new int[] { 1 } }).MapBy(c => c.Id);
                 foreach (var cte in weights)
                 {
-                    var srcs = new IntegerSet();
-                    srcs.Add(cte.Id);
-                    cte.Body.Body.CollectSources(srcs);
-                    foreach (var s in srcs)
+                    var visited = new IntegerSet();
+                    visited.Add(cte.Id);
+                    var pending = new Stack<int>();
+                    pending.Push(cte.Id);
+                    while (pending.Count > 0)
                     {
-                        if (s == cte.Id)
-                            continue;
-                        // A CTE referenced by others accumulates their weights and sorts earlier.
-                        // Example: if c depends on b and b on a, visiting b then c gives b 2, a 3,
-                        // c 1.
-                        if (weights[s] is { } c) //可能出现表名或变量名重复的情况
-                            c.Weight[0] += cte.Weight[0];
+                        var srcs = new IntegerSet();
+                        weights[pending.Pop()]!.Body.Body.CollectSources(srcs);
+                        foreach (var s in srcs)
+                        {
+                            if (visited.Contains(s))
+                                continue;
+                            visited.Add(s);
+                            // A CTE gains one for every CTE referencing it directly or indirectly,
+                            // and sorts earlier.
+                            // Example: if c depends on b and b on a, visiting b then c gives b 2, a 3,
+                            // c 1.
+                            if (weights[s] is { } c) //可能出现表名或变量名重复的情况
+                            {
+                                c.Weight[0] += 1;
+                                pending.Push(s);
+                            }
+                        }
                     }
                 }
                 independs.AddRange(weights.OrderByDescending(x => x.Weight[0]).Select(x => x.Body));
