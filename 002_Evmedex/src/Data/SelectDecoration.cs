@@ -73,11 +73,11 @@ namespace Evmedex.Data
             // Empty or null header and footer add nothing to the hash, matching Build where they
             // emit nothing.
             if (!string.IsNullOrEmpty(this.Header))
-                @base ^= this.Header.GetHashCode();
+                @base ^= StringComparer.OrdinalIgnoreCase.GetHashCode(this.Header);
             if (this.Body != null)
                 @base ^= this.Body.GetHashCode();
             if (!string.IsNullOrEmpty(this.Footer))
-                @base ^= this.Footer.GetHashCode();
+                @base ^= StringComparer.OrdinalIgnoreCase.GetHashCode(this.Footer);
             return @base;
         }
 
