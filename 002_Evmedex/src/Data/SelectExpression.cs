@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Evmedex.Collections;
 
@@ -168,16 +169,16 @@ internal sealed class SelectLiteral<T> : SelectExpression
     private string ContentToString()
     {
         var type = typeof(T);
-        // Both checks are always false under the unmanaged constraint on T, so every value is
-        // written through ToString without quotes and with current-culture formatting.
+        // Only DateTime can match under the unmanaged constraint on T; it is quoted. Every value is
+        // written with invariant-culture formatting.
         bool toString = type == typeof(string) || type == typeof(DateTime);
         if (toString)
         {
-            return '\'' + Content.ToString() + '\'';
+            return '\'' + (Content is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) : Content.ToString()) + '\'';
         }
         else
         {
-            return Content.ToString();
+            return Convert.ToString(Content, CultureInfo.InvariantCulture);
         }
     }
 
