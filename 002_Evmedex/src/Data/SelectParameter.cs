@@ -32,7 +32,7 @@ namespace Evmedex.Data
         }
         protected override Int32 DoGetHashCode(Int32 @base)
         {
-            @base ^= this.Name.GetHashCode();
+            @base ^= StringComparer.OrdinalIgnoreCase.GetHashCode(this.Name);
             @base ^= this.OnExecute.GetHashCode();
             return @base;
         }
