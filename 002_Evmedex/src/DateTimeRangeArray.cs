@@ -14,7 +14,7 @@ namespace Evmedex
         private readonly List<DateTimeRange> _List;
 
         public DateTimeRangeArray() { this._List = new List<DateTimeRange>(); }
-        public DateTimeRangeArray( IEnumerable<DateTimeRange> ranges) { this._List = new List<DateTimeRange>( ranges ); }
+        public DateTimeRangeArray( IEnumerable<DateTimeRange> ranges) { this._List = new List<DateTimeRange>(); this.AddRanges( ranges ); }
 
         /// <summary>
         /// Returns 0 when the time falls in the item's half-open range, 1 when the item is later,
@@ -193,7 +193,8 @@ namespace Evmedex
                         // Ranges that only touch were skipped by the two branches above, so item1
                         // & item2 always has a real extent here.
                         result.Add( item1 & item2 );
-                        j++;
+                        if( item2.End > item1.End ) { i++; j = 0; }
+                        else j++;
                     }
                 }
             }
