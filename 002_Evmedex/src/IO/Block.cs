@@ -31,7 +31,7 @@ public sealed class Block : IEnumerable<Byte>
     {
         _Buffer = buffer;
         _Position = position;
-        _Length = length;
+        _Length = position + length;
     }
 
     public Block(Int32 capacity)
@@ -50,9 +50,19 @@ public sealed class Block : IEnumerable<Byte>
 
     public Block(Stream stream, Int32 offset, Int32 length)
     {
-        _Length = length;
-        _Buffer = new byte[length];
-        stream.Read(_Buffer, offset, length);
+        _Buffer = new byte[offset + length];
+        _Position = offset;
+        Int32 read = 0;
+        while (read < length)
+        {
+            Int32 count = stream.Read(_Buffer, offset + read, length - read);
+            if (count == 0)
+            {
+                break;
+            }
+            read += count;
+        }
+        _Length = offset + read;
     }
 
     /// <summary>
