@@ -52,24 +52,36 @@ public sealed class StreamBinaryReader : IBinaryReader
 
     public byte[] ReadBytes() => _Stream.ReadBytes();
     /// <summary>
-    /// A single Read call may return fewer bytes than requested, and its count is not checked; any
-    /// unfilled tail of the array stays zero.
+    /// Read is repeated until the requested count is filled; if the stream ends first, the unfilled
+    /// tail of the array stays zero.
     /// </summary>
     public byte[] ReadBytes(int length)
     {
         byte[] rs = new byte[length];
-        _Stream.Read(rs, 0, length);
+        int total = 0;
+        while (total < length)
+        {
+            int n = _Stream.Read(rs, total, length - total);
+            if (n <= 0) break;
+            total += n;
+        }
         return rs;
     }
     public async Task<byte[]> ReadBytesAsync() => await _Stream.ReadBytesAsync();
     /// <summary>
-    /// As with the synchronous overload, the byte count from ReadAsync is not checked, so a short
-    /// read leaves trailing zeros.
+    /// As with the synchronous overload, ReadAsync is repeated until the block is filled; if the
+    /// stream ends first, trailing zeros remain.
     /// </summary>
     public async Task<byte[]> ReadBytesAsync(int length)
     {
         byte[] bytes = new byte[length];
-        await _Stream.ReadAsync(bytes, 0, length);
+        int total = 0;
+        while (total < length)
+        {
+            int n = await _Stream.ReadAsync(bytes, total, length - total);
+            if (n <= 0) break;
+            total += n;
+        }
         return bytes;
     }
 
