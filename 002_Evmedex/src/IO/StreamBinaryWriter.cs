@@ -11,10 +11,9 @@ public sealed class StreamBinaryWriter : IBinaryWriter
     private readonly Stream _Stream;
 
     /// <summary>
-    /// File.OpenWrite does not truncate an existing file, so writing less than its old length
-    /// leaves old bytes after the new data.
+    /// An existing file is truncated on open, so no old bytes remain after the new data.
     /// </summary>
-    public StreamBinaryWriter(string fileName) : this(File.OpenWrite(fileName))
+    public StreamBinaryWriter(string fileName) : this(new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
     {
     }
 
