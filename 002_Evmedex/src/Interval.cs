@@ -1,6 +1,7 @@
 namespace Evmedex
 {
     using System;
+    using System.Globalization;
     using System.Runtime.InteropServices;
     using System.Text.RegularExpressions;
 
@@ -154,13 +155,13 @@ namespace Evmedex
                 monthes = int.Parse( groups[ 2 ].Value );
 
             if( groups[ 3 ].Success )
-                seconds += double.Parse( groups[ 3 ].Value ) * 24 * 60 * 60;
+                seconds += double.Parse( groups[ 3 ].Value, CultureInfo.InvariantCulture ) * 24 * 60 * 60;
 
             if( groups[ 4 ].Success )
-                seconds += double.Parse( groups[ 4 ].Value ) * 60 * 60;
+                seconds += double.Parse( groups[ 4 ].Value, CultureInfo.InvariantCulture ) * 60 * 60;
 
             if( groups[ 5 ].Success )
-                seconds += double.Parse( groups[ 5 ].Value );
+                seconds += double.Parse( groups[ 5 ].Value, CultureInfo.InvariantCulture );
 
             return new Interval( years, monthes, seconds );
         }
