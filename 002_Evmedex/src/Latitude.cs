@@ -1,6 +1,7 @@
 namespace Evmedex
 {
 	using System;
+    using System.Globalization;
     using System.Text.RegularExpressions;
 
     /// <summary>
@@ -72,7 +73,7 @@ namespace Evmedex
             // into the minutes.
             int second = (int) Math.Round( seconds * 10 );
 
-            return string.Format( "{0}°{1}′{2}″{3}", degree, minute, 0.1 * second, type );
+            return string.Format( "{0}°{1}′{2}″{3}", degree, minute, second / 10.0, type );
         }
 
         #endregion
@@ -102,7 +103,7 @@ namespace Evmedex
                 // form with the letter last.
                 if( match.Groups[ 6 ].Success )
                 {
-                    double seconds = double.Parse( match.Groups[ 8 ].Value ) / 3600
+                    double seconds = double.Parse( match.Groups[ 8 ].Value, CultureInfo.InvariantCulture ) / 3600
                         + int.Parse( match.Groups[ 7 ].Value ) / 60d
                         + int.Parse( match.Groups[ 6 ].Value );
                     // Only S makes the value negative. A missing letter means north.
@@ -112,7 +113,7 @@ namespace Evmedex
                 }
                 else if( match.Groups[ 1 ].Success )
                 {
-                    double seconds = double.Parse( match.Groups[ 3 ].Value ) / 3600
+                    double seconds = double.Parse( match.Groups[ 3 ].Value, CultureInfo.InvariantCulture ) / 3600
                         + int.Parse( match.Groups[ 2 ].Value ) / 60d
                         + int.Parse( match.Groups[ 1 ].Value );
                     if( match.Groups[ 4 ].Success ) { if( char.ToLower( match.Groups[ 4 ].Value[ 0 ] ) == 's' ) seconds = -seconds; }
