@@ -68,13 +68,20 @@ namespace Evmedex
                 int pageSize = 20;
                 if (match.Groups[1].Success)
                 {
-                    // int.Parse throws OverflowException for digit runs larger than int.MaxValue,
-                    // so TryParse does not always return false on bad input.
-                    pageIndex = int.Parse(match.Groups[1].Value);
+                    // Digit runs larger than int.MaxValue are rejected.
+                    if (!int.TryParse(match.Groups[1].Value, out pageIndex))
+                    {
+                        request = null;
+                        return false;
+                    }
                 }
                 if (match.Groups[2].Success)
                 {
-                    pageSize = int.Parse(match.Groups[2].Value);
+                    if (!int.TryParse(match.Groups[2].Value, out pageSize))
+                    {
+                        request = null;
+                        return false;
+                    }
                 }
                 // A page size of 0, as in "1@0", is rejected. The index has no upper limit.
                 if (pageSize > 0)
