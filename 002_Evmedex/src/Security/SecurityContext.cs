@@ -329,8 +329,9 @@ namespace Evmedex.Security
                 var ms = new MemoryStream(data);
                 ICryptoTransform ct = aes.CreateDecryptor(MakeKey(32, _MajorKey), MakeIV(16));
                 var cs = new CryptoStream(ms, ct, CryptoStreamMode.Read);
-                byte[] content = new byte[data.Length];
-                cs.Read(content, 0, content.Length);
+                var output = new MemoryStream();
+                cs.CopyTo(output);
+                byte[] content = output.ToArray();
                 ms.Close();
                 cs.Close();
                 return content;
