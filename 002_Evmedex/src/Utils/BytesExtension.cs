@@ -97,9 +97,9 @@ namespace Evmedex.Utils
         {
             int bitOffset = 0;
             byte carryForward = 0;
-            // The buffer holds 6 bits per character, rounded up. For example, 3 characters give
-            // (18+5)/8 = 2 bytes, so a trailing padded byte can appear.
-            bytes = new byte[(str.Length * 6 + 5) / 8];
+            // The buffer holds 6 bits per character, rounded down, as the encoder's padding is
+            // under 8 bits. For example, 3 characters give 18/8 = 2 bytes.
+            bytes = new byte[str.Length * 6 / 8];
             int bi = 0;
             for (int ci = 0; ci < str.Length; ci++)
             {
@@ -136,10 +136,10 @@ namespace Evmedex.Utils
                         break;
                 }
             }
-            if (bitOffset > 0)
+            if (bitOffset > 0 && bi < bytes.Length)
             {
-                // The padding bits are written out as an extra byte. The array can therefore be
-                // one byte longer than the original input.
+                // Pending bits are stored only while the buffer has room, so the encoder's padding
+                // bits never add an extra byte.
                 bytes[bi] = ((byte)(carryForward << (8 - bitOffset)));
             }
             return true;
@@ -167,9 +167,8 @@ namespace Evmedex.Utils
                 // arranged to 7 gives 1 2 3 1 2 3 1.
                 int offset = 0;
                 int len = bytes.Length;
-                // An empty input with a length above zero never advances offset, so this loop
-                // never ends.
-                while (offset < length)
+                // An empty input leaves the buffer filled with zeros.
+                while (offset < length && len > 0)
                 {
                     int j = len;
                     if (length - offset < j)
