@@ -67,7 +67,7 @@ namespace Evmedex.Utils
         public static short ReadInt16(this Stream stream)
         {
             byte[] buf = new byte[2];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToInt16(buf, 0);
         }
 
@@ -111,7 +111,7 @@ namespace Evmedex.Utils
         public static ushort ReadUInt16(this Stream stream)
         {
             byte[] buf = new byte[2];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToUInt16(buf, 0);
         }
 
@@ -151,7 +151,7 @@ namespace Evmedex.Utils
         public static int ReadInt32(this Stream stream)
         {
             var buf = new byte[4];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToInt32(buf, 0);
         }
 
@@ -194,7 +194,7 @@ namespace Evmedex.Utils
         public static long ReadInt64(this Stream stream)
         {
             var buf = new byte[8];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToInt64(buf, 0);
         }
 
@@ -237,7 +237,7 @@ namespace Evmedex.Utils
         public static uint ReadUInt32(this Stream stream)
         {
             var buf = new byte[4];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToUInt32(buf, 0);
         }
 
@@ -277,7 +277,7 @@ namespace Evmedex.Utils
         public static ulong ReadUInt64(this Stream stream)
         {
             var buf = new byte[8];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToUInt64(buf, 0);
         }
 
@@ -317,7 +317,7 @@ namespace Evmedex.Utils
         public static float ReadFloat(this Stream stream)
         {
             var buf = new byte[4];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToSingle(buf, 0);
         }
 
@@ -357,7 +357,7 @@ namespace Evmedex.Utils
         public static double ReadDouble(this Stream stream)
         {
             var buf = new byte[8];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToDouble(buf, 0);
         }
 
@@ -469,7 +469,7 @@ namespace Evmedex.Utils
                 return null;
             }
             var buf = new byte[length];
-            stream.Read(buf, 0, length);
+            stream.ReadExactly(buf, 0, length);
             return Encoding.UTF8.GetString(buf);
         }
 
@@ -480,7 +480,7 @@ namespace Evmedex.Utils
         public static string ReadString(this Stream stream, int fixedLength)
         {
             var buf = new byte[fixedLength];
-            stream.Read(buf, 0, fixedLength);
+            stream.ReadExactly(buf, 0, fixedLength);
             int length;
             for (length = 0; length < fixedLength; length++)
             {
@@ -510,7 +510,7 @@ namespace Evmedex.Utils
                 return;
             }
             var buf = Encoding.UTF8.GetBytes(s);
-            Write(stream, (short)buf.Length);
+            Write(stream, checked((short)buf.Length));
             stream.Write(buf, 0, buf.Length);
             return;
         }
@@ -565,7 +565,7 @@ namespace Evmedex.Utils
                 return null;
             }
             var buf = new byte[length];
-            stream.Read(buf, 0, length);
+            stream.ReadExactly(buf, 0, length);
             return buf;
         }
 
@@ -579,7 +579,7 @@ namespace Evmedex.Utils
                 Write(stream, (short)-1);
                 return;
             }
-            var length = (short)bytes.Length;
+            var length = checked((short)bytes.Length);
             Write(stream, length);
             if (length > 0)
             {
@@ -598,7 +598,7 @@ namespace Evmedex.Utils
         public static bool ReadBool(this Stream stream)
         {
             var buf = new byte[1];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return BitConverter.ToBoolean(buf, 0);
         }
 
@@ -647,7 +647,7 @@ namespace Evmedex.Utils
         public static DateTime ReadDateTime(this Stream stream)
         {
             var buf = new byte[8];
-            stream.Read(buf, 0, buf.Length);
+            stream.ReadExactly(buf, 0, buf.Length);
             return DateTime.FromOADate(BitConverter.ToDouble(buf, 0));
         }
 
@@ -730,7 +730,7 @@ namespace Evmedex.Utils
         public static async Task<byte> ReadInt8Async(this Stream stream)
         {
             var buf = new byte[1];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return buf[0];
         }
 
@@ -776,7 +776,7 @@ namespace Evmedex.Utils
         public static async Task<short> ReadInt16Async(this Stream stream)
         {
             byte[] buf = new byte[2];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToInt16(buf, 0);
         }
 
@@ -819,7 +819,7 @@ namespace Evmedex.Utils
         public static async Task<ushort> ReadUInt16Async(this Stream stream)
         {
             byte[] buf = new byte[2];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToUInt16(buf, 0);
         }
 
@@ -862,7 +862,7 @@ namespace Evmedex.Utils
         public static async Task<int> ReadInt32Async(this Stream stream)
         {
             var buf = new byte[4];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToInt32(buf, 0);
         }
 
@@ -908,7 +908,7 @@ namespace Evmedex.Utils
         public static async Task<long> ReadInt64Async(this Stream stream)
         {
             var buf = new byte[8];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToInt64(buf, 0);
         }
 
@@ -948,7 +948,7 @@ namespace Evmedex.Utils
         public static async Task<uint> ReadUInt32Async(this Stream stream)
         {
             var buf = new byte[4];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToUInt32(buf, 0);
         }
 
@@ -988,7 +988,7 @@ namespace Evmedex.Utils
         public static async Task<ulong> ReadUInt64Async(this Stream stream)
         {
             var buf = new byte[8];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToUInt64(buf, 0);
         }
 
@@ -1028,7 +1028,7 @@ namespace Evmedex.Utils
         public static async Task<float> ReadFloatAsync(this Stream stream)
         {
             var buf = new byte[4];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToSingle(buf, 0);
         }
 
@@ -1068,7 +1068,7 @@ namespace Evmedex.Utils
         public static async Task<double> ReadDoubleAsync(this Stream stream)
         {
             var buf = new byte[8];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToDouble(buf, 0);
         }
 
@@ -1172,7 +1172,7 @@ namespace Evmedex.Utils
                 return null;
             }
             var buf = new byte[length];
-            await stream.ReadAsync(buf, 0, length);
+            await stream.ReadExactlyAsync(buf, 0, length);
             return Encoding.UTF8.GetString(buf);
         }
 
@@ -1182,7 +1182,7 @@ namespace Evmedex.Utils
         public static async Task<string> ReadStringAsync(this Stream stream, int fixedLength)
         {
             var buf = new byte[fixedLength];
-            await stream.ReadAsync(buf, 0, fixedLength);
+            await stream.ReadExactlyAsync(buf, 0, fixedLength);
             int length;
             for (length = 0; length < fixedLength; length++)
             {
@@ -1209,7 +1209,7 @@ namespace Evmedex.Utils
                 return;
             }
             var buf = Encoding.UTF8.GetBytes(s);
-            await WriteAsync(stream, (short)buf.Length);
+            await WriteAsync(stream, checked((short)buf.Length));
             await stream.WriteAsync(buf, 0, buf.Length);
             return;
         }
@@ -1259,7 +1259,7 @@ namespace Evmedex.Utils
                 return null;
             }
             var buf = new byte[length];
-            await stream.ReadAsync(buf, 0, length);
+            await stream.ReadExactlyAsync(buf, 0, length);
             return buf;
         }
 
@@ -1273,7 +1273,7 @@ namespace Evmedex.Utils
                 await WriteAsync(stream, (short)-1);
                 return;
             }
-            var length = (short)bytes.Length;
+            var length = checked((short)bytes.Length);
             await WriteAsync(stream, length);
             if (length > 0)
             {
@@ -1292,7 +1292,7 @@ namespace Evmedex.Utils
         public static async Task<bool> ReadBoolAsync(this Stream stream)
         {
             var buf = new byte[1];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return BitConverter.ToBoolean(buf, 0);
         }
 
@@ -1336,7 +1336,7 @@ namespace Evmedex.Utils
         public static async Task<DateTime> ReadDateTimeAsync(this Stream stream)
         {
             var buf = new byte[8];
-            await stream.ReadAsync(buf, 0, buf.Length);
+            await stream.ReadExactlyAsync(buf, 0, buf.Length);
             return DateTime.FromOADate(BitConverter.ToDouble(buf, 0));
         }
 
@@ -1450,7 +1450,7 @@ namespace Evmedex.Utils
             /// </summary>
             public override object Strip(object source)
             {
-                return (Int32)source;
+                return Convert.ToInt32(source);
             }
 
             public override object OnLoad(Stream stream)
@@ -1465,12 +1465,12 @@ namespace Evmedex.Utils
 
             public override void OnSave(Stream stream, object obj)
             {
-                stream.Write((Int32)obj);
+                stream.Write(Convert.ToInt32(obj));
             }
 
             public override async Task OnSaveAsync(Stream stream, object obj)
             {
-                await stream.WriteAsync((Int32)obj);
+                await stream.WriteAsync(Convert.ToInt32(obj));
             }
         }
 
@@ -1846,7 +1846,7 @@ namespace Evmedex.Utils
                 var buf = new byte[length];
                 if (length > 0)
                 {
-                    stream.Read(buf, 0, length);
+                    stream.ReadExactly(buf, 0, length);
                 }
                 return buf;
             }
@@ -1857,7 +1857,7 @@ namespace Evmedex.Utils
                 var buf = new byte[length];
                 if (length > 0)
                 {
-                    await stream.ReadAsync(buf, 0, length);
+                    await stream.ReadExactlyAsync(buf, 0, length);
                 }
                 return buf;
             }
@@ -1865,8 +1865,8 @@ namespace Evmedex.Utils
             public override void OnSave(Stream stream, object obj)
             {
                 var bytes = (byte[])obj;
-                var length = bytes.Length;
-                stream.Write((short)length);
+                var length = bytes?.Length ?? 0;
+                stream.Write(checked((short)length));
                 if (length > 0)
                 {
                     stream.Write(bytes, 0, length);
@@ -1876,8 +1876,8 @@ namespace Evmedex.Utils
             public override async Task OnSaveAsync(Stream stream, object obj)
             {
                 var bytes = (byte[])obj;
-                var length = bytes.Length;
-                await stream.WriteAsync((short)length);
+                var length = bytes?.Length ?? 0;
+                await stream.WriteAsync(checked((short)length));
                 if (length > 0)
                 {
                     await stream.WriteAsync(bytes, 0, length);
@@ -2056,49 +2056,55 @@ namespace Evmedex.Utils
                     }
                 }
 
-                if (_ObjectSerializers.ContainsKey(objType))
+                lock (_ObjectSerializers)
                 {
-                    serializer = _ObjectSerializers[objType];
-                    return true;
-                }
-
-                // Private fields are included, so compiler-generated backing fields of
-                // auto-properties are stored too. The stream layout follows the order this call
-                // returns the fields. Writer and reader must therefore use the same type
-                // definition; adding, removing or reordering fields changes the format.
-                var fields = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.SetField | BindingFlags.GetField);
-                var serializers = new FieldSerializer[fields.Length];
-                var failFields = new List<FieldInfo>();
-                for (int i = 0; i < fields.Length; i++)
-                {
-                    var f = fields[i];
-                    var ft = f.FieldType;
-                    // Nested class and struct fields recurse here and are inlined field by field.
-                    // No type marker or length is written for them.
-                    if (TryBuild(ft, out var fieldSerializer))
+                    if (_ObjectSerializers.ContainsKey(objType))
                     {
-                        serializers[i] = new FieldSerializer
+                        serializer = _ObjectSerializers[objType];
+                        return true;
+                    }
+
+                    // Private fields are included, so compiler-generated backing fields of
+                    // auto-properties are stored too. The stream layout follows the order this call
+                    // returns the fields. Writer and reader must therefore use the same type
+                    // definition; adding, removing or reordering fields changes the format.
+                    var fields = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.SetField | BindingFlags.GetField);
+                    var serializers = new FieldSerializer[fields.Length];
+                    var failFields = new List<FieldInfo>();
+                    var built = new ObjectSerializer(objType, serializers);
+                    _ObjectSerializers[objType] = built;
+                    for (int i = 0; i < fields.Length; i++)
+                    {
+                        var f = fields[i];
+                        var ft = f.FieldType;
+                        // Nested class and struct fields recurse here and are inlined field by field.
+                        // No type marker or length is written for them.
+                        if (TryBuild(ft, out var fieldSerializer))
                         {
-                            Field = f,
-                            Serializer = fieldSerializer
-                        };
+                            serializers[i] = new FieldSerializer
+                            {
+                                Field = f,
+                                Serializer = fieldSerializer
+                            };
+                        }
+                        else
+                        {
+                            // Failures are collected rather than stopping at the first one. Any entry
+                            // here leaves the result false, and no serializer is built for the type.
+                            failFields.Add(f);
+                        }
+                    }
+                    _ObjectSerializers.Remove(objType);
+                    if (failFields.Count == 0)
+                    {
+                        serializer = built;
+                        return true;
                     }
                     else
                     {
-                        // Failures are collected rather than stopping at the first one. Any entry
-                        // here leaves the result false, and no serializer is built for the type.
-                        failFields.Add(f);
+                        serializer = null;
+                        return false;
                     }
-                }
-                if (failFields.Count == 0)
-                {
-                    serializer = new ObjectSerializer(objType, serializers);
-                    return true;
-                }
-                else
-                {
-                    serializer = null;
-                    return false;
                 }
             }
 
