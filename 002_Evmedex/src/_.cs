@@ -72,11 +72,11 @@ namespace Evmedex
         public bool Contains( DateTime dateTime ) => dateTime >= this.Begin && dateTime < this.End;
 
         /// <summary>
-        /// 获取一个值，指示指定的时间范围的端点是否包含于当前时间范围中。
+        /// 获取一个值，指示指定的时间范围是否与当前时间范围重叠。
         /// </summary>
         /// <param name="range">一个时间范围。</param>
-        /// <returns>如果参数表示的时间范围的起始或结束时间包含于当前时间范围则为 true，否则为 false。</returns>
-        public bool Overlaps( DateTimeRange range ) => this.Contains( range.Begin ) || this.Contains( range.End );
+        /// <returns>如果两个时间范围有共同的时间部分则为 true，否则为 false。</returns>
+        public bool Overlaps( DateTimeRange range ) => range.Begin < this.End && this.Begin < range.End;
 
         /// <summary>
         /// 比较两个时间范围的关系。
