@@ -64,7 +64,7 @@ namespace Evmedex
         {
             if( this.IsSuccess ) return source;
             if( source.IsSuccess ) return this;
-            return Failure( new AggregateException( this.Exception, source.Exception ) );
+            return new AmicableResult( -1, new[] { this.Exception, source.Exception }.Where( e => e != null ).ToArray() );
         }
 
         public static readonly AmicableResult Default = new AmicableResult( 0, (Exception) null );
