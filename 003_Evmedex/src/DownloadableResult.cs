@@ -208,7 +208,7 @@ public sealed class DownloadableResult
         }
         return "";
     }
-    public static readonly string DefaultContentType = "application/oct-stream";
+    public static readonly string DefaultContentType = "application/octet-stream";
     /// <summary>
     /// Accepts the extension with or without a leading dot, in any case. Empty or unknown
     /// extensions fall back to DefaultContentType.
