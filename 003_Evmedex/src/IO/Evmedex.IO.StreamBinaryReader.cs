@@ -53,7 +53,7 @@ namespace Evmedex.IO
             // A negative length throws OverflowException at the allocation, before anything is
             // read.
             var bytes = new byte[length];
-            _Stream.Read(bytes, 0, length);
+            _Stream.ReadExactly(bytes, 0, length);
             return bytes;
         }
         public async Task<byte[]> ReadBytesAsync()
@@ -63,7 +63,7 @@ namespace Evmedex.IO
         public async Task<byte[]> ReadBytesAsync(int length)
         {
             var bytes = new byte[length];
-            await _Stream.ReadAsync(bytes, 0, length);
+            await _Stream.ReadExactlyAsync(bytes, 0, length);
             return bytes;
         }
         public bool ReadBool()
