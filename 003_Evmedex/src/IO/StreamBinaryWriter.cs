@@ -15,7 +15,7 @@ public sealed class StreamBinaryWriter(Stream stream) : IBinaryWriter
     /// </summary>
     /// <param name="fileName"></param>
     public StreamBinaryWriter(string fileName)
-   : this(File.OpenWrite(fileName)) { }
+   : this(new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None)) { }
     /// <summary>
     /// Narrowed to int, so positions are only exact for streams under 2 GiB.
     /// </summary>
