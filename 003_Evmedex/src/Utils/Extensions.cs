@@ -102,9 +102,9 @@ public static partial class Extensions
     {
         var state = 0;
         byte b0 = 0;
-        // A string of n characters holds 6n bits. The buffer is sized to ceil(6n/8) bytes, so 4
-        // characters give (24+5)/8 = 3 bytes.
-        bytes = new byte[(str.Length * 6 + 5) / 8];
+        // A string of n characters holds 6n bits. The buffer is sized to floor(6n/8) bytes, so 4
+        // characters give 24/8 = 3 bytes.
+        bytes = new byte[str.Length * 6 / 8];
         var i = 0;
         foreach ( var c in str )
         {
@@ -165,7 +165,7 @@ public static partial class Extensions
         {
             var i = 0;
             var readLength = bytes.Length;
-            while ( i < length )
+            while ( i < length && readLength > 0 )
             {
                 var count = readLength;
                 // The last copy is clipped to the space remaining, so the final repetition may be
@@ -1928,30 +1928,32 @@ public static partial class Extensions
         public override object OnLoad(Stream stream)
         {
             var length = stream.ReadInt16();
+            if ( length < 0 ) return null;
             var bytes = new byte[length];
-            if ( length > 0 ) stream.Read(bytes, 0, length);
+            if ( length > 0 ) stream.ReadExactly(bytes, 0, length);
             return bytes;
         }
         public override async Task<object> OnLoadAsync(Stream stream)
         {
-            // The length prefix is the same 16-bit count that OnSave writes. Unlike ReadBytes, a
-            // value of -1 is not treated as null here.
+            // The length prefix is the same 16-bit count that OnSave writes. As in ReadBytes, a
+            // value of -1 is treated as null here.
             var length = stream.ReadInt16();
+            if ( length < 0 ) return null;
             var bytes = new byte[length];
-            if ( length > 0 ) await stream.ReadAsync(bytes, 0, length);
+            if ( length > 0 ) await stream.ReadExactlyAsync(bytes, 0, length);
             return bytes;
         }
         public override void OnSave(Stream stream, object obj)
         {
             var bytes = (byte[])obj;
-            var length = bytes.Length;
+            var length = bytes?.Length ?? -1;
             stream.Write((short)length);
             if ( length > 0 ) stream.Write(bytes, 0, length);
         }
         public override async Task OnSaveAsync(Stream stream, object obj)
         {
             var bytes = (byte[])obj;
-            var length = bytes.Length;
+            var length = bytes?.Length ?? -1;
             await stream.WriteAsync((short)length);
             if ( length > 0 ) await stream.WriteAsync(bytes, 0, length);
         }
@@ -2067,6 +2069,9 @@ public static partial class Extensions
                 return false;
             }
             // 2-构造器
+            // Holds only the types being built on this thread, so a field of a type's own type
+            // gets the serializer under construction instead of recursing without end.
+            _ObjectSerializers ??= new Dictionary<Type, ObjectSerializer>();
             if ( _ObjectSerializers.TryGetValue(objType, out var obj) )
             {
                 serializer = obj;
@@ -2075,6 +2080,8 @@ public static partial class Extensions
             // 3-生成构造器
             var fields = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField | BindingFlags.SetField);
             var serializers = new FieldSerializer[fields.Length];
+            var built = new ObjectSerializer(objType, serializers);
+            _ObjectSerializers[objType] = built;
             var unrecognizedFields = new List<FieldInfo>();
             for ( var i = 0; i < fields.Length; i++ )
             {
@@ -2085,9 +2092,10 @@ public static partial class Extensions
                     serializers[i] = new FieldSerializer { Field = field, Serializer = result };
                 else unrecognizedFields.Add(field);
             }
+            _ObjectSerializers.Remove(objType);
             if ( unrecognizedFields.Count == 0 )
             {
-                serializer = new ObjectSerializer(objType, serializers);
+                serializer = built;
                 return true;
             }
             serializer = null;
@@ -2126,7 +2134,8 @@ public static partial class Extensions
             { typeof(DateTime?), new DateTimeSerializer { Nullable = true } },
             { typeof(bool?), new BooleanSerializer { Nullable = true } }
         };
-        private static readonly Dictionary<Type, ObjectSerializer> _ObjectSerializers = new Dictionary<Type, ObjectSerializer>();
+        [ThreadStatic]
+        private static Dictionary<Type, ObjectSerializer> _ObjectSerializers;
         #endregion
     }
     /// <inheritdoc />
