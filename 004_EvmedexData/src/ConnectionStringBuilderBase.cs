@@ -65,7 +65,7 @@ public abstract class ConnectionStringBuilderBase {
         // Every unparsable entry is collected before throwing, so the message lists them all at
         // once.
         return sb.Count > 0
-            ? throw new ArgumentException("无效的连接串：[" + connectionString + "],错误提示：" + String.Join("\r\n", sb), nameof(connectionString))
+            ? throw new ArgumentException("无效的连接串,错误提示：" + String.Join("\r\n", sb), nameof(connectionString))
             : builder.Build();
     }
 
