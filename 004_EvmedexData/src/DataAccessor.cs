@@ -366,7 +366,7 @@ internal sealed class DecimalAccessor : DataAccessor
 
         if (type == typeof(double))
         {
-            return reader.GetDouble(index);
+            return (decimal)reader.GetDouble(index);
         }
 
         return (decimal)reader.GetValue(index);
