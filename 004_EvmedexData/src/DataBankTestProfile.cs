@@ -125,9 +125,9 @@ internal sealed class InternalConnectionInfoBuilder : ConnectionStringBuilderBas
         if(String.IsNullOrEmpty(_ConnectionInfo.User())) {
             throw new InvalidOperationException("设置用户密码前应先设置数据用户名。");
         }
-        // The given text goes through Resolve, which for the cipher type decrypts it; the stored
-        // string is the given text.
-        _ConnectionInfo.AddStringPart(CheckKey(ConnectionInfoPartKeys.Password), password);
+        // The given text goes through TryBuild, which for the cipher type encrypts it; the stored
+        // object value is the given text.
+        _ConnectionInfo.AddObjectPart(CheckKey(ConnectionInfoPartKeys.Password), password);
         return this;
     }
 
