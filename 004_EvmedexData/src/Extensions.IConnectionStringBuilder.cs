@@ -48,14 +48,13 @@ public static partial class Extensions
 		{
 			exceptions.Add(new InvalidOperationException(@"无效的连接信息键名：" + string.Join(",", requireds.Select(r => r.Layout.Key))));
 		}
-		// All problems are collected and raised together, wrapped in an ArgumentException that
-		// carries the input text.
+		// All problems are collected and raised together, wrapped in an ArgumentException.
 		if (exceptions.Count > 0)
 		{
 			var inner = exceptions.Count == 1
 				? exceptions[0]
 				: new AggregateException(exceptions);
-			throw new ArgumentException(@"无效的统一连接串：[" + value + "]",
+			throw new ArgumentException(@"无效的统一连接串。",
 				nameof(value),
 				inner);
 		}
