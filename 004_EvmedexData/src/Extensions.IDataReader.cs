@@ -270,8 +270,9 @@ public static partial class Extensions
 				ms.Write(buffer, 0, n);
 				offset += n;
 			}
-			// The stream is handed over with its position at the end, and it is disposed once the
+			// The stream is handed over with its position at the start, and it is disposed once the
 			// converter returns.
+			ms.Position = 0;
 			return converter(ms);
 		}
 		return default;
