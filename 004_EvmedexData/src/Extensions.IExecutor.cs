@@ -15,12 +15,12 @@ public static partial class Extensions
 			: executor.AddBlobParameter(value, 0, value.Length);
 
 	/// <summary>
-	/// The non-null branch does not pass name, so the blob is added without it.
+	/// A null array becomes a null parameter; otherwise the bytes are added under name.
 	/// </summary>
 	public static IExecutor AddBlobParameter(this IExecutor executor, string name, byte[]? value)
 		=> value is null
 			? executor.AddNullParameter(name)
-			: executor.AddBlobParameter(value, 0, value.Length);
+			: executor.AddBlobParameter(name, value, 0, value.Length);
 
 	public static IExecutor AddArrayParameter<T>(this IExecutor executor, T[]? value)
 		=> value is null
@@ -103,39 +103,38 @@ public static partial class Extensions
 			}
 			else if (type.IsGenericType)
 			{
-				// The Nullable<T> branches add unnamed parameters, unlike the named branches
-				// above.
+				// The Nullable<T> branches add named parameters, like the branches above.
 				if (!type.IsGenericTypeDefinition
 					&& type.GetGenericTypeDefinition() == typeof(Nullable<>))
 				{
 					var subType = type.GetGenericArguments()[0];
 					if (subType == typeof(int))
 					{
-						executor.AddParameter((int?)property.GetValue(value, null));
+						executor.AddParameter(name, (int?)property.GetValue(value, null));
 					}
 					else if (subType == typeof(double))
 					{
-						executor.AddParameter((double?)property.GetValue(value, null));
+						executor.AddParameter(name, (double?)property.GetValue(value, null));
 					}
 					else if (subType == typeof(long))
 					{
-						executor.AddParameter((long?)property.GetValue(value, null));
+						executor.AddParameter(name, (long?)property.GetValue(value, null));
 					}
 					else if (subType == typeof(DateTime))
 					{
-						executor.AddParameter((DateTime?)property.GetValue(value, null));
+						executor.AddParameter(name, (DateTime?)property.GetValue(value, null));
 					}
 					else if (subType == typeof(bool))
 					{
-						executor.AddParameter((bool?)property.GetValue(value, null));
+						executor.AddParameter(name, (bool?)property.GetValue(value, null));
 					}
 					else if (subType == typeof(float))
 					{
-						executor.AddParameter((float?)property.GetValue(value, null));
+						executor.AddParameter(name, (float?)property.GetValue(value, null));
 					}
 					else if (subType == typeof(decimal))
 					{
-						executor.AddParameter((decimal?)property.GetValue(value, null));
+						executor.AddParameter(name, (decimal?)property.GetValue(value, null));
 					}
 					else
 					{
