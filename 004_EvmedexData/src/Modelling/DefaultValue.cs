@@ -109,7 +109,7 @@ public class CastExpressionDefaultValue : DefaultValue
 	public DataType CastType { get; }
 
 	/// <inheritdoc/>
-	public override string BuildConstraint() => $"CAST({Default.BuildConstraint()} AS {CastType.Name})";
+	public override string BuildConstraint() => $"CAST({Source.Value} AS {CastType.Name})";
 }
 
 /// <summary>
