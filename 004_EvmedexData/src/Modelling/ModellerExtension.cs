@@ -118,19 +118,20 @@ public static partial class ModellerExtension
             if (!tableFkInfos.TryGet(table.Schema.Name, tableName, out var fkInfos))
                 continue;
 
-            // Only the first foreign key of each table becomes a relation.
-            var fkInfo = fkInfos.First();
+            // Each foreign key of the table becomes a relation.
+            foreach (var fkInfo in fkInfos)
+            {
+                // The relation is added only when both ends are in the model.
+                if (!(databaseDefinition.TryFind(fkInfo.SchemaName, fkInfo.TableName, out var table1)
+                    && databaseDefinition.TryFind(fkInfo.RefSchemaName, fkInfo.RefTableName, out var table2)))
+                    continue;
 
-            // The relation is added only when both ends are in the model.
-            if (!(databaseDefinition.TryFind(fkInfo.SchemaName, fkInfo.TableName, out var table1)
-                && databaseDefinition.TryFind(fkInfo.RefSchemaName, fkInfo.RefTableName, out var table2)))
-                continue;
-
-            var cols1 = table1.Columns.ToDictionary(c => c.Index);
-            ColumnDefinition[] keyCols = [.. fkInfo.KeyColumns.Select(i => cols1[i])];
-            var cols2 = table2.Columns.ToDictionary(c => c.Index);
-            ColumnDefinition[] refCols = [.. fkInfo.RefKeyColumns.Select(i => cols2[i])];
-            table1.Relations.Add(fkInfo.Name, fkInfo.Name, keyCols, refCols, fkInfo.Comment);
+                var cols1 = table1.Columns.ToDictionary(c => c.Index);
+                ColumnDefinition[] keyCols = [.. fkInfo.KeyColumns.Select(i => cols1[i])];
+                var cols2 = table2.Columns.ToDictionary(c => c.Index);
+                ColumnDefinition[] refCols = [.. fkInfo.RefKeyColumns.Select(i => cols2[i])];
+                table1.Relations.Add(fkInfo.Name, fkInfo.Name, keyCols, refCols, fkInfo.Comment);
+            }
         }
 
         // Views are handled last, after tables and relations.
