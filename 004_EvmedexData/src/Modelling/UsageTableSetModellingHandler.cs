@@ -164,8 +164,8 @@ internal sealed class UsageTableSetModellingHandler : TableModellingHandler, IUs
 
         virtualTable = null;
 
-        // The lookup key is "schema.table".
-        string substableName = $"{context.CurrentSchema.Name}.{context.CurrentTableName}";
+        // The lookup key is the bare table name, matching how records are stored.
+        string substableName = context.CurrentTableName;
         // 检查是否匹配任何子表记录
         if (_SubtableRecords.ContainsKey(substableName))
         {
