@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Text;
 using Evmedex.Collections;
 
@@ -1004,10 +1005,13 @@ internal sealed class SelectLiteral<T> : SelectExpression where T : unmanaged
 
     /// <summary>
     /// Only DateTime can match here, because of the unmanaged constraint; it is quoted without
-    /// escaping. Other values use their current-culture ToString.
+    /// escaping. Values are formatted with the invariant culture.
     /// </summary>
     private string ContentToString()
-        => typeof(T) is Type t && (t == typeof(string) || t == typeof(DateTime)) ? '\'' + Content.ToString() + '\'' : Content.ToString();
+        => typeof(T) is Type t && (t == typeof(string) || t == typeof(DateTime)) ? '\'' + FormatContent() + '\'' : FormatContent();
+
+    private string FormatContent()
+        => Content is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) : Convert.ToString(Content, CultureInfo.InvariantCulture);
 
     protected override bool DoEquals(SelectExpression other)
     {
