@@ -59,7 +59,7 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
     /// <inheritdoc />
     protected override bool DoEquals(SelectExpression other)
     {
-        // Header and footer compare ignoring case, while their hashes below are case-sensitive.
+        // Header and footer compare ignoring case, as do their hashes below.
         return other is SelectDecoration d 
             && string.Equals(Header, d.Header, StringComparison.OrdinalIgnoreCase) 
             && Equals(Body, d.Body)
@@ -71,9 +71,9 @@ internal sealed class SelectDecoration(string header, SelectExpression body, str
     {
         // An empty or null header or footer adds nothing to the hash, matching Build, which writes
         // nothing for either.
-        if (!string.IsNullOrEmpty(Header)) @base ^= Header.GetHashCode();
+        if (!string.IsNullOrEmpty(Header)) @base ^= StringComparer.OrdinalIgnoreCase.GetHashCode(Header);
         if(Body is not null) @base ^= Body.GetHashCode();
-        if (!string.IsNullOrEmpty(Footer)) @base ^= Footer.GetHashCode();
+        if (!string.IsNullOrEmpty(Footer)) @base ^= StringComparer.OrdinalIgnoreCase.GetHashCode(Footer);
         return @base;
     }
 
