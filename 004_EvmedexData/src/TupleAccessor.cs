@@ -170,8 +170,8 @@ internal sealed class TupleAccessor : DataAccessor {
                 // IComparable<T>.CompareTo.
                 var compareAttr   = MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Final | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot;
                 var ilGen         = tb.DefineMethod(compareMethodName, compareAttr, typeof(int), [tb]).GetILGenerator();
-                // Declaration order matters: locals 0 and 2 are later addressed as Stloc_0,
-                // Ldloc_0, Stloc_2 and Ldloc_2 rather than through these builders.
+                // Declaration order matters: local 0 is later addressed as Stloc_0 and Ldloc_0
+                // rather than through its builder.
                 var localResult   = ilGen.DeclareLocal(typeof(int));
                 var localIsNull   = ilGen.DeclareLocal(typeof(bool));
                 var labelIsNull   = ilGen.DefineLabel();
@@ -196,8 +196,8 @@ internal sealed class TupleAccessor : DataAccessor {
                 ilGen.Emit(OpCodes.Ldloc, localIsNull);
                 ilGen.Emit(OpCodes.Brfalse_S, labelIsNull);
                 ilGen.Emit(OpCodes.Ldc_I4_1);
-                ilGen.Emit(OpCodes.Stloc_2);
-                ilGen.Emit(OpCodes.Br_S, labelIsNotZero);
+                ilGen.Emit(OpCodes.Stloc_0);
+                ilGen.Emit(OpCodes.Br, labelIsNotZero);
                 ilGen.MarkLabel(labelIsNull);
                 // Fields compare in order and the loop stops at the first result that is not zero;
                 // when all are equal the last result, 0, is returned.
@@ -215,7 +215,7 @@ internal sealed class TupleAccessor : DataAccessor {
                     }
                     else {
                         ilGen.Emit(OpCodes.Stloc, localItems[item.Index]!);
-                        ilGen.Emit(OpCodes.Ldloc, localItems[item.Index]!);
+                        ilGen.Emit(OpCodes.Ldloca, localItems[item.Index]!);
                         ilGen.Emit(OpCodes.Ldarg_1);
                         ilGen.Emit(OpCodes.Callvirt, props[item.Index].GetMethod!);
                         ilGen.Emit(OpCodes.Call, cmpMethod);
@@ -226,13 +226,13 @@ internal sealed class TupleAccessor : DataAccessor {
                     ilGen.Emit(OpCodes.Ceq);
                     ilGen.Emit(OpCodes.Stloc, localResults[item.Index]!);
                     ilGen.Emit(OpCodes.Ldloc, localResults[item.Index]!);
-                    ilGen.Emit(OpCodes.Brfalse_S, labelResults);
+                    ilGen.Emit(OpCodes.Brfalse, labelResults);
                 }
                 ilGen.MarkLabel(labelResults);
                 ilGen.Emit(OpCodes.Ldloc_0);
-                ilGen.Emit(OpCodes.Stloc_2);
+                ilGen.Emit(OpCodes.Stloc_0);
                 ilGen.MarkLabel(labelIsNotZero);
-                ilGen.Emit(OpCodes.Ldloc_2);
+                ilGen.Emit(OpCodes.Ldloc_0);
                 ilGen.Emit(OpCodes.Ret);
 
                 // The type is finished here; only the created type can be instantiated and
