@@ -405,7 +405,9 @@ internal sealed class DamengColumnDataType : ColumnDataType
             return AmicableResult<ColumnDataType>.From(DOUBLE(GetGroupValue(doubleMatch, 1), isNullable));
 
         if (DecimalPattern.Match(dataType) is Match { Success: true } decimalMatch)
-            return AmicableResult<ColumnDataType>.From(DECIMAL(GetGroupValue(decimalMatch, 1)!.Value, GetGroupValue(decimalMatch, 2) ?? 0, isNullable));
+            return GetGroupValue(decimalMatch, 1) is int decimalSize
+                ? AmicableResult<ColumnDataType>.From(DECIMAL(decimalSize, GetGroupValue(decimalMatch, 2) ?? 0, isNullable))
+                : AmicableResult<ColumnDataType>.Failure(new ArgumentException("无效的数据类型：" + dataType, nameof(dataType)));
 
         if (DatePattern.Match(dataType) is Match { Success: true })
             return AmicableResult<ColumnDataType>.From(DATE(isNullable));
