@@ -222,17 +222,17 @@ internal sealed class DB2ColumnDataType : ColumnDataType
         RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
 
     /// <summary>
-    /// Digits only, with no whitespace allowed around the comma. "DECIMAL(10,2)" and "DECIMAL (
-    /// 10,2 )" match, but "DECIMAL (10, 2)" does not, and falls through to a failure.
+    /// Digits only, with optional whitespace around the comma. "DECIMAL(10,2)", "DECIMAL (
+    /// 10,2 )" and "DECIMAL (10, 2)" all match.
     /// </summary>
     private static readonly Regex DECIMALPattern = new((
         @"^DECIMAL\s*"
-        + @"\(\s*(\d+)\,(\d+)\s*\)$"),
+        + @"\(\s*(\d+)\s*\,\s*(\d+)\s*\)$"),
         RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
 
     private static readonly Regex NUMERICPattern = new((
         @"^NUMERIC\s*"
-        + @"\(\s*(\d+)\,(\d+)\s*\)$"),
+        + @"\(\s*(\d+)\s*\,\s*(\d+)\s*\)$"),
         RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
 
     private static readonly Regex VARCHARPattern = new((
