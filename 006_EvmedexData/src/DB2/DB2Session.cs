@@ -229,7 +229,7 @@ namespace Evmedex.Data.DB2 {
         /// until disposed. After Dispose this does nothing.
         /// </summary>
         public void Commit() {
-            if(_Connection != null) {
+            if(_Connection != null && _Connection.State == ConnectionState.Open) {
                 _Transaction?.Commit();
                 // The transaction is started even when there was none to commit.
                 _Transaction = _Connection.BeginTransaction();
@@ -237,7 +237,7 @@ namespace Evmedex.Data.DB2 {
             }
         }
         public async Task CommitAsync(CancellationToken token) {
-            if(_Connection != null) {
+            if(_Connection != null && _Connection.State == ConnectionState.Open) {
                 if(_Transaction != null) {
                     await _Transaction.CommitAsync(token);
                 }
@@ -341,12 +341,13 @@ namespace Evmedex.Data.DB2 {
         /// _Connection is null.
         /// </summary>
         public void Rollback() {
+            if(_Connection.State != ConnectionState.Open) return;
             _Transaction?.Rollback();
             _Transaction = _Connection.BeginTransaction(IsolationLevel.Unspecified);
             _ParaIndex = 0;
         }
         public async Task RollbackAsync(CancellationToken token) {
-            if(_Connection != null) {
+            if(_Connection != null && _Connection.State == ConnectionState.Open) {
                 if(_Transaction != null) {
                     await _Transaction.RollbackAsync(token);
                 }
