@@ -256,8 +256,8 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;
 """;
 
 	/// <summary>
-	/// In this query, pku joins on table and column but not on constraint name. The pko and co
-	/// values therefore come from any key usage of that column in the referenced table.
+	/// In this query, pku joins on the referenced constraint and on the position each foreign-key
+	/// column refers to, so the pko and co values come from the matching referenced key column.
 	/// </summary>
 	private static readonly System.String LoadForeignKeyColumns = """
 -- 外键列
@@ -275,6 +275,8 @@ INNER JOIN information_schema.columns pkc ON pkc.table_catalog = pk.table_catalo
 INNER JOIN information_schema.key_column_usage pku ON pku.table_catalog = pk.table_catalog
 	AND pku.table_schema = pk.table_schema AND pku.table_name = pk.table_name
 	AND pku.column_name = pkc.column_name
+	AND pku.constraint_catalog = pk.constraint_catalog AND pku.constraint_schema = pk.constraint_schema
+	AND pku.constraint_name = pk.constraint_name AND pku.ordinal_position = rku.position_in_unique_constraint
 INNER JOIN information_schema.table_constraints fk ON fk.constraint_catalog = rk.constraint_catalog
 	AND fk.constraint_schema = rk.constraint_schema AND fk.constraint_name = rk.constraint_name
 INNER JOIN information_schema.columns fkc ON fkc.table_catalog = fk.table_catalog
@@ -300,6 +302,8 @@ INNER JOIN information_schema.columns pkc ON pkc.table_catalog = pk.table_catalo
 INNER JOIN information_schema.key_column_usage pku ON pku.table_catalog = pk.table_catalog
 	AND pku.table_schema = pk.table_schema AND pku.table_name = pk.table_name
 	AND pku.column_name = pkc.column_name
+	AND pku.constraint_catalog = pk.constraint_catalog AND pku.constraint_schema = pk.constraint_schema
+	AND pku.constraint_name = pk.constraint_name AND pku.ordinal_position = rku.position_in_unique_constraint
 INNER JOIN information_schema.table_constraints fk ON fk.constraint_catalog = rk.constraint_catalog
 	AND fk.constraint_schema = rk.constraint_schema AND fk.constraint_name = rk.constraint_name
 INNER JOIN information_schema.columns fkc ON fkc.table_catalog = fk.table_catalog
@@ -599,8 +603,8 @@ ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;
 		// ordinals. The referencing-table fields (fkt, columns 7 and 8) are passed together with
 		// the local column ordinals.
 		return new TableFKeyInfo(
-			reader.GetString(7), reader.GetString(8), fkName, fkps,
-			reader.GetString(10), reader.GetString(11), fks
+			reader.GetString(7), reader.GetString(8), fkName, fks,
+			reader.GetString(10), reader.GetString(11), fkps
 		);
 	}
 
