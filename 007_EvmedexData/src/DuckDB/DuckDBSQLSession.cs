@@ -181,9 +181,8 @@ namespace Evmedex.Data.DuckDB
             {
                 before?.Invoke(cmd.Parameters);
                 var value = cmd.ExecuteScalar();
-                // A null scalar returns default(T). DBNull is not null, so a SQL NULL result
-                // reaches the cast and fails for most T.
-                return value == null ? default : (T)value;
+                // A null scalar or a SQL NULL (DBNull) result returns default(T).
+                return value == null || value is DBNull ? default : (T)value;
             }
             catch (Exception ex)
             {
@@ -198,9 +197,9 @@ namespace Evmedex.Data.DuckDB
             try
             {
                 before?.Invoke(cmd.Parameters);
-                // Unlike the sync version, null is cast directly: default for reference types, and
-                // an exception for non-nullable value types.
-                return (T?)await cmd.ExecuteScalarAsync(token);
+                // Like the sync version, null and DBNull return default(T).
+                var value = await cmd.ExecuteScalarAsync(token);
+                return value == null || value is DBNull ? default : (T)value;
             }
             catch (Exception ex)
             {
@@ -640,12 +639,16 @@ namespace Evmedex.Data.DuckDB
         /// <inheritdoc />
         public void Purge()
         {
-            // VACUUM needs autocommit, so pending work is discarded and the session stays with no
-            // transaction until Commit or Rollback runs.
+            // VACUUM needs autocommit, so pending work is discarded and a writable session starts
+            // a new transaction after it runs.
             _Transaction?.Rollback();
             _Transaction = null;
             // This command is not disposed.
             CreateCommand("VACUUM").ExecuteNonQuery();
+            if (!IsReadOnly)
+            {
+                _Transaction = _Connection.BeginTransaction();
+            }
         }
 
         /// <inheritdoc />
@@ -655,6 +658,10 @@ namespace Evmedex.Data.DuckDB
             _Transaction?.Rollback();
             _Transaction = null;
             await CreateCommand("VACUUM").ExecuteNonQueryAsync(token);
+            if (!IsReadOnly)
+            {
+                _Transaction = _Connection.BeginTransaction();
+            }
         }
 
         /// <inheritdoc />
