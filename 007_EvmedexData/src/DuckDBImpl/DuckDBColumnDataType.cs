@@ -138,7 +138,7 @@ namespace Evmedex.Data.DuckDBImpl
             RegexOptions.Singleline | RegexOptions.IgnoreCase | RegexOptions.Compiled
         );
 
-        private static readonly Regex DefaultExpPattern = new Regex(@"^cast\(((?:'[a-z_][0-9_a-z]*')||(?:[a-z_][0-9_a-z]*))\s+as\s+([a-z_][0-9_a-z])\)$",
+        private static readonly Regex DefaultExpPattern = new Regex(@"^cast\(((?:'[a-z_][0-9_a-z]*')|(?:[a-z_][0-9_a-z]*))\s+as\s+([a-z_][0-9_a-z]*)\)$",
             RegexOptions.Singleline | RegexOptions.IgnoreCase | RegexOptions.Compiled
         );
 
@@ -285,11 +285,12 @@ namespace Evmedex.Data.DuckDBImpl
                     var match3 = DefaultLiteralPattern.Match(match2.Groups[1].Value);
                     if (match3.Success)
                     {
-                        defaultValue = new LiteralDefaultValue(match3.Groups[1].Value);
+                        defaultValue = new LiteralDefaultValue(match3.Value);
+                        return false;
                     }
                 }
             }
-            // Every path except the sequence branch ends here, so callers receive null and false.
+            // Every path except the sequence and literal branches ends here, so callers receive null and false.
             defaultValue = default;
             return false;
         }
