@@ -333,6 +333,7 @@ internal abstract class DuckDBMergingEngine {
             // Otherwise the query is merged directly with its optional action.
             if ( fields.Any(f => !f.TypeCompatible) ) {
                 var executor = session.NewExecutor(dataMergingEmbedingQuerySource.Query);
+                dataMergingEmbedingQuerySource.Action?.Invoke(executor);
                 return new DuckDBIntermediaryMergingEngine(executor , fields);
             }
 
