@@ -217,8 +217,8 @@ WHERE fk.table_catalog = current_catalog() AND fk.table_schema = {0} AND fk.tabl
 ORDER BY rk.constraint_catalog, rk.constraint_schema, rk.constraint_name;";
 
     /// <summary>
-    /// pkc joined with pku yields every column of the referenced table that appears in any key on
-    /// it, so the result depends on the referenced table's key usage as well as on this constraint.
+    /// pku is limited to the referenced key and matched by position_in_unique_constraint, so each
+    /// row pairs one referencing column with the referenced column it points to.
     /// </summary>
     private static readonly string LoadForeignKeyColumns = @"-- 外键列
 SELECT rk.constraint_catalog, rk.constraint_schema, rk.constraint_name
@@ -234,7 +234,9 @@ INNER JOIN information_schema.columns pkc ON pkc.table_catalog = pk.table_catalo
 	AND pkc.table_schema = pk.table_schema AND pkc.table_name = pk.table_name
 INNER JOIN information_schema.key_column_usage pku ON pku.table_catalog = pk.table_catalog
 	AND pku.table_schema = pk.table_schema AND pku.table_name = pk.table_name
-	AND pku.column_name = pkc.column_name
+	AND pku.column_name = pkc.column_name AND pku.constraint_catalog = pk.constraint_catalog
+	AND pku.constraint_schema = pk.constraint_schema AND pku.constraint_name = pk.constraint_name
+	AND pku.ordinal_position = rku.position_in_unique_constraint
 INNER JOIN information_schema.table_constraints fk ON fk.constraint_catalog = rk.constraint_catalog
 	AND fk.constraint_schema = rk.constraint_schema AND fk.constraint_name = rk.constraint_name
 INNER JOIN information_schema.columns fkc ON fkc.table_catalog = fk.table_catalog
@@ -257,7 +259,9 @@ INNER JOIN information_schema.columns pkc ON pkc.table_catalog = pk.table_catalo
 	AND pkc.table_schema = pk.table_schema AND pkc.table_name = pk.table_name
 INNER JOIN information_schema.key_column_usage pku ON pku.table_catalog = pk.table_catalog
 	AND pku.table_schema = pk.table_schema AND pku.table_name = pk.table_name
-	AND pku.column_name = pkc.column_name
+	AND pku.column_name = pkc.column_name AND pku.constraint_catalog = pk.constraint_catalog
+	AND pku.constraint_schema = pk.constraint_schema AND pku.constraint_name = pk.constraint_name
+	AND pku.ordinal_position = rku.position_in_unique_constraint
 INNER JOIN information_schema.table_constraints fk ON fk.constraint_catalog = rk.constraint_catalog
 	AND fk.constraint_schema = rk.constraint_schema AND fk.constraint_name = rk.constraint_name
 INNER JOIN information_schema.columns fkc ON fkc.table_catalog = fk.table_catalog
