@@ -112,13 +112,12 @@ namespace Evmedex.Data.DuckDBImpl
         }
 
         /// <summary>
-        /// True only when no parameter objects exist; positional NULL placeholders alone still
-        /// count as no parameters.
+        /// True only when no parameter objects and no positional placeholders exist.
         /// </summary>
         private bool NoParam
         {
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
-            get => _Parameters.Count == 0;
+            get => _Parameters.Count == 0 && _ParamNames.Count == 0;
         }
 
         public string Command => _SQL;
@@ -130,12 +129,11 @@ namespace Evmedex.Data.DuckDBImpl
         }
 
         /// <summary>
-        /// Unlike the other positional overloads, this one records no placeholder, so the
-        /// positional placeholder list gets no entry for the array.
+        /// Like the other positional overloads, this one records a placeholder for the array.
         /// </summary>
         public IExecutor AddArrayParameter<T>(T[] value)
         {
-            string name = _Session.NextParaName;
+            string name = NextParamName;
             _Parameters.Add(new DuckDBParameter() { ParameterName = name, DbType = DbType.Object, Value = value });
             return this;
         }
