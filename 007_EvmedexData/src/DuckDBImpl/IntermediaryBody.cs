@@ -128,10 +128,12 @@ internal sealed class IntermediaryBody
             .Append(" (").Append(string.Join(", ", Fields.Select(static f => f.Name))).Append(')').AppendLine()
             .Append("SELECT ").Append(string.Join(", ", Fields.Select(static f => f.FieldName))).Append(" FROM ").Append(IntermediaryTable.TableName);
         // DO UPDATE is added only when some non-key column exists; with keys only, a conflicting
-        // row meets no ON CONFLICT clause.
+        // row is skipped by DO NOTHING.
         if (this.Fields.Any(static f => f.IndexOfKey < 0))
             builder.AppendLine().Append("ON CONFLICT DO UPDATE SET ")
                 .Append(string.Join(", ", this.Fields.Where(static f => f.IndexOfKey < 0).Select(static f => f.Name + " = EXCLUDED." + f.Name)));
+        else if (this.Fields.Any(static f => f.IndexOfKey >= 0))
+            builder.AppendLine().Append("ON CONFLICT DO NOTHING");
         return builder.AppendLine(";").ToString();
     }
     private string BuildClearSQL() => $"DELETE FROM {this.IntermediaryTable.TableName};";
