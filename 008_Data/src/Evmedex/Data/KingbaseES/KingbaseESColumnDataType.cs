@@ -318,7 +318,10 @@ internal sealed class KingbaseESColumnDataType : ColumnDataType
             case "money": return money(isNullable);
             // The modifier includes a 4-byte header, so it is subtracted here. Example:
             // varchar(50) arrives as 54.
-            case "varchar": return varchar((int)size.Invoke() - 4, isNullable);
+            // A negative modifier means no length was declared, so the type stays unbounded.
+            case "varchar":
+                var v = size.Invoke();
+                return v < 0 ? Custom("varchar", DataAccessor.String, isNullable) : varchar((int)v - 4, isNullable);
             case "char":
             // "bpchar" is the internal name for char. Its modifier carries the same 4-byte header
             // as varchar, for example char(10) arrives as 14.
