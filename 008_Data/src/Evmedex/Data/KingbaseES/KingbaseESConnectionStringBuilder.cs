@@ -66,6 +66,14 @@ internal sealed class KingbaseESConnectionStringBuilder : ConnectionStringBuilde
 
                 if (string.Equals(k, "host", StringComparison.OrdinalIgnoreCase))
                 {
+                    var comma = v.IndexOf(',');
+                    if (comma >= 0)
+                    {
+                        builder.SetHost(v.Substring(0, comma));
+                        builder.SetPort(int.Parse(v.Substring(comma + 1)));
+                        return;
+                    }
+
                     builder.SetHost(v);
                     return;
                 }
