@@ -80,7 +80,7 @@ internal sealed class KingbaseESExecutor : IExecutor
             }
         }
         else
-            this._Parameters.Add(new KdbndpParameter { ParameterName = paramName, });
+            this._Parameters.Add(new KdbndpParameter { ParameterName = paramName, Value = DBNull.Value, });
 
         return this;
     }
@@ -128,7 +128,7 @@ internal sealed class KingbaseESExecutor : IExecutor
     {
         var paramName = $"@{name}";
 
-        this._Parameters.Add(new KdbndpParameter { ParameterName = paramName, });
+        this._Parameters.Add(new KdbndpParameter { ParameterName = paramName, Value = DBNull.Value, });
 
         return this;
     }
