@@ -49,11 +49,11 @@ internal sealed class SqlServerConnectionStringBuilder : ConnectionStringBuilder
 			}
 
 			builder.Append(";Initial Catalog=")
-				.Append(connectionInfo.Database())
+				.Append(QuoteValue(connectionInfo.Database()))
 				.Append(";Persist Security Info=true;User ID=")
-				.Append(connectionInfo.User())
+				.Append(QuoteValue(connectionInfo.User()))
 				.Append(";Password=")
-				.Append(connectionInfo.Password());
+				.Append(QuoteValue(connectionInfo.Password()));
 
 			if (connectionInfo.Timeout() is int time)
 			{
@@ -64,6 +64,11 @@ internal sealed class SqlServerConnectionStringBuilder : ConnectionStringBuilder
 			return builder.ToString();
 		}
 	}
+
+	private static string? QuoteValue(string? value) =>
+		(value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
+			? value
+			: "\"" + value.Replace("\"", "\"\"") + "\"";
 
 	#endregion
 
