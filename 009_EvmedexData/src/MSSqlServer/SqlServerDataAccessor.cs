@@ -37,8 +37,17 @@ internal sealed class XmlAccessor : DataAccessor
             return true;
         }
 
-        // Malformed XML throws here instead of returning false.
-        value = XElement.Parse(strValue);
+        // Malformed XML gives false with a null value.
+        try
+        {
+            value = XElement.Parse(strValue);
+        }
+        catch (System.Xml.XmlException)
+        {
+            value = null;
+
+            return false;
+        }
 
         return true;
     }
@@ -125,7 +134,7 @@ internal sealed class SqlServerColumnDataType : ColumnDataType
 
     public static ColumnDataType TIME(int size, bool isNullable = false) => new SqlServerColumnDataType($"TIME ({size})", DataAccessor.DateTime, size, 0, false, isNullable);
 
-    public static ColumnDataType TIMESTAMP(bool isNullable = false) => new SqlServerColumnDataType("TIMESTAMP", DataAccessor.DateTime, 8, 0, false, isNullable);
+    public static ColumnDataType TIMESTAMP(bool isNullable = false) => new SqlServerColumnDataType("TIMESTAMP", DataAccessor.ByteArray, 8, 0, false, isNullable);
 
     public static ColumnDataType FLOAT(bool isNullable = false) => new SqlServerColumnDataType("FLOAT", DataAccessor.Double, 8, 0, false, isNullable);
 
