@@ -155,7 +155,7 @@ namespace Evmedex.Data.MSSqlServer
                     {
                         if (!string.IsNullOrEmpty(column.Comment))
                         {
-                            scriptBuilder.Append("EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'").Append(column.Comment)
+                            scriptBuilder.Append("EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'").Append(column.Comment.Replace("'", "''"))
                                 .Append("' , @level0type=N'SCHEMA',@level0name=N'").Append(schema.Name)
                                 .Append("', @level1type=N'TABLE',@level1name=N'").Append(table.Name)
                                 .Append("', @level2type=N'COLUMN',@level2name=N'").Append(column.Name).Append('\'').AppendLine()
@@ -164,7 +164,7 @@ namespace Evmedex.Data.MSSqlServer
                     }
                     if (!string.IsNullOrEmpty(table.Comment)) // 这是表注释
                     {
-                        scriptBuilder.Append("EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'").Append(table.Comment)
+                        scriptBuilder.Append("EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'").Append(table.Comment.Replace("'", "''"))
                                 .Append("' , @level0type=N'SCHEMA',@level0name=N'").Append(schema.Name)
                                 .Append("', @level1type=N'TABLE',@level1name=N'").Append(table.Name).Append('\'').AppendLine()
                                 .AppendLine("GO");
@@ -433,10 +433,10 @@ LEFT JOIN sys.default_constraints DC ON C.object_id = DC.parent_object_id AND C.
             return session.NewExecutor(
 @$"-- 主键
 SELECT DISTINCT S.name, T.name, C.name AS pkname, IC.column_id ,IC.is_descending_key FROM sys.indexes I
-INNER JOIN sys.key_constraints C ON C.parent_object_id=I.object_id AND C.type='PK'
+INNER JOIN sys.key_constraints C ON C.parent_object_id=I.object_id AND C.type='PK' AND C.unique_index_id=I.index_id
 INNER JOIN sys.tables T ON T.object_id=C.parent_object_id
 INNER JOIN sys.schemas S ON S.schema_id = T.schema_id 
-INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id
+INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id AND IC.index_id=I.index_id
 ORDER BY S.name, T.name, IC.column_id"
                 ).Read(r => new { Schame = r.GetString(0), Table = r.GetString(1), Name = r.GetString(2), Column = r.GetInt32(3), IsDesc = r.GetBoolean(4) })
                 .GroupBy(x => $"[{x.Schame}].[{x.Table}]", StringComparer.OrdinalIgnoreCase)
@@ -452,10 +452,10 @@ ORDER BY S.name, T.name, IC.column_id"
             var r1 = session.NewExecutor(
 @$"-- 主键
 SELECT DISTINCT S.name, T.name, C.name AS pkname, IC.column_id ,IC.is_descending_key FROM sys.indexes I
-INNER JOIN sys.key_constraints C ON C.parent_object_id=I.object_id AND C.type='PK'
+INNER JOIN sys.key_constraints C ON C.parent_object_id=I.object_id AND C.type='PK' AND C.unique_index_id=I.index_id
 INNER JOIN sys.tables T ON T.object_id=C.parent_object_id AND T.name = {{1}}
 INNER JOIN sys.schemas S ON S.schema_id = T.schema_id AND S.name = {{0}}
-INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id
+INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id AND IC.index_id=I.index_id
 ORDER BY S.name, T.name, IC.column_id"
                 ).AddParameter(schemaName ?? DefaultSchema).AddParameter(tableName)
                 .Read(r => new { Schame = r.GetString(0), Table = r.GetString(1), Name = r.GetString(2), Column = r.GetInt32(3), IsDesc = r.GetBoolean(4) });
@@ -482,7 +482,7 @@ INNER JOIN sys.schemas RS ON RS.schema_id = RT.schema_id
 INNER JOIN sys.columns RC ON RC.object_id=RT.object_id AND RC.column_id=FKC.referenced_column_id
 ORDER BY PS.name, PT.name, FK.name ;"
                 ).Read(r => new { Schema = r.GetString(0), Table = r.GetString(1), Name = r.GetString(2), Column = r.GetInt32(3), RSchema = r.GetString(4), RTable = r.GetString(5), RColumn = r.GetInt32(6) })
-                .GroupBy(x => $"[{x.Schema}].[{x.Table}]", StringComparer.OrdinalIgnoreCase)
+                .GroupBy(x => $"[{x.Schema}].[{x.Table}].[{x.Name}]", StringComparer.OrdinalIgnoreCase)
                 .Select(g =>
                 {
                     var p = g.First();
@@ -506,7 +506,7 @@ INNER JOIN sys.columns RC ON RC.object_id=RT.object_id AND RC.column_id=FKC.refe
 ORDER BY PS.name, PT.name, FK.name ;"
                 ).AddParameter(schemaName ?? DefaultSchema).AddParameter(tableName)
                 .Read(r => new { Schema = r.GetString(0), Table = r.GetString(1), Name = r.GetString(2), Column = r.GetInt32(3), RSchema = r.GetString(4), RTable = r.GetString(5), RColumn = r.GetInt32(6) })
-                .GroupBy(x => $"[{x.Schema}].[{x.Table}]", StringComparer.OrdinalIgnoreCase)
+                .GroupBy(x => $"[{x.Schema}].[{x.Table}].[{x.Name}]", StringComparer.OrdinalIgnoreCase)
                 .Select(g =>
                 {
                     var p = g.First();
