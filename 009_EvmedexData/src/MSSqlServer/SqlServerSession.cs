@@ -420,7 +420,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
 				// Brackets in the name and quotes in the path are doubled so they stay literal
 				// inside the T-SQL identifier and string.
 				command.CommandText = $"BACKUP DATABASE [{databaseName.Replace("]", "]]")}] TO DISK='{fullPath.Replace("'", "''")}' WITH COMPRESSION";
-				command.CommandTimeout = 15;
+				command.CommandTimeout = 0;
 				command.CommandType = CommandType.Text;
 
 				command.ExecuteNonQuery();
@@ -458,7 +458,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
 
 				DbCommand command = connection.CreateCommand();
 				command.CommandText = $"BACKUP DATABASE [{databaseName.Replace("]", "]]")}] TO DISK='{fullPath.Replace("'", "''")}' WITH COMPRESSION";
-				command.CommandTimeout = 15;
+				command.CommandTimeout = 0;
 				command.CommandType = CommandType.Text;
 
 				await command.ExecuteNonQueryAsync(token);
@@ -642,7 +642,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
 					[
 						new SqlCommand($"ALTER DATABASE [{databaseName.Replace("]", "]]")}] SET OFFLINE WITH ROLLBACK IMMEDIATE", connection),
 						new SqlCommand($"DROP DATABASE [{databaseName.Replace("]", "]]")}]", connection),
-						new SqlCommand($"RESTORE DATABASE [{databaseName.Replace("]", "]]")}] FROM DISK='{fullPath.Replace("'", "''")}'", connection)
+						new SqlCommand($"RESTORE DATABASE [{databaseName.Replace("]", "]]")}] FROM DISK='{fullPath.Replace("'", "''")}' WITH REPLACE", connection)
 					];
 
 					// A database cannot be taken offline or dropped while the connection is using
@@ -650,7 +650,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
 					connection.ChangeDatabase("master");
 					foreach (DbCommand command in commands)
 					{
-						command.CommandTimeout = 15;
+						command.CommandTimeout = 0;
 						command.CommandType = CommandType.Text;
 						command.ExecuteNonQuery();
 					}
@@ -683,13 +683,13 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
 					[
 						new SqlCommand($"ALTER DATABASE [{databaseName.Replace("]", "]]")}] SET OFFLINE WITH ROLLBACK IMMEDIATE", connection),
 						new SqlCommand($"DROP DATABASE [{databaseName.Replace("]", "]]")}]", connection),
-						new SqlCommand($"RESTORE DATABASE [{databaseName.Replace("]", "]]")}] FROM DISK='{fullPath.Replace("'", "''")}'", connection)
+						new SqlCommand($"RESTORE DATABASE [{databaseName.Replace("]", "]]")}] FROM DISK='{fullPath.Replace("'", "''")}' WITH REPLACE", connection)
 					];
 
 					connection.ChangeDatabase("master");
 					foreach (DbCommand command in commands)
 					{
-						command.CommandTimeout = 15;
+						command.CommandTimeout = 0;
 						command.CommandType = CommandType.Text;
 						await command.ExecuteNonQueryAsync(token);
 					}
