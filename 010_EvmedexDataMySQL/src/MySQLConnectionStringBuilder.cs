@@ -61,6 +61,8 @@ namespace Evmedex.Data.MySQL
                         b.SetPort(port);
                     b.SetHost(kv[0]);
                 }
+                else if (string.Equals(k, "port", StringComparison.OrdinalIgnoreCase) && int.TryParse(v, out var portValue))
+                    b.SetPort(portValue);
                 else if (string.Equals(k, "database", StringComparison.OrdinalIgnoreCase))
                     b.SetDatabase(v);
                 else if (string.Equals(k, "pwd", StringComparison.OrdinalIgnoreCase))
