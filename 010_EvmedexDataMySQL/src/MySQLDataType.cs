@@ -202,7 +202,7 @@ internal sealed partial class MySQLDataType
                 // pattern reads back.
                 return $"{Name} ({columnDataType.Size}) {(columnDataType.IsNullable ? string.Empty : "NOT")} NULL";
             case AK_Normal_ScaleAndSize:
-                return $"{Name} ({columnDataType.Size},{columnDataType.Scale}) {(columnDataType.IsNullable ? string.Empty : "NOT")} NULL";
+                return $"{Name} ({columnDataType.Size},{columnDataType.Scale}){(columnDataType.IsUnsigned ? " unsigned" : string.Empty)}{(columnDataType.IsZeroFill ? " zerofill" : string.Empty)} {(columnDataType.IsNullable ? string.Empty : "NOT")} NULL";
             case AK_Collection:
                 // Collection text is just the name, matching the bare-name pattern.
                 return Name;
