@@ -1,5 +1,6 @@
 namespace Evmedex.Data.MySQL;
 
+using System.Globalization;
 using MySql.Data.MySqlClient;
 
 /// <summary>
@@ -79,9 +80,9 @@ internal sealed class MySQLReplicator
             }
             else if (value is string s)
             {
-                // Only strings containing the field terminator are quoted; embedded quotes are
+                // Strings containing the field terminator, a quote or a line break are quoted; embedded quotes are
                 // doubled to match the escape character. Example: a,"b becomes "a,""b".
-                if (s.Contains(','))
+                if (s.Contains(',') || s.Contains('"') || s.Contains('\r') || s.Contains('\n'))
                 {
                     _Writer!.Write('"');
                     foreach (char c in s)
@@ -100,7 +101,7 @@ internal sealed class MySQLReplicator
             }
             else
             {
-                _Writer!.Write(value.ToString());
+                _Writer!.Write(Convert.ToString(value, CultureInfo.InvariantCulture));
             }
         }
 
