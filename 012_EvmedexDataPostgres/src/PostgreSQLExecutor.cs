@@ -469,7 +469,7 @@ internal sealed class PostgreSQLExecutor : IExecutor
         var paraName = Encase(name);
         // The null parameter is added without a type, so the server has to infer the type from
         // where the parameter is used.
-        _Parameters.Add(new NpgsqlParameter { ParameterName = paraName });
+        _Parameters.Add(new NpgsqlParameter { ParameterName = paraName, Value = DBNull.Value });
 
         return this;
     }
