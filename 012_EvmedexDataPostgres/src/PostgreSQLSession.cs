@@ -559,6 +559,7 @@ namespace Evmedex.Data.Postgres
         {
             // Unsaved work is discarded first. VACUUM cannot run inside a transaction block, so
             // _Transaction is cleared to make CreateCommand bind the command to no transaction.
+            EnsureConnect();
             _Transaction?.Rollback();
             _Transaction = null;
             // Afterwards no transaction is open until Commit or Rollback starts one.
@@ -570,6 +571,7 @@ namespace Evmedex.Data.Postgres
         /// </summary>
         public async Task PurgeAsync(CancellationToken token)
         {
+            EnsureConnect();
             _Transaction?.Rollback();
             _Transaction = null;
             await CreateCommand("VACUUM").ExecuteNonQueryAsync(token);
