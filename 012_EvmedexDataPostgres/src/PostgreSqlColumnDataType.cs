@@ -218,7 +218,11 @@ internal sealed class PostgreSQLColumnDataType : ColumnDataType
             case "varchar":
                 // The value carries the declared length plus 4, so varchar(50) arrives as 54 and
                 // yields 50.
-                return PostgreSQLColumnDataType.varchar((int)size() - 4, isNullable);
+                // A value below that offset means no length was declared, reported as plain varchar.
+                var len = size();
+                if (len > 4)
+                    return PostgreSQLColumnDataType.varchar((int)len - 4, isNullable);
+                return PostgreSQLColumnDataType.Custom("varchar", DataAccessor.String, isNullable);
             case "char" or "bpchar":
                 // "bpchar" is another name for char(n). Its size uses the same plus-4 offset as
                 // varchar.
