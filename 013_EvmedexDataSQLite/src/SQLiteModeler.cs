@@ -121,7 +121,7 @@ SELECT DISTINCT m.tbl_name, c.cid, c.name, c.[type], c.[notnull], c.pk, c.dflt_v
          SELECT x.name,x.sql,s.seq,m.name
            FROM sqlite_schema x
 LEFT OUTER JOIN sqlite_sequence s ON s.name = x.tbl_name
-LEFT OUTER JOIN sqlite_master m ON m.type = 'index' AND m.tbl_name = x.name
+LEFT OUTER JOIN pragma_index_list(x.name) m ON m.origin = 'pk'
           WHERE x.type = 'table' AND x.tbl_name <> 'sqlite_sequence'
        ORDER BY x.name;
 """).Read(r => new SQLiteTableInfo(r.GetFieldValue<string>(0), r.GetNullableString(1), r.GetNullableString(3), r.GetNullableInt64(2), columns[r.GetFieldValue<string>(0)]));
