@@ -382,14 +382,14 @@ namespace Evmedex.Data.SqlServer
                 sbc.DestinationTableName = table.TableName;
                 sbc.BatchSize = BulkSize;
                 sbc.WriteToServer(table);
-                // Errors are caught and returned as a failure result rather than thrown, so
-                // callers that ignore the result continue as if the batch was written.
+                // Errors are logged and rethrown, so a failed batch stops the caller before it
+                // merges or commits.
                 return AmicableResult.Succeed();
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message + "\n" + ex.StackTrace);
-                return AmicableResult.Failure($"执行批拷贝失败：{ex}");
+                throw;
             }
         }
 
@@ -406,6 +406,8 @@ namespace Evmedex.Data.SqlServer
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message + "\n" + ex.StackTrace);
+                if (!cancellationToken.IsCancellationRequested)
+                    throw;
                 return AmicableResult.Failure($"执行批拷贝失败：{ex}");
             }
         }
