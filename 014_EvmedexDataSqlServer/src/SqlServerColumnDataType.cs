@@ -287,10 +287,10 @@ namespace Evmedex.Data.SqlServer
         private static readonly Regex REALPattern = new("^REAL$", IgnoreCase | Compiled | Singleline);
         private static readonly Regex SINGLEPattern = new("^SINGLE$", IgnoreCase | Compiled | Singleline);
         /// <summary>
-        /// No whitespace is allowed around the comma, so "DECIMAL(18, 2)" does not match and fails.
+        /// Whitespace is allowed around the comma, so "DECIMAL(18, 2)" matches as well.
         /// </summary>
-        private static readonly Regex DECIMALPattern = new("^DECIMAL\\s*\\(\\s*(\\d+)\\,(\\d+)\\s*\\)$", IgnoreCase | Compiled | Singleline);
-        private static readonly Regex NUMERICPattern = new("^NUMERIC\\s*\\(\\s*(\\d+)\\,(\\d+)\\s*\\)$", IgnoreCase | Compiled | Singleline);
+        private static readonly Regex DECIMALPattern = new("^DECIMAL\\s*\\(\\s*(\\d+)\\s*\\,\\s*(\\d+)\\s*\\)$", IgnoreCase | Compiled | Singleline);
+        private static readonly Regex NUMERICPattern = new("^NUMERIC\\s*\\(\\s*(\\d+)\\s*\\,\\s*(\\d+)\\s*\\)$", IgnoreCase | Compiled | Singleline);
         private static readonly Regex TEXTPattern = new("^TEXT$", IgnoreCase | Compiled | Singleline);
         private static readonly Regex NTEXTPattern = new("^NTEXT$", IgnoreCase | Compiled | Singleline);
         private static readonly Regex BITPattern = new("^BIT$", IgnoreCase | Compiled | Singleline);
