@@ -37,9 +37,17 @@ namespace Evmedex.Data.SqlServer
                 return true;
             }
 
-            // Malformed XML throws from XElement.Parse instead of returning false.
-            value = XElement.Parse(strValue);
-            return true;
+            // Malformed XML returns false.
+            try
+            {
+                value = XElement.Parse(strValue);
+                return true;
+            }
+            catch (System.Xml.XmlException)
+            {
+                value = null;
+                return false;
+            }
         }
     }
 
