@@ -197,14 +197,14 @@ namespace Evmedex.Data.SqlServer
 
                     // Descriptions are stored as MS_Description extended properties. They can only
                     // be added after the table exists, so they follow its GO. The comment text is
-                    // put inside N'...' unchanged.
+                    // put inside N'...' with its quotes doubled.
                     foreach (var col in columns)
                     {
                         if (!string.IsNullOrEmpty(col.Comment))
                         {
                             _ = scriptBuilder
                                 .Append("EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'")
-                                .Append(col.Comment)
+                                .Append(col.Comment.Replace("'", "''"))
                                 .Append("' , @level0type=N'SCHEMA',@level0name=N'")
                                 .Append(schema.Name)
                                 .Append("', @level1type=N'TABLE',@level1name=N'")
@@ -220,7 +220,7 @@ namespace Evmedex.Data.SqlServer
                     {
                         _ = scriptBuilder
                                 .Append("EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'")
-                                .Append(table.Comment)
+                                .Append(table.Comment.Replace("'", "''"))
                                 .Append("' , @level0type=N'SCHEMA',@level0name=N'")
                                 .Append(schema.Name)
                                 .Append("', @level1type=N'TABLE',@level1name=N'")
@@ -365,38 +365,38 @@ WHERE S.name={0} AND T.name={1}")
         }
 
         /// <summary>
-        /// The view body comes from OBJECT_DEFINITION on the schema-qualified name. Every view is
-        /// created with the flag passed as false.
+        /// The view body comes from OBJECT_DEFINITION on the view's object id, empty for an
+        /// encrypted view. Every view is created with the flag passed as false.
         /// </summary>
         public IEnumerable<ViewInfo> LoadViewInfos(ISQLSession session)
         {
             return session.NewExecutor(@"-- 视图
-SELECT S.name,V.name,V.object_id,OBJECT_DEFINITION (OBJECT_ID(S.name + '.' + V.name)) AS ViewDefinition,E.value [desc] FROM sys.views V
+SELECT S.name,V.name,V.object_id,OBJECT_DEFINITION (V.object_id) AS ViewDefinition,E.value [desc] FROM sys.views V
 INNER JOIN sys.schemas S ON S.schema_id = V.schema_id
 LEFT OUTER JOIN sys.extended_properties E ON E.major_id=V.object_id AND E.minor_id=0 AND E.name=N'MS_Description' AND E.class=1 AND E.class_desc=N'OBJECT_OR_COLUMN'")
-                .Read(r => new ViewInfo(r.GetString(0), r.GetInt32(2).ToString(), r.GetString(1), r.GetString(3), false, r.GetNullableString(4)));
+                .Read(r => new ViewInfo(r.GetString(0), r.GetInt32(2).ToString(), r.GetString(1), r.GetNullableString(3) ?? string.Empty, false, r.GetNullableString(4)));
         }
 
         public IEnumerable<ViewInfo> LoadViewInfos(ISQLSession session, string schemaName)
         {
             return session
                 .NewExecutor(@"-- 视图
-SELECT S.name,V.name,V.object_id,OBJECT_DEFINITION (OBJECT_ID(S.name + '.' + V.name)) AS ViewDefinition,E.value [desc] FROM sys.views V
+SELECT S.name,V.name,V.object_id,OBJECT_DEFINITION (V.object_id) AS ViewDefinition,E.value [desc] FROM sys.views V
 INNER JOIN sys.schemas S ON S.schema_id = V.schema_id AND S.name={0}
 LEFT OUTER JOIN sys.extended_properties E ON E.major_id=V.object_id AND E.minor_id=0 AND E.name=N'MS_Description' AND E.class=1 AND E.class_desc=N'OBJECT_OR_COLUMN'")
                 .AddParameter(schemaName ?? DefaultSchema)
-                .Read(r => new ViewInfo(r.GetString(0), r.GetInt32(2).ToString(), r.GetString(1), r.GetString(3), false, r.GetNullableString(4)));
+                .Read(r => new ViewInfo(r.GetString(0), r.GetInt32(2).ToString(), r.GetString(1), r.GetNullableString(3) ?? string.Empty, false, r.GetNullableString(4)));
         }
 
         public ViewInfo LoadViewInfo(ISQLSession session, string schemaName, string viewName)
         {
             return session.NewExecutor(@"-- 视图
-SELECT S.name,V.name,V.object_id,OBJECT_DEFINITION (OBJECT_ID(S.name + '.' + V.name)) AS ViewDefinition,E.value [desc] FROM sys.views V
+SELECT S.name,V.name,V.object_id,OBJECT_DEFINITION (V.object_id) AS ViewDefinition,E.value [desc] FROM sys.views V
 INNER JOIN sys.schemas S ON S.schema_id = V.schema_id AND S.name={0} AND V.name={1}
 LEFT OUTER JOIN sys.extended_properties E ON E.major_id=V.object_id AND E.minor_id=0 AND E.name=N'MS_Description' AND E.class=1 AND E.class_desc=N'OBJECT_OR_COLUMN'")
                 .AddParameter(schemaName ?? DefaultSchema)
                 .AddParameter(viewName)
-                .ReadFirst(r => new ViewInfo(r.GetString(0), r.GetInt32(2).ToString(), r.GetString(1), r.GetString(3), false, r.GetNullableString(4)));
+                .ReadFirst(r => new ViewInfo(r.GetString(0), r.GetInt32(2).ToString(), r.GetString(1), r.GetNullableString(3) ?? string.Empty, false, r.GetNullableString(4)));
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ LEFT JOIN sys.default_constraints DC ON C.object_id = DC.parent_object_id AND C.
                 .NewExecutor(@"-- 类型
 SELECT TU.name AS UType,TS.name AS SType FROM sys.types TU
 INNER JOIN sys.types TS ON TS.[user_type_id]=TU.[system_type_id] AND TU.name<>TS.name
-WHERE system_type_id IN (
+WHERE TU.system_type_id IN (
 	SELECT system_type_id FROM sys.columns C INNER JOIN sys.tables T ON T.object_id=C.object_id
 	INNER JOIN sys.schemas S ON S.schema_id = T.schema_id AND S.name={0} AND T.name={1}
 )
@@ -480,7 +480,7 @@ FROM sys.columns C INNER JOIN sys.tables T ON T.object_id=C.object_id
 INNER JOIN sys.schemas S ON S.schema_id = T.schema_id AND S.name={0} AND T.name={1}
 LEFT OUTER JOIN sys.identity_columns I ON I.object_id=C.object_id AND I.column_id=C.column_id
 LEFT OUTER JOIN (SELECT K.parent_object_id,IC.column_id FROM sys.key_constraints K
-INNER JOIN sys.index_columns IC ON IC.[object_id]=K.parent_object_id) PK ON PK.parent_object_id=C.object_id AND PK.column_id=C.column_id
+INNER JOIN sys.index_columns IC ON IC.[object_id]=K.parent_object_id AND IC.index_id=K.unique_index_id AND K.type='PK') PK ON PK.parent_object_id=C.object_id AND PK.column_id=C.column_id
 LEFT OUTER JOIN sys.types ST ON ST.system_type_id=C.system_type_id AND ST.user_type_id=C.user_type_id
 LEFT OUTER JOIN sys.extended_properties E ON E.major_id=C.object_id AND E.minor_id=C.column_id AND E.name=N'MS_Description'
 --AND E.class=1 AND E.class_desc=N'OBJECT_OR_COLUMN'
@@ -506,7 +506,7 @@ LEFT JOIN sys.default_constraints DC ON C.object_id = DC.parent_object_id AND C.
                 .NewExecutor(@"-- 类型
 SELECT TU.name AS UType,TS.name AS SType FROM sys.types TU
 INNER JOIN sys.types TS ON TS.[user_type_id]=TU.[system_type_id] AND TU.name<>TS.name
-WHERE system_type_id IN (
+WHERE TU.system_type_id IN (
 	SELECT system_type_id FROM sys.columns C INNER JOIN sys.views V ON V.object_id=C.object_id
 	INNER JOIN sys.schemas S ON S.schema_id = V.schema_id AND S.name={0} AND V.name={1}
 )
@@ -551,7 +551,7 @@ SELECT DISTINCT S.name, T.name, C.name AS pkname, IC.column_id ,IC.is_descending
 INNER JOIN sys.key_constraints C ON C.parent_object_id=I.object_id AND C.type='PK'
 INNER JOIN sys.tables T ON T.object_id=C.parent_object_id
 INNER JOIN sys.schemas S ON S.schema_id = T.schema_id 
-INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id
+INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id AND IC.index_id=I.index_id AND I.index_id=C.unique_index_id
 ORDER BY S.name, T.name, IC.column_id")
                 .Read(r => new { Schame = r.GetString(0), Table = r.GetString(1), Name = r.GetString(2), Column = r.GetInt32(3), IsDesc = r.GetBoolean(4) })
                 .MGroupBy(x => x.Schame, x => x.Table, StringComparer.OrdinalIgnoreCase, StringComparer.OrdinalIgnoreCase)
@@ -576,7 +576,7 @@ SELECT DISTINCT S.name, T.name, C.name AS pkname, IC.column_id ,IC.is_descending
 INNER JOIN sys.key_constraints C ON C.parent_object_id=I.object_id AND C.type='PK'
 INNER JOIN sys.tables T ON T.object_id=C.parent_object_id AND T.name = {1}
 INNER JOIN sys.schemas S ON S.schema_id = T.schema_id AND S.name = {0}
-INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id
+INNER JOIN sys.index_columns IC ON IC.object_id=I.object_id AND IC.index_id=I.index_id AND I.index_id=C.unique_index_id
 ORDER BY S.name, T.name, IC.column_id")
                 .AddParameter(s)
                 .AddParameter(tableName)
@@ -591,8 +591,8 @@ ORDER BY S.name, T.name, IC.column_id")
         }
 
         /// <summary>
-        /// Rows are grouped per table, so the first row of a table gives the key name and
-        /// referenced table. Parent and referenced columns pair up by position within the group.
+        /// Rows are grouped per key, so the first row of a key gives its table and referenced
+        /// table. Parent and referenced columns pair up by position within the group.
         /// </summary>
         public IEnumerable<TableFKeyInfo> LoadTableFKeyInfos(ISQLSession session)
         {
@@ -618,7 +618,7 @@ ORDER BY PS.name, PT.name, FK.name ;")
                     RTable = r.GetString(5),
                     RColumn = r.GetInt32(6)
                 })
-                .MGroupBy(x => x.Schema, x => x.Table, StringComparer.OrdinalIgnoreCase, StringComparer.OrdinalIgnoreCase)
+                .MGroupBy(x => x.Schema, x => x.Name, StringComparer.OrdinalIgnoreCase, StringComparer.Ordinal)
                 .Select(g =>
                 {
                     var f = g.First();
@@ -658,7 +658,7 @@ ORDER BY PS.name, PT.name, FK.name ;")
                     RTable = r.GetString(5),
                     RColumn = r.GetInt32(6)
                 })
-                .MGroupBy(x => x.Schema, x => x.Table, StringComparer.OrdinalIgnoreCase, StringComparer.OrdinalIgnoreCase)
+                .MGroupBy(x => x.Schema, x => x.Name, StringComparer.OrdinalIgnoreCase, StringComparer.Ordinal)
                 .Select(g =>
                 {
                     var f = g.First();
