@@ -15,10 +15,10 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
     : SQLSessionBase, IDbSQLSession
 {
     /// <summary>
-    /// Matches an explicit "Encrypt=false" entry anywhere in the string, case-insensitive, bounded
-    /// by start, end or semicolons.
+    /// Matches an explicit "Encrypt=" entry with any value anywhere in the string, case-insensitive,
+    /// bounded by start or a semicolon.
     /// </summary>
-    private static readonly Regex _Encrypt = new(@"(?:^|;)\s*Encrypt=false\s*(?:;|$)",
+    private static readonly Regex _Encrypt = new(@"(?:^|;)\s*Encrypt\s*=",
         RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
     private static readonly Regex _VersionRegex = new(@"^(Microsoft\s+SQL\s+Server\s+\d+)\s",
@@ -51,8 +51,8 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
         if (_Connection is null)
         {
             var cs = _ConnectionString;
-            // When the string does not already say Encrypt=false, it is appended; if the string
-            // also holds another Encrypt entry, that entry and this appended one are both present.
+            // When the string has no Encrypt entry, Encrypt=false is appended; an existing Encrypt
+            // entry is kept as given.
             if (!_Encrypt.Match(cs).Success)
             {
                 cs = _ConnectionString + ";Encrypt=false";
@@ -420,9 +420,8 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
                 // neither can end the identifier or literal early.
                 command.CommandText =
                     $"BACKUP DATABASE [{dbname.Replace("]", "]]")}] TO DISK='{fullPath.Replace("'", "''")}' WITH COMPRESSION";
-                // 15 seconds limits how long the client waits; a large backup that takes longer
-                // fails with a timeout.
-                command.CommandTimeout = 15;
+                // 0 means no time limit, so a large backup is not cut off by the client.
+                command.CommandTimeout = 0;
                 command.CommandType = CommandType.Text;
                 command.ExecuteNonQuery();
             }
@@ -461,7 +460,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
                 var command = connection.CreateCommand();
                 command.CommandText =
                     $"BACKUP DATABASE [{dbname.Replace("]", "]]")}] TO DISK='{fullPath.Replace("'", "''")}' WITH COMPRESSION";
-                command.CommandTimeout = 15;
+                command.CommandTimeout = 0;
                 command.CommandType = CommandType.Text;
                 await command.ExecuteNonQueryAsync(token);
             }
@@ -682,7 +681,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
                     {
                         var command = new SqlCommand(sql, connection)
                         {
-                            CommandTimeout = 15,
+                            CommandTimeout = 0,
                             CommandType = CommandType.Text
                         };
 
@@ -729,7 +728,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
                     {
                         var command = new SqlCommand(sql, connection)
                         {
-                            CommandTimeout = 15,
+                            CommandTimeout = 0,
                             CommandType = CommandType.Text
                         };
 
