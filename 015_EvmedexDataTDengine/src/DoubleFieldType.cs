@@ -1,4 +1,5 @@
 using System.Data.Common;
+using System.Globalization;
 using System.Text;
 using Evmedex.IO;
 
@@ -9,13 +10,13 @@ sealed class DoubleFieldType : STableFieldType
     public DoubleFieldType(string type) : base(type, 0, DataAccessor.Double) { }
     protected internal override string ReadValue(DbDataReader reader, int index)
     {
-        // Culture-dependent formatting; on some cultures 1.5 is written as "1,5".
-        return reader.GetDouble(index).ToString();
+        // Invariant formatting; 1.5 is always written as "1.5".
+        return reader.GetDouble(index).ToString(CultureInfo.InvariantCulture);
     }
 
     protected internal override void WriteValue(StringBuilder stringBuilder, DbDataReader reader, int index)
     {
-        stringBuilder.Append(reader.GetDouble(index));
+        stringBuilder.Append(reader.GetDouble(index).ToString(CultureInfo.InvariantCulture));
     }
 
     protected internal override void WriteValue(IBinaryWriter writer, DbDataReader reader, int index)
@@ -29,8 +30,8 @@ sealed class DoubleFieldType : STableFieldType
             stringBuilder.Append("NULL");
             return;
         }
-        // Culture-dependent parse; empty text is NULL.
-        if (!double.TryParse(csv, out _))
+        // Invariant parse, matching the text written above; empty text is NULL.
+        if (!double.TryParse(csv, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _))
             throw new FormatException($"无效的数值：{csv}");
         stringBuilder.Append(csv);
     }
