@@ -472,14 +472,14 @@ internal sealed class TDengineExecutor : IExecutor
 
     /// <summary>
     /// With no positional values the command is sent unformatted, so literal braces in it are left
-    /// alone; named-only commands also take this path and bind nothing.
+    /// alone; named-only commands also take this path and bind their named values.
     /// </summary>
     public int Execute()
     {
         if (_ParamNames.Count > 0)
             return _Session.Execute(string.Format(_Command, _ParamNames.ToArray()), _Parameters.ToArray());
         else
-            return _Session.Execute(_Command);
+            return _Session.Execute(_Command, _Parameters.ToArray());
     }
 
     /// <summary>
