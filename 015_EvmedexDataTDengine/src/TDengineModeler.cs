@@ -164,7 +164,7 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
                 Rollup = r.GetNullableString(9),
             })
             ;
-        var tables = session.NewExecutor($"SELECT table_name, db_name, create_time, columns, stable_name, uid, vgroup_id, `ttl`, table_comment FROM information_schema.ins_tables WHERE type = 'CHILD_TABLE' AND db_name = '{dbName}' ORDER BY stable_name, table_name;")
+        var tables = session.NewExecutor($"SELECT table_name, db_name, create_time, columns, stable_name, uid, vgroup_id, `ttl`, table_comment FROM information_schema.ins_tables WHERE type IN ('CHILD_TABLE', 'NORMAL_TABLE') AND db_name = '{dbName}' ORDER BY stable_name, table_name;")
             .Read(r => new
             {
                 Name = r.GetString(0),
@@ -178,8 +178,8 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
             })
             ;
 
-        // Rows with a null stable_name are kept as plain tables. The ins_tables query filters on
-        // CHILD_TABLE, so this holds only for rows that report no super table.
+        // Rows with a null stable_name are kept as plain tables. The ins_tables query reads both
+        // CHILD_TABLE and NORMAL_TABLE rows, so this holds the tables that belong to no super table.
         foreach (var tbl in tables.Where(t => t.STable is null))
         {
             TableDefinition table = schema.Tables.Add(tbl.Name, tbl.Name, tbl.Name, tbl.Comment!);
