@@ -64,6 +64,7 @@ namespace Evmedex.Data.TDengine
                         .Append(" WHERE ").Append(firstCol.Name).Append(" >= '").Append(ym.FirstDay);
                     // The month is advanced between the two bounds, giving the half-open range
                     // [month start, next month start).
+                    var month = ym;
                     ym = ym.Next();
                     sb.Append("' AND ").Append(firstCol.Name).Append(" < '").Append(ym.FirstDay).Append("';");
 
@@ -87,9 +88,9 @@ namespace Evmedex.Data.TDengine
                         // before ym was advanced.
                         if (writer == null)
                         {
-                            // After the advance, ym holds the next month, so the folder is named
-                            // after that month rather than the one the rows came from.
-                            var dir = IOPath.Combine(context.Path, SuperTable.Name, ym.Year.ToString(), ym.Month.ToString("D2"));
+                            // The folder is named after the month the rows came from, kept in
+                            // month before ym was advanced.
+                            var dir = IOPath.Combine(context.Path, SuperTable.Name, month.Year.ToString(), month.Month.ToString("D2"));
                             if (!Directory.Exists(dir))
                             {
                                 Directory.CreateDirectory(dir);
@@ -144,6 +145,7 @@ namespace Evmedex.Data.TDengine
                     var sb = new StringBuilder("SELECT ");
                     sb.Append(title).Append(" FROM ").Append(Name)
                         .Append(" WHERE ").Append(firstCol.Name).Append(" >= '").Append(ym.FirstDay);
+                    var month = ym;
                     ym = ym.Next();
                     sb.Append("' AND ").Append(firstCol.Name).Append(" < '").Append(ym.FirstDay).Append("';");
 
@@ -164,8 +166,8 @@ namespace Evmedex.Data.TDengine
 
                         if (writer == null)
                         {
-                            // The folder is taken from ym after it was advanced, as in Backup.
-                            var dir = IOPath.Combine(context.Path, SuperTable.Name, ym.Year.ToString(), ym.Month.ToString("D2"));
+                            // The folder is taken from the month before ym was advanced, as in Backup.
+                            var dir = IOPath.Combine(context.Path, SuperTable.Name, month.Year.ToString(), month.Month.ToString("D2"));
                             if (!Directory.Exists(dir))
                             {
                                 Directory.CreateDirectory(dir);
