@@ -120,8 +120,7 @@ internal sealed class DatabaseServer : IServerOptions
             // Only the key is trimmed, so " host =x" still matches but the value keeps its own
             // spaces.
             var key = tmp[0].Trim();
-            var data = item.Contains(',') ?
-                item.Replace(key, string.Empty) : tmp[1];
+            var data = tmp[1];
 
             if (!KeysDict.TryGetValue(key, out var ket))
                 continue;
