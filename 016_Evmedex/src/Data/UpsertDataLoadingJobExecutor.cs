@@ -204,8 +204,8 @@ namespace Evmedex.Data
                     {
                         action.OnExecutor(readingExecutor);
                     }
-                    // Each source record becomes a staged row. A failing column is logged and left
-                    // unset instead of dropping the whole row.
+                    // Each source record becomes a staged row. A failing column is logged and stops
+                    // the job, so no partial row is staged.
                     readingExecutor.Execute((r) =>
                     {
                         var row = dataTable.NewRow();
@@ -219,6 +219,7 @@ namespace Evmedex.Data
                             {
                                 context.Logger.LogError(ex,
                                     $"读取{reader.Comment}时出错：写入列序：{ra.Index}；读出列序：{ra.ReaderIndex}");
+                                throw;
                             }
                         }
                         rows.Add(row);
@@ -405,6 +406,7 @@ namespace Evmedex.Data
                             {
                                 context.Logger.LogError(ex,
                                     $"读取{reader.Comment}时出错：写入列序：{ra.Index}；读出列序：{ra.ReaderIndex}");
+                                throw;
                             }
                         }
                         rows.Add(row);
