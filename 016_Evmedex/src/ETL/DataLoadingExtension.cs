@@ -113,6 +113,7 @@ namespace Evmedex.ETL
                 // Tasks are grouped by source database and then by task id, so every table of one
                 // source is processed before the next source starts.
                 var sourceDatas = taskSources.GroupBy(x => x.ds.Source.Id);
+                var preparedTasks = new HashSet<IDataLoadTask>();
                 foreach (var sourceData in sourceDatas)
                 {
                     var ds = scheme.DataSources[sourceData.Key];
@@ -200,10 +201,11 @@ namespace Evmedex.ETL
                                 // report an existing table as missing and lead to a create on a
                                 // table that already exists.
                                 var tabIdx = Array.BinarySearch(destTables, destTable, StringComparer.OrdinalIgnoreCase);
+                                bool isFirstPass = preparedTasks.Add(scheduledTask);
                                 // A newly created table is empty, so it is not truncated; only an
                                 // existing table in Disposable or Fully mode is cleared before
-                                // loading.
-                                if (tabIdx < 0)// 表还不存在，准备创建
+                                // loading. Both happen once per task, before its first source.
+                                if (tabIdx < 0 && isFirstPass)// 表还不存在，准备创建
                                 {
                                     string tabName = destTable;
                                     int j = tabName.IndexOf('.');
@@ -264,7 +266,7 @@ namespace Evmedex.ETL
                                     }
                                     dest.Commit();
                                 }
-                                else if (mode == DataLoadMode.Disposable || mode == DataLoadMode.Fully)
+                                else if (isFirstPass && (mode == DataLoadMode.Disposable || mode == DataLoadMode.Fully))
                                 {
                                     // Truncation is committed before any rows are copied, so a
                                     // failure during the copy leaves the target empty rather than
