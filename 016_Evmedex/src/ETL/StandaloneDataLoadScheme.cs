@@ -505,7 +505,7 @@ namespace Evmedex.ETL
                     NotNull = s1;
                 }
             }
-            Transformer = e.ReadAttribute("transfomer");
+            Transformer = e.ReadAttribute("transformer") ?? e.ReadAttribute("transfomer");
             Comment = e.ReadAttribute("comment");
         }
 
