@@ -41,10 +41,9 @@ namespace Evmedex.Internal
             if (_SessionBuilders.TryGetValue(path, out var r))
                 return r;
             r = _Source.Get(path);
-            // Add throws on a duplicate key, so if two threads miss the lookup for the same path
-            // at once, the second one fails.
-            _SessionBuilders.Add(path, r);
-            return r;
+            // If two threads miss the lookup for the same path at once, both get the builder
+            // that was stored first.
+            return ((ConcurrentDictionary<string, ILocalSQLSessionBuilder>)_SessionBuilders).GetOrAdd(path, r);
         }
         #endregion
     }
