@@ -36,8 +36,8 @@ namespace Evmedex.Internal
         private static ulong Roll(ulong value, object? obj) => Roll(value, obj?.GetHashCode() ?? int.MinValue);
 
         /// <summary>
-        /// Only host, port, server, database and user go into the key; strings that differ in
-        /// password or other options share one builder. The order of the fields matters.
+        /// Host, port, server, database, user and the whole string go into the key; strings that
+        /// differ in password or other options get separate builders. The order of the fields matters.
         /// </summary>
         private ulong HashConnectionString(string connectionString)
         {
@@ -47,7 +47,8 @@ namespace Evmedex.Internal
             hash = Roll(hash, connection.Port);
             hash = Roll(hash, connection.Server);
             hash = Roll(hash, connection.Database);
-            return Roll(hash, connection.User);
+            hash = Roll(hash, connection.User);
+            return Roll(hash, connectionString);
         }
 
         #region Implementation of ISQLSessionBuilderProvider #########################################################
@@ -69,8 +70,8 @@ namespace Evmedex.Internal
                 return r;
             r = _Source.GetSessionBuilder(connectionString);
             r = new SQLSessionBuilderWrapper(r);
-            // Add throws when another thread has already stored the same key.
-            _SessionBuilders.Add(hashCode, r);
+            // When another thread has already stored the same key, the indexer replaces that entry.
+            _SessionBuilders[hashCode] = r;
             return r;
         }
         #endregion
