@@ -50,6 +50,7 @@ public static partial class Extensions
         /// </summary>
         public HierarchizedNode<T> Target { get; private set; }
         private HierarchizedNodeWrapper<S, T> _Parent;
+        private bool _Building;
         public HierarchizedNodeWrapper<S, T> Parent => _Parent;
         public List<HierarchizedNodeWrapper<S, T>> Children { get; }
 
@@ -60,11 +61,13 @@ public static partial class Extensions
             // The cache makes each body get built once, even when many children trigger their
             // parent's build.
             if (wrapper.Target is { } result) return result;
+            if (wrapper._Building) throw new InvalidOperationException("The parent chain forms a cycle.");
             var value = creator.Invoke(wrapper.Source);
             // The creator for the child runs before the parent is built, but the child node is
             // made only after the parent node exists.
             if (wrapper.Parent is { } parent)
             {
+                wrapper._Building = true;
                 var ppnode = BuildBody(parent, creator);
                 return wrapper.Target = new HierarchizedNode<T>(value, ppnode);
             }
