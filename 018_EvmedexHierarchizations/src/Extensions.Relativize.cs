@@ -28,6 +28,8 @@ public static partial class Extensions
         public Node<TTarget> Target { get; private set; }
         public int Ordinal { get; }
 
+        private bool building;
+
         public Node<TTarget> Build(
             IdentifiedObjectCollection<IdentifiedNodeWrapper<TSource, TTarget, TK>, TK> list,
             Func<TSource, TTarget> creator, Action<TTarget, TTarget> relativizer)
@@ -35,13 +37,23 @@ public static partial class Extensions
             // Returning the cached node stops a shared parent from being created again and keeps
             // every child pointing at the same parent instance.
             if (null != this.Target) return this.Target;
+            if (this.building) return null;
             Node<TTarget> pnode = null;
             if (this.ParentId != null)
             {
                 // The parent is built before this node, so relativizer always sees a finished
                 // parent body; an unknown parent id leaves pnode null and the node becomes a root.
-                // A cycle of parent ids recurses without end.
-                pnode = list[this.ParentId.Value]?.Build(list, creator, relativizer);
+                // A cycle of parent ids is cut where it closes; the node whose parent is still
+                // being built becomes a root.
+                this.building = true;
+                try
+                {
+                    pnode = list[this.ParentId.Value]?.Build(list, creator, relativizer);
+                }
+                finally
+                {
+                    this.building = false;
+                }
             }
             var node = creator.Invoke(this.Source);
             // relativizer runs only for nodes that have a parent, and with null it is skipped
@@ -88,18 +100,29 @@ public static partial class Extensions
         public Node<TTarget> Target { get; private set; }
         public int Ordinal { get; }
 
+        private bool building;
+
         public Node<TTarget> Build(
             NamedObjectCollection<NamedNodeWrapper<TSource, TTarget>> list,
             Func<TSource, TTarget> creator, Action<TTarget, TTarget> relativizer)
         {
             if (null != this.Target) return this.Target;
+            if (this.building) return null;
             Node<TTarget> pnode = null;
             // A null or empty parent name makes the node a root.
             if (!string.IsNullOrEmpty(this.ParentName))
             {
                 // A parent name missing from the list yields null, so the node becomes a root
-                // instead of failing.
-                pnode = list[this.ParentName]?.Build(list, creator, relativizer);
+                // instead of failing; so does a cycle of parent names, where it closes.
+                this.building = true;
+                try
+                {
+                    pnode = list[this.ParentName]?.Build(list, creator, relativizer);
+                }
+                finally
+                {
+                    this.building = false;
+                }
             }
             var node = creator.Invoke(this.Source);
             if (null != pnode && null != relativizer)
