@@ -74,6 +74,8 @@ public static partial class Extensions
 
 		public HierarchizedNodeWrapper<T>? Parent { get; private set; }
 
+		private bool _Building;
+
 		public List<HierarchizedNodeWrapper<T>> Children { get; } = [];
 
 		public void SetParent(HierarchizedNodeWrapper<T> parent) => Parent = parent;
@@ -90,12 +92,17 @@ public static partial class Extensions
 			{
 				return wrapper.Target;
 			}
+			if (wrapper._Building)
+			{
+				throw new InvalidOperationException("The parent chain forms a cycle.");
+			}
 			var body = wrapper.Source;
 			var parent = wrapper.Parent;
 			if (parent is null)
 			{
 				return wrapper.Target = new HierarchizedNode<T>(body);
 			}
+			wrapper._Building = true;
 			var parentBody = BuildBody(parent);
 			return wrapper.Target = new HierarchizedNode<T>(body, parentBody);
 		}
