@@ -7,7 +7,7 @@ namespace Evmedex;
 
 /// <summary>
 /// Add keeps the list sorted by Begin with no overlapping ranges. Ranges passed to the constructor
-/// are copied as they are, with no sorting or merging.
+/// are added the same way.
 /// </summary>
 public sealed class DateTimeRangeArray : IReadOnlyCollection<DateTimeRange>
 {
@@ -20,7 +20,8 @@ public sealed class DateTimeRangeArray : IReadOnlyCollection<DateTimeRange>
 
     public DateTimeRangeArray(IEnumerable<DateTimeRange> ranges)
     {
-        this._List = [.. ranges];
+        this._List = [];
+        this.AddRanges(ranges);
     }
 
     /// <summary>
