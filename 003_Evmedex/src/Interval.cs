@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 
@@ -174,16 +175,16 @@ namespace Evmedex
             if (groups[3].Success)
             {
                 // Days and hours become seconds; "1d2h" gives 86400 + 7200 = 93600.
-                s += double.Parse(groups[3].Value) * 24.0 * 60.0 * 60.0;
+                s += double.Parse(groups[3].Value, CultureInfo.InvariantCulture) * 24.0 * 60.0 * 60.0;
             }
             if (groups[4].Success)
             {
-                s += double.Parse(groups[4].Value) * 60.0 * 60.0;
+                s += double.Parse(groups[4].Value, CultureInfo.InvariantCulture) * 60.0 * 60.0;
             }
             // A trailing number with no unit letter counts as seconds.
             if (groups[5].Success)
             {
-                s += double.Parse(groups[5].Value);
+                s += double.Parse(groups[5].Value, CultureInfo.InvariantCulture);
             }
 
             return new Interval(y, m, s);
