@@ -1,5 +1,6 @@
 using System;
 
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Evmedex
@@ -94,7 +95,7 @@ namespace Evmedex
                 // hold the suffix form.
                 if (match.Groups[6].Success)
                 {
-                    var v = double.Parse(match.Groups[8].Value) / 3600 + int.Parse(match.Groups[7].Value) / 60.0 + int.Parse(match.Groups[6].Value);
+                    var v = double.Parse(match.Groups[8].Value, CultureInfo.InvariantCulture) / 3600 + int.Parse(match.Groups[7].Value) / 60.0 + int.Parse(match.Groups[6].Value);
 
                     // Only an S letter makes the value negative; no letter means north.
                     if (match.Groups[5].Success && char.ToLower(match.Groups[5].Value[0]) == 's')
@@ -107,7 +108,7 @@ namespace Evmedex
                 }
                 else if (match.Groups[1].Success)
                 {
-                    var v = double.Parse(match.Groups[3].Value) / 3600 + int.Parse(match.Groups[2].Value) / 60.0 + int.Parse(match.Groups[1].Value);
+                    var v = double.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture) / 3600 + int.Parse(match.Groups[2].Value) / 60.0 + int.Parse(match.Groups[1].Value);
 
                     if (match.Groups[4].Success && char.ToLower(match.Groups[4].Value[0]) == 's')
                     {
