@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Evmedex
@@ -101,7 +102,7 @@ namespace Evmedex
                 {
                     // Degrees, minutes and seconds add up to decimal degrees; 73°30′36″ gives 73 +
                     // 0.5 + 0.01 = 73.51.
-                    var v = double.Parse(match.Groups[8].Value) / 3600 + int.Parse(match.Groups[7].Value) / 60.0 + int.Parse(match.Groups[6].Value);
+                    var v = double.Parse(match.Groups[8].Value, CultureInfo.InvariantCulture) / 3600 + int.Parse(match.Groups[7].Value) / 60.0 + int.Parse(match.Groups[6].Value);
 
                     if (match.Groups[5].Success && char.ToLower(match.Groups[5].Value[0]) == 'w')
                     {
@@ -113,7 +114,7 @@ namespace Evmedex
                 }
                 else if (match.Groups[1].Success)
                 {
-                    var v = double.Parse(match.Groups[3].Value) / 3600 + int.Parse(match.Groups[2].Value) / 60.0 + int.Parse(match.Groups[1].Value);
+                    var v = double.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture) / 3600 + int.Parse(match.Groups[2].Value) / 60.0 + int.Parse(match.Groups[1].Value);
 
                     if (match.Groups[4].Success && char.ToLower(match.Groups[4].Value[0]) == 'w')
                     {
