@@ -53,14 +53,22 @@ namespace Evmedex
 
                 if (match.Groups[1].Success)
                 {
-                    // int.Parse throws on digits beyond int range, since the pattern does not
-                    // limit their length.
-                    p = int.Parse(match.Groups[1].Value);
+                    // Digits beyond int range are rejected, since the pattern does not limit
+                    // their length.
+                    if (!int.TryParse(match.Groups[1].Value, out p))
+                    {
+                        request = null;
+                        return false;
+                    }
                 }
 
                 if (match.Groups[2].Success)
                 {
-                    c = int.Parse(match.Groups[2].Value);
+                    if (!int.TryParse(match.Groups[2].Value, out c))
+                    {
+                        request = null;
+                        return false;
+                    }
                 }
 
                 // A size of zero is rejected; the page index needs no check because the pattern
