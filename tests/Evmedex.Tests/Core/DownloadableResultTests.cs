@@ -53,8 +53,8 @@ public sealed class DownloadableResultTests : IDisposable
     [Theory]
     [InlineData(".PDF", "application/pdf")]
     [InlineData("txt", "text/plain")]
-    [InlineData("", "application/oct-stream")]
-    [InlineData("xyz", "application/oct-stream")]
+    [InlineData("", "application/octet-stream")]
+    [InlineData("xyz", "application/octet-stream")]
     public void GetContentType_MapsExtensions(string extension, string contentType)
         => Assert.Equal(contentType, DownloadableResult.GetContentType(extension));
 }
