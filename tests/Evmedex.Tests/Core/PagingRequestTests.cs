@@ -16,6 +16,7 @@ public class PagingRequestTests
     [Theory]
     [InlineData("2@0")]
     [InlineData("a@3")]
+    [InlineData("99999999999@3")]
     public void TryParse_RejectsAZeroSizeAndOtherText(string text)
         => Assert.False(PagingRequest.TryParse(text, out _));
 

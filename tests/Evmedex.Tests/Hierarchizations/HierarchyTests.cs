@@ -48,6 +48,15 @@ public class HierarchyTests
     }
 
     [Fact]
+    public void ACycleOfParentIds_IsCutByRelativize_AndRefusedByHierarchize()
+    {
+        Row[] rows = [.. Rows, new(5, 5, "self", "self")];
+        var paths = rows.Relativize(r => r.Id, r => r.ParentId, r => new StringBuilder(r.Code), (p, c) => c.Insert(0, p + "/"));
+        Assert.Equal("self", paths.Last().Body!.ToString());
+        Assert.Throws<InvalidOperationException>(() => rows.Hierarchize(r => r.Id, r => r.ParentId, r => r.Code));
+    }
+
+    [Fact]
     public void Relativize_AppliesEachParentBeforeItsChildren()
     {
         var paths = Rows.Relativize(r => r.Id, r => r.ParentId, r => new StringBuilder(r.Code), (p, c) => c.Insert(0, p + "/"))
