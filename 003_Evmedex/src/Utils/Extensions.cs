@@ -1801,15 +1801,15 @@ public static partial class Extensions
     {
         private readonly Type _EnumType = enumType;
         /// <inheritdoc />
-        public override object Strip(object source) { return (int)source; }
+        public override object Strip(object source) { return Convert.ToInt32(source); }
         /// <inheritdoc />
         public override object OnLoad(Stream stream) { return Enum.ToObject(_EnumType, stream.ReadInt32()); }
         /// <inheritdoc />
         public override async Task<object> OnLoadAsync(Stream stream) { return Enum.ToObject(_EnumType, await stream.ReadInt32Async()); }
         /// <inheritdoc />
-        public override void OnSave(Stream stream, object obj) { stream.Write((int)obj); }
+        public override void OnSave(Stream stream, object obj) { stream.Write(Convert.ToInt32(obj)); }
         /// <inheritdoc />
-        public override async Task OnSaveAsync(Stream stream, object obj) { await stream.WriteAsync((int)obj); }
+        public override async Task OnSaveAsync(Stream stream, object obj) { await stream.WriteAsync(Convert.ToInt32(obj)); }
     }
     /// <inheritdoc />
     sealed class ByteSerializer : Serializer 
