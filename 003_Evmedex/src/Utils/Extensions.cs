@@ -1212,9 +1212,9 @@ public static partial class Extensions
             return;
         }
         var buffer = Encoding.UTF8.GetBytes(s);
-        // The byte count is cast to short, so the encoded text must stay within 32767 bytes to
-        // round-trip.
-        stream.Write((short)buffer.Length);
+        // The byte count must fit a short: text over 32767 bytes throws OverflowException rather
+        // than writing a wrong count.
+        stream.Write(checked((short)buffer.Length));
         stream.Write(buffer, 0, buffer.Length);
     }
     /// <summary>
@@ -1262,7 +1262,7 @@ public static partial class Extensions
         else
         {
             // Same 16-bit length rule as strings: -1 for null, 0 for empty.
-            var length = (short)bytes.Length;
+            var length = checked((short)bytes.Length);
             stream.Write(length);
             if ( length > 0 ) stream.Write(bytes, 0, length);
         }
@@ -1655,7 +1655,7 @@ public static partial class Extensions
         else
         {
             var buffer = Encoding.UTF8.GetBytes(s);
-            await stream.WriteAsync((short)buffer.Length);
+            await stream.WriteAsync(checked((short)buffer.Length));
             await stream.WriteAsync(buffer, 0, buffer.Length);
         }
     }
@@ -1697,7 +1697,7 @@ public static partial class Extensions
         if ( bytes is null ) await stream.WriteAsync((short)-1);
         else
         {
-            var length = (short)bytes.Length;
+            var length = checked((short)bytes.Length);
             await stream.WriteAsync(length);
             if ( length > 0 ) await stream.WriteAsync(bytes, 0, length);
         }
@@ -1947,14 +1947,14 @@ public static partial class Extensions
         {
             var bytes = (byte[])obj;
             var length = bytes?.Length ?? -1;
-            stream.Write((short)length);
+            stream.Write(checked((short)length));
             if ( length > 0 ) stream.Write(bytes, 0, length);
         }
         public override async Task OnSaveAsync(Stream stream, object obj)
         {
             var bytes = (byte[])obj;
             var length = bytes?.Length ?? -1;
-            await stream.WriteAsync((short)length);
+            await stream.WriteAsync(checked((short)length));
             if ( length > 0 ) await stream.WriteAsync(bytes, 0, length);
         }
     }
