@@ -85,9 +85,9 @@ public sealed class Block : IEnumerable<byte>
     /// <param name="length">基础流创建的缓冲区长度。</param>
     public Block(Stream stream, int offset, int length)
     {
-        this._Length = length;
-        this._Buffer = new byte[length];
-        stream.Read(this._Buffer, offset, length);
+        this._Buffer = new byte[offset + length];
+        this._Position = offset;
+        this._Length = offset + stream.ReadAtLeast(this._Buffer.AsSpan(offset, length), length, false);
     }
 
     /// <summary>
