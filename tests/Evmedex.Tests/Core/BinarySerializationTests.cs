@@ -19,6 +19,14 @@ public class BinarySerializationTests
         public DateTime When;
     }
 
+    public enum Level : byte { Low = 1, High = 200 }
+
+    public sealed class Packet
+    {
+        public Level Level;
+        public byte[]? Raw;
+    }
+
     private static Record Sample(double? weight) => new()
     {
         Id = 5, Name = "ünïcode", Score = null, Weight = weight, Shade = Shade.Dark,
@@ -105,6 +113,19 @@ public class BinarySerializationTests
 
         stream.Position = 0;
         AssertSame(Sample(2.5), await stream.ReadAsync<Record>());
+        Assert.Equal(stream.Length, stream.Position);
+    }
+
+    [Fact]
+    public void WriteT_ReadT_RoundTripByteEnumsAndNullBytes()
+    {
+        var stream = new MemoryStream();
+        stream.Write(new Packet { Level = Level.High, Raw = null });
+
+        stream.Position = 0;
+        var back = stream.Read<Packet>();
+        Assert.Equal(Level.High, back.Level);
+        Assert.Null(back.Raw);
         Assert.Equal(stream.Length, stream.Position);
     }
 

@@ -59,6 +59,13 @@ public class UtilsExtensionsTests
     }
 
     [Fact]
+    public void CompressedString_RoundTripsASingleByte()
+    {
+        Assert.True(new byte[] { 0xAB }.ToCompressedString().TryParseCompressedString(out var back));
+        Assert.Equal(new byte[] { 0xAB }, back);
+    }
+
+    [Fact]
     public void ArrangeBytes_RepeatsOrCutsTheSource()
     {
         Assert.Equal(new byte[] { 1, 2, 3, 1, 2, 3, 1 }, new byte[] { 1, 2, 3 }.ArrangeBytes(7));
