@@ -51,7 +51,7 @@ public sealed class DataScheme
             if (database.Properties.Count > 0)
             {
                 // Entries whose value is null are filtered out, because XAttribute throws on a
-                // null value. The table, view and subtable property blocks below do not filter.
+                // null value. The property blocks below filter the same way.
                 databaseElement.Add(new XElement(ns + "properties", database.Properties.AllKeys
                     .Where(k => database.Properties[k] is not null)
                     .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", database.Properties[k]!))))
@@ -100,6 +100,7 @@ public sealed class DataScheme
                     if (table.Properties.Count > 0)
                     {
                         le.Add(new XElement(ns + "properties", table.Properties.AllKeys
+                            .Where(k => table.Properties[k] is not null)
                             .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", table.Properties[k]!))))
                         );
                     }
@@ -217,6 +218,7 @@ public sealed class DataScheme
                     if (view.Properties.Count > 0)
                     {
                         ve.Add(new XElement(ns + "properties", view.Properties.AllKeys
+                            .Where(k => view.Properties[k] is not null)
                             .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", view.Properties[k]!))))
                         );
                     }
@@ -434,6 +436,7 @@ public sealed class DataScheme
                         if (subtable.Properties.Count > 0)
                         {
                             sube.Add(new XElement(ns + "properties", subtable.Properties.AllKeys
+                                .Where(k => subtable.Properties[k] is not null)
                                 .Select(k => new XElement(ns + "property", new XAttribute("name", k), new XAttribute("value", subtable.Properties[k]!))))
                             );
                         }
