@@ -44,6 +44,11 @@ public class SchemeTests
         Assert.Equal(("id", Ordering.Descent), (orders.PrimaryKey!.Members.Single().Column.Name, orders.PrimaryKey.Members.Single().Ordering));
         var relation = orders.Relations.Single();
         Assert.Equal(("customer_id", "customers", "id"), (relation.ReferenceFrom.Single().Name, relation.ReferenceTo.Single().Table.Name, relation.ReferenceTo.Single().Name));
+        // A property without a value is left out instead of failing the save.
+        orders.Properties.Add("archived", null);
+        Assert.Contains("<properties", Xml(loaded));
+        // A comment with a quote stays one string literal in the generated source.
+        orders.Columns.Add(3, "c6", "note", "Note", modeler.ResolveDataType("varchar(40)", false, true).Result, null!, "say \"hi\"");
 
         var dto = new StringBuilder();
         loaded.BuildDTOs("Shop", dto);
@@ -52,6 +57,7 @@ public class SchemeTests
         Assert.Contains("[Description(\"key\"), ColumnDefinition(Name = \"id\", SqlDataType = \"int\", PrimaryKey = true)]", code);
         Assert.Contains("public DateTime? Placed { get; set; }", code);
         Assert.Contains("public int CustomerId { get; set; }", code);
+        Assert.Contains("[Description(\"say \\\"hi\\\"\"), ColumnDefinition(Name = \"note\"", code);
     }
 
     [Fact]

@@ -38,6 +38,11 @@ public class PostgresSessionTests
 				session.Commit();
 				session.NewExecutor("INSERT INTO postgres_p1 (id, name) VALUES ({0}, {1})").AddParameter(Guid.NewGuid()).AddParameter("rolled back").Execute();
 				session.Rollback();
+				// An action group writes one UPDATE per row and commits it.
+				var actions = new SQLSessionActionGroup();
+				actions["postgres_p1", "first"].AddKey((b, i) => b.Append("id={").Append(i).Append('}'), e => e.AddParameter(id));
+				actions["postgres_p1", "first"].AddField("amount", e => e.AddParameter(12.5m));
+				Assert.True(actions.Run(session).IsSuccess);
 			}
 			using (var session = PostgresServer.Open())
 			{
