@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -341,8 +342,8 @@ namespace Evmedex.Data
 
             /// <summary>
             /// Writes one value as SQL literal text. A null becomes the keyword NULL, and a string
-            /// is quoted and escaped. DateTime and TimeOnly values are wrapped in the quote
-            /// character without escaping. Any other type falls back to its own ToString.
+            /// is quoted and escaped. DateTime, DateOnly, TimeOnly and Guid values are wrapped in the
+            /// quote character without escaping. Any other type is written in the invariant culture.
             /// </summary>
             private void ToString(object? obj, StringBuilder builder)
             {
@@ -366,6 +367,16 @@ namespace Evmedex.Data
                         .Append(to.ToString(_Options.TimeOnlyFormatString))
                         .Append(_Options.QuotedChar);
                 }
+                else if (obj is DateOnly d)
+                {
+                    builder.Append(_Options.QuotedChar)
+                        .Append(d.ToString(_Options.DateOnlyFormatString))
+                        .Append(_Options.QuotedChar);
+                }
+                else if (obj is Guid g)
+                {
+                    builder.Append(_Options.QuotedChar).Append(g).Append(_Options.QuotedChar);
+                }
                 else if (obj is TimeSpan fs)
                 {
 
@@ -373,7 +384,7 @@ namespace Evmedex.Data
                 }
                 else
                 {
-                    builder.Append(obj);
+                    builder.Append(Convert.ToString(obj, CultureInfo.InvariantCulture));
                 }
             }
 
@@ -465,7 +476,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter(name);
 
-                _NamedParameters.Add(name, value);
+                _NamedParameters.Add(name, value.Value.ToString(CultureInfo.InvariantCulture));
 
                 return this;
             }
@@ -495,7 +506,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter(name);
 
-                _NamedParameters.Add(name, value);
+                _NamedParameters.Add(name, value.Value.ToString(CultureInfo.InvariantCulture));
 
                 return this;
             }
@@ -505,7 +516,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter(name);
 
-                _NamedParameters.Add(name, value);
+                _NamedParameters.Add(name, value.Value.ToString(CultureInfo.InvariantCulture));
 
                 return this;
             }
@@ -686,7 +697,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter();
 
-                _Parameters.Add(value);
+                _Parameters.Add(value.Value.ToString(CultureInfo.InvariantCulture));
 
                 return this;
             }
@@ -696,7 +707,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter();
 
-                _Parameters.Add(value);
+                _Parameters.Add(value.Value.ToString(CultureInfo.InvariantCulture));
 
                 return this;
             }
@@ -706,7 +717,7 @@ namespace Evmedex.Data
                 if (!value.HasValue)
                     return AddNullParameter();
 
-                _Parameters.Add(value);
+                _Parameters.Add(value.Value.ToString(CultureInfo.InvariantCulture));
 
                 return this;
             }
