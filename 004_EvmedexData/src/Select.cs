@@ -471,6 +471,8 @@ public sealed class Select : IDisplayable
             {
                 throw new Exception($"未发现联接表或表变量定义：Bodies: {string.Join(del, bodies.Select(x => x.Source.Key))}, Rendered: {string.Join(del, rendered)}");
             }
+            // The joined source counts as rendered, so later crosses may link to it.
+            rendered.Add(next.Source.Key);
             AppendTabs(builder, tabs).Append(cross.Mode).Append(" JOIN ");
             next.Source.BuildBody(builder);
             if (next.Alias is not null)
@@ -595,21 +597,29 @@ public sealed class Select : IDisplayable
                 foreach (var counters in counter)
                 {
                     // 自己不能被自己提升引用状态
-                    var dependencyId = new IntegerSet { counters.Id };
-                    // The set starts with the CTE's own ID, so a self-reference adds nothing to
-                    // its weight.
-                    counters.Body.Body.CollectSources(dependencyId);
-                    foreach (var dependency in dependencyId)
+                    var visited = new IntegerSet { counters.Id };
+                    var pending = new Stack<int>();
+                    pending.Push(counters.Id);
+                    while (pending.Count > 0)
                     {
-                        if (dependency != counters.Id)
+                        var dependencyId = new IntegerSet();
+                        counter[pending.Pop()]!.Body.Body.CollectSources(dependencyId);
+                        foreach (var dependency in dependencyId)
                         {
+                            // The visited set starts with the CTE's own ID, so a self-reference
+                            // adds nothing to its weight.
+                            if (!visited.TryAdd(dependency))
+                            {
+                                continue;
+                            }
                             var denpendCounters = counter[dependency];
                             if (denpendCounters != null)
                             {
-                                // Each referenced CTE gains the referrer's current weight. For
-                                // example, if A refers to B, B becomes 2 and A stays 1, so B is
-                                // written first.
-                                denpendCounters.Weight[0] += counters.Weight[0];
+                                // Each CTE gains one for every CTE referring to it directly or
+                                // through others. For example, if A refers to B and B to C, C
+                                // becomes 3, B 2 and A stays 1, so C is written first.
+                                denpendCounters.Weight[0] += 1;
+                                pending.Push(dependency);
                             }
                         }
                     }
