@@ -1178,7 +1178,7 @@ internal sealed class SelectParameter : SelectExpression
 
     protected override int DoGetHashCode(int @base)
     {
-        @base = @base ^ Name.GetHashCode();
+        @base = @base ^ StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
         return @base ^ OnExecute.GetHashCode();
     }
 
