@@ -220,7 +220,7 @@ internal sealed class TupleAccessor : DataAccessor
                 il.Emit(OpCodes.Brfalse_S, _if0);
                 il.Emit(OpCodes.Ldc_I4_1);
                 il.Emit(OpCodes.Stloc_2);
-                il.Emit(OpCodes.Br_S, _if0end);
+                il.Emit(OpCodes.Br, _if0end);
 
                 il.MarkLabel(_if0);
                 // Members are compared in order and the first non-zero result ends the loop,
@@ -250,7 +250,7 @@ internal sealed class TupleAccessor : DataAccessor
                     il.Emit(OpCodes.Ceq);
                     il.Emit(OpCodes.Stloc, comparerMemberResults[ field.Index ]);
                     il.Emit(OpCodes.Ldloc, comparerMemberResults[ field.Index ]);
-                    il.Emit(OpCodes.Brfalse_S, _loopEnd);
+                    il.Emit(OpCodes.Brfalse, _loopEnd);
                 }
                 il.MarkLabel(_loopEnd);
                 il.Emit(OpCodes.Ldloc_0);
