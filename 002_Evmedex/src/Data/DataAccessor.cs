@@ -298,9 +298,8 @@ internal sealed class DecimalAccessor : DataAccessor
     public override string Symbol => "decimal";
 
     /// <summary>
-    /// Columns reported as double are returned as a boxed double, not a decimal, so callers can get
-    /// either type back. Any other type is unboxed directly as decimal, which throws unless the
-    /// value already is one.
+    /// Columns reported as double are converted to decimal. Any other type is unboxed directly as
+    /// decimal, which throws unless the value already is one.
     /// </summary>
     public override object Read(DbDataReader reader, int index)
     {
@@ -308,7 +307,7 @@ internal sealed class DecimalAccessor : DataAccessor
         if (t == typeof(decimal))
             return reader.GetDecimal(index);
         if (t == typeof(double))
-            return reader.GetDouble(index);
+            return (decimal)reader.GetDouble(index);
         return (decimal)reader.GetValue(index);
     }
 
