@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Evmedex.Data;
 
@@ -33,6 +34,22 @@ public class SqlTests
     }
 
     [Fact]
+    public void Select_ChainsAJoinOntoAJoinedTable()
+    {
+        var select = Select.CreateFromTable("orders", null, "o", (s, o) =>
+        {
+            var c = s.GetOrAddTable("customers", null, "c");
+            var r = s.GetOrAddTable("regions", null, "r");
+            s.AddCross("INNER", o.Columns("customer_id") == c.Columns("id"));
+            s.AddCross("LEFT", c.Columns("region_id") == r.Columns("id"));
+            s.AddColumn(r.Column("name"), "region");
+        });
+
+        Assert.Equal("SELECT r.name AS region FROM orders AS o INNER JOIN customers AS c ON o.customer_id = c.id "
+            + "LEFT JOIN regions AS r ON c.region_id = r.id;", Flat(select.Build().ToString()));
+    }
+
+    [Fact]
     public void Select_FromCTE_WritesTheBodyInWith()
     {
         var inner = Select.CreateFromTable("orders", null, Alias.Auto, (s, o) => { s.AddColumn(o.Column("id"), "oid"); });
@@ -61,5 +78,18 @@ public class SqlTests
         Assert.Equal("SELECT * FROM t WHERE a = {0} AND b = {1} AND c IN ({3}) AND n = {2} AND d = @d AND g = @g", b.ToString());
         Assert.Equal("SELECT * FROM t WHERE a = 5 AND b = 'x''y' AND c IN (1,2) AND n = NULL AND d = '2024-01-02 03:04:05'"
             + " AND g = '00000000-0000-0000-0000-000000000000'", b.LiteralString());
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try
+        {
+            var values = new SQLStatementBuilder()
+                .Append("VALUES ({{{0}}}, @m, {{{1}}})", e => e.AddParameter(1.5), e => e.AddParameter("@m", 2.25m), e => e.AddParameter(new object[] { 0.5, Guid.Empty, new DateOnly(2024, 1, 2) }));
+            Assert.Equal("VALUES (1.5, 2.25, 0.5,'00000000-0000-0000-0000-000000000000','2024-01-02')", values.LiteralString());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

@@ -96,5 +96,11 @@ public class ValueTests
         Array.Sort(keys, (x, y) => (int)accessor.Map.GetMethod("CompareTo")!.Invoke(x, [y])!);
         Assert.Equal([smaller, read, parsed], keys);
         Assert.Equal(0, (int)accessor.Map.GetMethod("CompareTo")!.Invoke(read, [read])!);
+
+        // A key of six columns builds and still orders member by member.
+        var wide = DataAccessor.CreateTupleAccessor(Enumerable.Repeat(DataAccessor.Integer, 6).ToArray());
+        Assert.True(wide.TryParseValue("{\"item0\":1,\"item1\":2,\"item2\":3,\"item3\":4,\"item4\":5,\"item5\":6}", out var low));
+        Assert.True(wide.TryParseValue("{\"item0\":1,\"item1\":2,\"item2\":3,\"item3\":4,\"item4\":5,\"item5\":7}", out var high));
+        Assert.Equal(-1, (int)wide.Map.GetMethod("CompareTo")!.Invoke(low, [high])!);
     }
 }
