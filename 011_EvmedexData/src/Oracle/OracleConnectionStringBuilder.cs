@@ -79,7 +79,7 @@ internal sealed class OracleConnectionStringBuilder : ConnectionStringBuilderBas
                 }
                 else
                 {
-                    throw new ArgumentException("无效的连接串：[" + connectionString + "],错误提示：" + string.Join("\r\n", errors), nameof(connectionString));
+                    throw new ArgumentException("无效的连接串,错误提示：" + string.Join("\r\n", errors), nameof(connectionString));
                 }
             }
         });
