@@ -78,7 +78,7 @@ namespace Evmedex.Data
             // valid ones.
             if (errors.Count > 0)
             {
-                throw new ArgumentException("无效的连接串：[" + connectionString + "],错误提示：" + String.Join("\r\n", errors), nameof(connectionString));
+                throw new ArgumentException("无效的连接串,错误提示：" + String.Join("\r\n", errors), nameof(connectionString));
             }
 
             return cib.Build();
