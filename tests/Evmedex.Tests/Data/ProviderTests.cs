@@ -19,6 +19,7 @@ public class ProviderTests
 
         var parsed = builder.Parse(connectionString);
         Assert.Equal(("db", 5433, "shop", "ann", "s3cret"), (parsed.Host(), parsed.Port(), parsed.Database(), parsed.User(), parsed.Password()));
+        Assert.DoesNotContain("s3cret", Assert.Throws<ArgumentException>(() => builder.Parse(connectionString + ";port")).Message);
 
         // The serialized form carries the password only as cipher text, which the algorithm turns back.
         var json = builder.Serialize(parsed);
@@ -26,6 +27,7 @@ public class ProviderTests
         Assert.Contains($"\"CipherPassword\":\"{cipher}\"", json);
         Assert.DoesNotContain("s3cret", json);
         Assert.Equal(connectionString, builder.Build(builder.Deserialize(json)));
+        Assert.DoesNotContain(cipher, Assert.Throws<ArgumentException>(() => builder.Deserialize(json.Replace("}", ",\"Nothing\":1}"))).Message);
         Assert.Equal("******", builder.Expose(parsed, desensitizing: true)["Password"]);
     }
 

@@ -154,6 +154,8 @@ public sealed class SQLiteSessionTests : IDisposable
 
             session.NewExecutor("CREATE TABLE bulk (data BLOB)").Execute();
             session.NewExecutor("INSERT INTO bulk VALUES ({0})").AddBlobParameter(new byte[1 << 20], 0, 1 << 20).Execute();
+            session.NewExecutor("INSERT INTO bulk VALUES (@data)").AddBlobParameter("data", "blob"u8.ToArray()).Execute();
+            Assert.Equal(["blob"], session.NewExecutor("SELECT data FROM bulk WHERE length(data) = 4").Read(r => r.GetBinary(0, s => new StreamReader(s).ReadToEnd())));
             session.NewExecutor("DELETE FROM bulk").Execute();
             var before = new FileInfo(path).Length;
             session.Purge();
