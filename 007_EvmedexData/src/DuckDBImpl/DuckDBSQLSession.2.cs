@@ -138,8 +138,8 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 
 
 		/// <summary>
-		/// Every command is bound to the current transaction when there is one. Commands created
-		/// after Purge run without a transaction because Purge clears it.
+		/// Every command is bound to the current transaction when there is one. Purge clears it
+		/// only while VACUUM runs.
 		/// </summary>
 		private DuckDBCommand CreateCommand(string commandText)
 		{
@@ -161,7 +161,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 		{
 			var cmd = CreateCommand(sql);
 			var scalar = await cmd.ExecuteScalarAsync(token);
-			return (T?)GetResult(scalar);
+			return GetResult(scalar) is { } value ? (T)value : default;
 		}
 
 		public async Task<T?> ReadScalarAsync<T>(string sql, IEnumerable<string> paramNames, IEnumerable<DuckDBParameter> parameters, CancellationToken token)
@@ -169,7 +169,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 			var cmd = CreateCommand(sql);
 			cmd.SetParameter(paramNames, parameters);
 			var scalar = await cmd.ExecuteScalarAsync(token);
-			return (T?)GetResult(scalar);
+			return GetResult(scalar) is { } value ? (T)value : default;
 		}
 
 		public async Task<T?> ReadScalarAsync<T>(string sql, Action<DuckDBParameterCollection>? before, CancellationToken token)
@@ -177,7 +177,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 			var cmd = CreateCommand(sql);
 			if (before != null) before(cmd.Parameters);
 			var scalar = await cmd.ExecuteScalarAsync(token);
-			return (T?)GetResult(scalar);
+			return GetResult(scalar) is { } value ? (T)value : default;
 		}
 
 		public async Task<int> ExecuteAsync(string sql, IEnumerable<string> paramNames, IEnumerable<DuckDBParameter> parameters, CancellationToken token)
@@ -457,7 +457,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 					await _Transaction.CommitAsync(token);
 				}
 				// A new transaction is started whenever the connection exists, even if none was
-				// open before. After Purge, this brings the session back to transactional mode.
+				// open before.
 				_Transaction = await _Connection.BeginTransactionAsync(token) as DuckDBTransaction;
 				_ParaIndex = 0;
 			}
@@ -573,13 +573,15 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 
 		/// <summary>
 		/// The open transaction is rolled back and cleared first. VACUUM then runs outside any
-		/// transaction, and uncommitted changes are discarded.
+		/// transaction, uncommitted changes are discarded, and a writable session starts a new one.
 		/// </summary>
 		public void Purge()
 		{
 			_Transaction?.Rollback();
 			_Transaction = null;
 			CreateCommand("VACUUM").ExecuteNonQuery();
+			if (!IsReadOnly)
+				_Transaction = _Connection.BeginTransaction();
 		}
 
 		public async Task PurgeAsync(CancellationToken token)
@@ -587,6 +589,8 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 			_Transaction?.Rollback();
 			_Transaction = null;
 			await CreateCommand("VACUUM").ExecuteNonQueryAsync(token);
+			if (!IsReadOnly)
+				_Transaction = _Connection.BeginTransaction();
 		}
 
 		public void Restore(NameValueCollection options)
