@@ -69,7 +69,8 @@ public class DB2ProviderTests
         Assert.Equal("CHARACTER (8)", modeler.ResolveDataType("CHARACTER (8)", false, true).Result.Name);
         var id = modeler.ResolveDataType("bigint", true, false).Result;
         Assert.Equal(("BIGINT", true, false), (id.Name, id.IsAutoInc, id.IsNullable));
-        Assert.False(modeler.ResolveDataType("DECIMAL(10, 2)", false, true).IsSuccess);
+        var spaced = modeler.ResolveDataType("DECIMAL(10, 2)", false, true).Result;
+        Assert.Equal(("DECIMAL (10,2)", 10, 2), (spaced.Name, spaced.Size, spaced.Scale));
     }
 
     [Fact]

@@ -66,6 +66,10 @@ public sealed class DuckDBFeatureTests
         var direct = merger.Merge(embedded.GetEmbedingQuerySource(e => e.AddParameter(4)));
         Assert.Equal((1, new DateTime(2024, 3, 1)), (direct.Rows, direct.LastUpdated));
         Assert.Equal("one,TWO,drei,four", Names());
+
+        target.NewExecutor("CREATE TABLE tag (id INTEGER PRIMARY KEY); INSERT INTO tag VALUES (1);").Execute();
+        target.CreateMerger("tag").Merge(source.GetQuerySource("SELECT id FROM src"));
+        Assert.Equal([1, 2, 3], target.NewExecutor("SELECT id FROM tag ORDER BY id").Read(r => r.GetInt32(0)));
     }
 
     [Fact]
@@ -80,6 +84,9 @@ public sealed class DuckDBFeatureTests
 
         session.Purge();
         Assert.Equal(0L, session.NewExecutor("SELECT COUNT(*) FROM information_schema.tables WHERE table_name = 'note'").ReadScalar<long>());
+        session.NewExecutor("CREATE TABLE later (id INTEGER)").Execute();
+        session.Rollback();
+        Assert.Equal(0L, session.NewExecutor("SELECT COUNT(*) FROM information_schema.tables WHERE table_name = 'later'").ReadScalar<long>());
     }
 
     [Fact]

@@ -18,6 +18,7 @@ public sealed class DuckDBModelerTests
                 CREATE TABLE area (code VARCHAR PRIMARY KEY, title VARCHAR);
                 CREATE TABLE customer (id INTEGER NOT NULL, area_code VARCHAR NOT NULL REFERENCES area (code), amount DECIMAL(18,2), seen TIMESTAMP,
                     PRIMARY KEY (area_code, id));
+                CREATE TABLE visit (visited TIMESTAMP, customer_id INTEGER, area VARCHAR, FOREIGN KEY (area, customer_id) REFERENCES customer (area_code, id));
                 """).Execute();
             model = provider.Modeler.GetDatabaseInfo(source);
         }
@@ -36,5 +37,8 @@ public sealed class DuckDBModelerTests
         Assert.Equal("area_code", Assert.Single(relation.ReferenceFrom).Name);
         Assert.Equal("code", Assert.Single(relation.ReferenceTo).Name);
         Assert.Equal("area", relation.ReferenceTo[0].Table.Name);
+        var visit = Assert.Single(provider.Modeler.GetDatabaseInfo(target).Schemas["main"].Tables.Single(t => t.Name == "visit").Relations);
+        Assert.Equal(["area", "customer_id"], visit.ReferenceFrom.Select(c => c.Name));
+        Assert.Equal(["area_code", "id"], visit.ReferenceTo.Select(c => c.Name));
     }
 }

@@ -52,6 +52,7 @@ public sealed class DuckDBSessionTests : IDisposable
             Assert.Equal(3L, session.NewExecutor("SELECT COUNT(*) FROM person").ReadScalar<long>());
             Assert.Equal(31, session.NewExecutor("SELECT age FROM person WHERE name = {0}").AddParameter("Ann").ReadScalar<int>());
             Assert.Null(session.NewExecutor("SELECT age FROM person WHERE name = {0}").AddParameter("Cy").ReadScalar<object>());
+            Assert.Equal(0, await session.NewExecutor("SELECT age FROM person WHERE name = {0}").AddParameter("Cy").ReadScalarAsync<int>());
 
             var listed = new List<string>();
             session.NewExecutor("SELECT name FROM person WHERE id IN ({0}) ORDER BY id").AddParameter(new[] { 1L, 3L }).Execute(r => listed.Add(r.GetString(0)));
