@@ -87,7 +87,7 @@ internal sealed class SQLiteExecutor : IExecutor
                 this._Parameters.Add(new SqliteParameter(paraName, buffer));
             }
         }
-        else this._Parameters.Add(new SqliteParameter {ParameterName = paraName});
+        else this._Parameters.Add(new SqliteParameter {ParameterName = paraName, Value = DBNull.Value});
 
         return this;
     }
@@ -116,7 +116,7 @@ internal sealed class SQLiteExecutor : IExecutor
     public IExecutor AddNullParameter(string name)
     {
         var fullName = string.Format("@{0}", name);
-        this._Parameters.Add(new SqliteParameter {ParameterName = fullName});
+        this._Parameters.Add(new SqliteParameter {ParameterName = fullName, Value = DBNull.Value});
         return this;
     }
 
