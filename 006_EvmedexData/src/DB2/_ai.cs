@@ -91,7 +91,7 @@ namespace Evmedex.Data.DB2
                 }
             }
             else
-                _Parameters.Add(new DB2Parameter { ParameterName = paraName });
+                _Parameters.Add(new DB2Parameter { ParameterName = paraName, Value = DBNull.Value });
             return this;
         }
 
@@ -117,7 +117,7 @@ namespace Evmedex.Data.DB2
         public IExecutor AddNullParameter(string name)
         {
             var paraName = $"@{name}";
-            _Parameters.Add(new DB2Parameter { ParameterName = paraName });
+            _Parameters.Add(new DB2Parameter { ParameterName = paraName, Value = DBNull.Value });
             return this;
         }
 
