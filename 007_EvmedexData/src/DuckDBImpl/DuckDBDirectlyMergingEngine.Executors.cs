@@ -22,6 +22,8 @@ internal sealed partial class DuckDBDirectlyMergingEngine
         if (Fields.Any(static f => f.IndexOfKey < 0))
             builder.AppendLine().Append("ON CONFLICT DO UPDATE SET ")
                 .Append(string.Join(", ", Fields.Where(static f => f.IndexOfKey < 0).Select(static f => f.Name + " = EXCLUDED." + f.Name)));
+        else if (Fields.Any(static f => f.IndexOfKey >= 0))
+            builder.AppendLine().Append("ON CONFLICT DO NOTHING");
         var executor = context.Session.NewExecutor(builder.AppendLine(";").ToString());
         _Action?.Invoke(executor);
         return executor;
