@@ -70,6 +70,8 @@ public sealed class DuckDBFeatureTests
         target.NewExecutor("CREATE TABLE tag (id INTEGER PRIMARY KEY); INSERT INTO tag VALUES (1);").Execute();
         target.CreateMerger("tag").Merge(source.GetQuerySource("SELECT id FROM src"));
         Assert.Equal([1, 2, 3], target.NewExecutor("SELECT id FROM tag ORDER BY id").Read(r => r.GetInt32(0)));
+        target.CreateMerger("tag").Merge(new SQLStatementBuilder().Append("SELECT id FROM goods WHERE id >= {0}").GetEmbedingQuerySource(e => e.AddParameter(3)));
+        Assert.Equal([1, 2, 3, 4], target.NewExecutor("SELECT id FROM tag ORDER BY id").Read(r => r.GetInt32(0)));
     }
 
     [Fact]
