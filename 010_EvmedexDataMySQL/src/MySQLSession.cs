@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data.Common;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -255,11 +256,10 @@ namespace Evmedex.Data.MySQL
                         }
                         else
                         {
-                            var str = value.ToString();
-                            // Only string values containing a comma are quoted, with inner quotes
-                            // doubled to match the EscapeCharacter below; strings with newlines or
-                            // quotes but no comma are written raw.
-                            if (column.DataType == typeof(string) && str.Contains(","))
+                            var str = Convert.ToString(value, CultureInfo.InvariantCulture);
+                            // String values containing a comma, a quote or a line break are quoted,
+                            // with inner quotes doubled to match the EscapeCharacter below.
+                            if (column.DataType == typeof(string) && (str.Contains(",") || str.Contains("\"") || str.Contains("\r") || str.Contains("\n")))
                             {
                                 writer.Write("\"" + str.Replace("\"", "\"\"") + "\"");
                             }
@@ -341,8 +341,8 @@ namespace Evmedex.Data.MySQL
                         }
                         else
                         {
-                            var str = value.ToString();
-                            if (column.DataType == typeof(string) && str.Contains(","))
+                            var str = Convert.ToString(value, CultureInfo.InvariantCulture);
+                            if (column.DataType == typeof(string) && (str.Contains(",") || str.Contains("\"") || str.Contains("\r") || str.Contains("\n")))
                             {
                                 await writer.WriteAsync("\"" + str.Replace("\"", "\"\"") + "\"");
                             }
