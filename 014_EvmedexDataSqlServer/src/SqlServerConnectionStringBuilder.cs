@@ -33,9 +33,9 @@ internal sealed class SqlServerConnectionStringBuilder : ConnectionStringBuilder
             cs.Append(',').Append(port);
         }
 
-        cs.Append(";Initial Catalog=").Append(connectionInfo.Database())
-            .Append(";Persist Security Info=true;User ID=").Append(connectionInfo.User())
-            .Append(";Password=").Append(connectionInfo.Password());
+        cs.Append(";Initial Catalog=").Append(QuoteValue(connectionInfo.Database()))
+            .Append(";Persist Security Info=true;User ID=").Append(QuoteValue(connectionInfo.User()))
+            .Append(";Password=").Append(QuoteValue(connectionInfo.Password()));
 
         var ts = connectionInfo.Timeout();
         if (ts.HasValue)
@@ -45,6 +45,11 @@ internal sealed class SqlServerConnectionStringBuilder : ConnectionStringBuilder
 
         return cs.ToString();
     }
+
+    private static string? QuoteValue(string? value) =>
+        (value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
+            ? value
+            : "\"" + value.Replace("\"", "\"\"") + "\"";
 
     public IConnectionInfo Parse(string connectionString)
     {
