@@ -38,12 +38,17 @@ namespace Evmedex.Data.MySQL
             /*
                 convertzerodatetime: MySQL 的 DATETIME 可以存储 '0000-00-00'，而 C# 的 DateTime 最小值是 0001-01-01，添加此参数以转换这类零值日期。
              */
-            return builder.Append(";database=").Append(connectionInfo.Database())
-                .Append(";uid=").Append(connectionInfo.User())
-                .Append(";pwd=").Append(connectionInfo.Password())
+            return builder.Append(";database=").Append(QuoteValue(connectionInfo.Database()))
+                .Append(";uid=").Append(QuoteValue(connectionInfo.User()))
+                .Append(";pwd=").Append(QuoteValue(connectionInfo.Password()))
                 .Append(";convertzerodatetime=True")
                 .ToString();
         }
+
+        private static string? QuoteValue(string? value) =>
+            (value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
+                ? value
+                : "\"" + value.Replace("\"", "\"\"") + "\"";
 
         public IConnectionInfo Parse(string connectionString)
         {
