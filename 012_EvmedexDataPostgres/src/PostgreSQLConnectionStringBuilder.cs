@@ -31,8 +31,13 @@ internal sealed class PostgreSQLConnectionStringBuilder : ConnectionStringBuilde
 		else
 			sb.Append(port);
 		// Timeout is accepted as a part but not written, so it does not survive a Build.
-		return sb.Append(";Database=").Append(connectionInfo.Database()).Append(";Username=").Append(connectionInfo.User()).Append(";Password=").Append(connectionInfo.Password()).ToString();
+		return sb.Append(";Database=").Append(QuoteValue(connectionInfo.Database())).Append(";Username=").Append(QuoteValue(connectionInfo.User())).Append(";Password=").Append(QuoteValue(connectionInfo.Password())).ToString();
 	}
+
+	private static string? QuoteValue(string? value) =>
+		(value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
+			? value
+			: "\"" + value.Replace("\"", "\"\"") + "\"";
 
 	public IConnectionInfo Parse(string connectionString)
 		=> SplitConnectionString(connectionString, (b, k, v) =>
