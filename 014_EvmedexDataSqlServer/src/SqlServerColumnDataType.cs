@@ -47,7 +47,7 @@ namespace Evmedex.Data.SqlServer
         public static ColumnDataType DATETIMEOFFSET(Int32 size, Boolean isNullable = false) => new SqlServerColumnDataType($"DATETIMEOFFSET ({size})", DataAccessor.DateTime, size, 0, false, isNullable);
         public static ColumnDataType SMALLDATETIME(Boolean isNullable = false) => new SqlServerColumnDataType("SMALLDATETIME", DataAccessor.DateTime, 4, 0, false, isNullable);
         public static ColumnDataType TIME(Int32 size, Boolean isNullable = false) => new SqlServerColumnDataType($"TIME ({size})", DataAccessor.DateTime, size, 0, false, isNullable);
-        public static ColumnDataType TIMESTAMP(Boolean isNullable = false) => new SqlServerColumnDataType("TIMESTAMP", DataAccessor.DateTime, 8, 0, false, isNullable);
+        public static ColumnDataType TIMESTAMP(Boolean isNullable = false) => new SqlServerColumnDataType("TIMESTAMP", DataAccessor.ByteArray, 8, 0, false, isNullable);
         public static ColumnDataType FLOAT(Boolean isNullable = false) => new SqlServerColumnDataType("FLOAT", DataAccessor.Double, 8, 0, false, isNullable);
         public static ColumnDataType SINGLE(Boolean isNullable = false) => new SqlServerColumnDataType("SINGLE", DataAccessor.Single, 4, 0, false, isNullable);
         public static ColumnDataType REAL(Boolean isNullable = false) => new SqlServerColumnDataType("REAL", DataAccessor.Single, 4, 0, false, isNullable);
