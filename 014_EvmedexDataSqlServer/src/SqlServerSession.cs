@@ -671,7 +671,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
                     {
                         $"ALTER DATABASE {quotedName} SET OFFLINE WITH ROLLBACK IMMEDIATE",
                         $"DROP DATABASE {quotedName}",
-                        $"RESTORE DATABASE {quotedName} FROM DISK='{quotedPath}'"
+                        $"RESTORE DATABASE {quotedName} FROM DISK='{quotedPath}' WITH REPLACE"
                     };
 
                     // The target database cannot be dropped while it is the current database, so
@@ -720,7 +720,7 @@ internal sealed class SqlServerSession(SqlServerSessionBuilder sessionBuilder, s
                     {
                         $"ALTER DATABASE {quotedName} SET OFFLINE WITH ROLLBACK IMMEDIATE",
                         $"DROP DATABASE {quotedName}",
-                        $"RESTORE DATABASE {quotedName} FROM DISK='{quotedPath}'"
+                        $"RESTORE DATABASE {quotedName} FROM DISK='{quotedPath}' WITH REPLACE"
                     };
 
                     connection.ChangeDatabase("master");
