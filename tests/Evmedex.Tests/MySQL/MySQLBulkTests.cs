@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using Evmedex.Data;
 
 namespace Evmedex.Tests.MySQL;
@@ -71,6 +72,38 @@ public class MySQLBulkTests
         finally
         {
             session.NewExecutor("DROP TABLE IF EXISTS mysql_p3_repl").Execute();
+        }
+    }
+
+    [Fact]
+    public void Replicator_AndInsertBulkBy_KeepQuotesLineBreaksAndDecimalsUnderACommaCulture()
+    {
+        var data = new DataTable();
+        data.Columns.Add("name", typeof(string));
+        data.Columns.Add("qty", typeof(decimal));
+        data.Rows.Add("a \"b\"", 3.75m);
+        data.Rows.Add("x\ny", 4.5m);
+        using var session = MySQLServer.Open();
+        session.NewExecutor("DROP TABLE IF EXISTS mysql_p3_text").Execute();
+        session.NewExecutor("CREATE TABLE mysql_p3_text (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(40) NULL, qty DECIMAL(6,2) NULL)").Execute();
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using (var replicator = session.CreateReplicator("mysql_p3_text", "name", "qty"))
+            {
+                replicator.WriteRow("say \"hi\"", 1.5m);
+                replicator.WriteRow("two\r\nlines", 2.25m);
+                Assert.Equal(2, replicator.Commit());
+            }
+            session.InsertBulkBy("mysql_p3_text", [.. data.Rows.Cast<DataRow>()], 0, 2, null, null);
+            Assert.Equal(["say \"hi\"|1.50", "two\r\nlines|2.25", "a \"b\"|3.75", "x\ny|4.50"],
+                session.NewExecutor("SELECT name, qty FROM mysql_p3_text ORDER BY id").Read(r => $"{r.GetString(0)}|{r.GetDecimal(1).ToString("0.00", CultureInfo.InvariantCulture)}"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            session.NewExecutor("DROP TABLE IF EXISTS mysql_p3_text").Execute();
         }
     }
 

@@ -88,6 +88,8 @@ public class PostgresFeatureTests
 		Run("DROP TABLE IF EXISTS postgres_purge; CREATE TABLE postgres_purge (n int); INSERT INTO postgres_purge VALUES (1)");
 		try
 		{
+			using (var fresh = PostgresServer.Open())
+				fresh.Purge();
 			using var session = PostgresServer.Open();
 			session.NewExecutor("INSERT INTO postgres_purge VALUES (2)").Execute();
 			session.Purge();

@@ -35,6 +35,7 @@ public class PostgresSessionTests
 					.AddParameter("at", at).AddParameter("day", new DateOnly(2024, 5, 6)).AddArrayParameter("tags", new[] { 1, 2, 3 })
 					.AddJsonParameter("doc", new Doc("k", [1, 2])).AddBlobParameter("data", new byte[] { 9, 1, 2, 3, 9 }, 1, 3).Execute();
 				Assert.Equal(1, inserted);
+				Assert.True(session.NewExecutor("SELECT @none::text IS NULL").AddParameter("none", (object?)null).ReadScalar<bool>());
 				session.Commit();
 				session.NewExecutor("INSERT INTO postgres_p1 (id, name) VALUES ({0}, {1})").AddParameter(Guid.NewGuid()).AddParameter("rolled back").Execute();
 				session.Rollback();
