@@ -18,7 +18,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 
 	private const string Scheme = """
 		<scheme>
-		  <sources><source id="1" description="orders" /></sources>
+		  <sources><source id="1" description="orders" /><source id="2" description="returns" /></sources>
 		  <tasks>
 		    <task id="full" name="full copy" using="true">
 		      <task-sources load-mode="fully">
@@ -43,6 +43,15 @@ public sealed class DataLoadSchemeTests : IDisposable
 		        </columns>
 		      </task-destination>
 		    </task>
+		    <task id="two" name="copy from two sources" using="true">
+		      <task-sources load-mode="fully">
+		        <task-source source="1" table="etl_e2src" using="true" />
+		        <task-source source="2" table="etl_e2src2" using="true" />
+		      </task-sources>
+		      <task-destination table="public.etl_e2_two">
+		        <columns><column source="id" destination="id" type="integer" not-null="true" /></columns>
+		      </task-destination>
+		    </task>
 		    <task id="off" name="not in use">
 		      <task-sources load-mode="fully"><task-source source="1" table="etl_e2_missing" using="true" /></task-sources>
 		      <task-destination table="public.etl_e2_off"><columns><column source="id" destination="id" type="integer" /></columns></task-destination>
@@ -62,7 +71,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 	{
 		protected override ConnectionSetting GetDestinationConnectionSetting() => new(ConnectionType.Postgres, Postgres);
 
-		protected override IEnumerable<IdentifiedConnectionSetting> GetSourceConnectionSettings() => [new(1, ConnectionType.Postgres, Postgres)];
+		protected override IEnumerable<IdentifiedConnectionSetting> GetSourceConnectionSettings() => [new(1, ConnectionType.Postgres, Postgres), new(2, ConnectionType.Postgres, Postgres)];
 
 		public override IMappedCollection<IDataLoadScheme, string> LoadSchemes()
 			=> new IDataLoadScheme[] { new StandaloneDataLoadScheme(7, "orders", null, XElement.Parse(Scheme)) }.MapBy(s => s.Name);
@@ -83,7 +92,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 	public void Dispose()
 	{
 		using var pg = Open();
-		pg.NewExecutor("DROP TABLE IF EXISTS etl_e2src, etl_e2_full, etl_e2_incr").Execute();
+		pg.NewExecutor("DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two").Execute();
 		pg.Commit();
 	}
 
@@ -93,8 +102,10 @@ public sealed class DataLoadSchemeTests : IDisposable
 		using (var pg = Open())
 		{
 			pg.NewExecutor("""
-				DROP TABLE IF EXISTS etl_e2src, etl_e2_full, etl_e2_incr;
+				DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two;
 				CREATE TABLE etl_e2src (id integer, name varchar(20), updated_at timestamp);
+				CREATE TABLE etl_e2src2 (id integer);
+				INSERT INTO etl_e2src2 VALUES (9);
 				INSERT INTO etl_e2src VALUES (1, 'a', '2024-01-01 10:00'), (2, 'b', '2024-01-02 10:00'), (3, 'c', '2024-01-03 10:00');
 				""").Execute();
 			pg.Commit();
@@ -124,6 +135,8 @@ public sealed class DataLoadSchemeTests : IDisposable
 		{
 			Assert.Equal(["1:A:s1", "2:b:s1", "3:c:s1", "4:d:s1"], pg.NewExecutor("SELECT id, name, origin FROM etl_e2_full ORDER BY id").Read(r => $"{r.GetInt32(0)}:{r.GetString(1)}:{r.GetString(2)}"));
 			Assert.Equal([1, 2, 3, 4], pg.NewExecutor("SELECT id FROM etl_e2_incr ORDER BY id").Read(r => r.GetInt32(0)));
+			// A full load from two sources keeps the rows of both: only the first source clears the table.
+			Assert.Equal([1, 2, 3, 4, 9], pg.NewExecutor("SELECT id FROM etl_e2_two ORDER BY id").Read(r => r.GetInt32(0)));
 			Assert.Equal("all orders", pg.NewExecutor("SELECT obj_description('etl_e2_full'::regclass)").ReadScalar<string>());
 			Assert.False(pg.NewExecutor("SELECT to_regclass('etl_e2_off') IS NOT NULL").ReadScalar<bool>());
 		}

@@ -61,6 +61,10 @@ public class TDengineProviderTests
 
         var sql = Assert.IsType<SQLException>(ex).Message.Split('\n')[1].TrimEnd();
         Assert.Equal("INSERT INTO d1001 VALUES (@p0, @current, NULL)", sql);
+        // A command with only named values still sends them.
+        var named = FailsAtTheStandIn(() => session.NewExecutor("INSERT INTO d1001 VALUES (NOW, @current, NULL)")
+            .AddParameter("current", 10L).Execute(), "WebSocket", "127.0.0.1:6041");
+        Assert.Contains("@current -> 10", named.Message);
         // With no protocol, the native client; its default port 6030 is left for the client to apply.
         using var native = Provider().Get("Host=127.0.0.1:6030;Db=power;User=root;Password=taosdata").GetSession();
         FailsAtTheStandIn(() => native.NewExecutor("SELECT COUNT(*) FROM meters").ReadScalar<long>(), "native client", "127.0.0.1:0");
