@@ -1893,9 +1893,9 @@ namespace Evmedex.Data
             {
                 // A single problem is passed through as the inner exception unwrapped, and several
                 // are collected into an AggregateException. In both cases the caller gets an
-                // ArgumentException that quotes the whole input string.
+                // ArgumentException.
                 var exception = exceptions.Count == 1 ? exceptions[0] : new AggregateException(exceptions);
-                throw new ArgumentException("无效的统一连接串：[" + value + "]", nameof(value), exception);
+                throw new ArgumentException("无效的统一连接串。", nameof(value), exception);
             }
 
             return result.Build();
