@@ -1,6 +1,7 @@
 namespace Evmedex
 {
 	using System;
+    using System.Globalization;
     using System.Text.RegularExpressions;
 
     /// <summary>
@@ -73,7 +74,7 @@ namespace Evmedex
             int second = (int) Math.Round( seconds * 10 );
 
             // The text starts with the degree number and ends with the E or W letter.
-            return string.Format( "{0}°{1}′{2}″{3}", degree, minute, 0.1 * second, type );
+            return string.Format( "{0}°{1}′{2}″{3}", degree, minute, second / 10.0, type );
         }
 
         #endregion
@@ -103,7 +104,7 @@ namespace Evmedex
                 // the form with the letter at the end.
                 if( match.Groups[ 6 ].Success )
                 {
-                    double seconds = double.Parse( match.Groups[ 8 ].Value ) / 3600
+                    double seconds = double.Parse( match.Groups[ 8 ].Value, CultureInfo.InvariantCulture ) / 3600
                         + int.Parse( match.Groups[ 7 ].Value ) / 60d
                         + int.Parse( match.Groups[ 6 ].Value );
                     // With no letter the value stays positive, that is east.
@@ -113,7 +114,7 @@ namespace Evmedex
                 }
                 else if( match.Groups[ 1 ].Success )
                 {
-                    double seconds = double.Parse( match.Groups[ 3 ].Value ) / 3600
+                    double seconds = double.Parse( match.Groups[ 3 ].Value, CultureInfo.InvariantCulture ) / 3600
                         + int.Parse( match.Groups[ 2 ].Value ) / 60d
                         + int.Parse( match.Groups[ 1 ].Value );
                     if( match.Groups[ 4 ].Success ) { if( char.ToLower( match.Groups[ 4 ].Value[ 0 ] ) == 'w' ) seconds = -seconds; }
