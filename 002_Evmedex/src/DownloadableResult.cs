@@ -187,7 +187,7 @@ namespace Evmedex
         }
 
         /// <summary>默认内容类型。</summary>
-        public static readonly string DefaultContentType = "application/oct-stream";
+        public static readonly string DefaultContentType = "application/octet-stream";
 
         /// <summary>根据扩展名，获取内容类型。</summary>
         /// <param name="extension">文件扩展名，如果为空，则直接返回默认值 <see cref="DefaultContentType" />。</param>
