@@ -74,12 +74,12 @@ namespace Evmedex.Hierarchizations
         {
             int ordinal = 0;
             // The ordinal is taken from a captured counter. temps is built into a list once, so the
-            // lambdas run once per record and the OrderBy below reads back the wrappers in ids.
+            // lambdas run once per record and ids holds the very wrappers that the OrderBy reads.
             var temps = sources.Select(s => new IdentifiedNodeWrapper<S, T, TK>(idGetter(s), parentIdGetter(s), s, ordinal++)).ToList();
             var ids = CollectionExtension.IdentifiedFor(temps, true);
             // Build finds the parent's Node on its own and caches it in Target, so parents may
             // appear after their children in the input. A chain of parent ids that loops back on
-            // itself would recurse without end.
+            // itself is cut where it closes.
             return temps.OrderBy(w => w.Ordinal).Select(w => w.Build(ids, creator, relativizer));
         }
         public static IEnumerable<INode<T>> Relativize<S, T>(this IEnumerable<S> sources,
@@ -473,14 +473,17 @@ namespace Evmedex.Hierarchizations
             public Node<TTarget> Target { get; private set; }
             public int Ordinal { get; }
 
+            private bool _Building;
+
             public Node<TTarget> Build(IdentifiedObjectCollection<IdentifiedNodeWrapper<TSource, TTarget, TK>, TK> list, Func<TSource, TTarget> creator, Action<TTarget, TTarget> relativizer)
             {
                 if (Target != null) { return Target; }
+                if (_Building) { return null; }
 
                 Node<TTarget> parentNode = null;
                 // An unknown parent id gives a null parent, so the node becomes a root instead of
-                // failing.
-                if (ParentId.HasValue) { parentNode = list[ParentId.Value]?.Build(list, creator, relativizer); }
+                // failing; so does a cycle of parent ids, where it closes.
+                if (ParentId.HasValue) { _Building = true; parentNode = list[ParentId.Value]?.Build(list, creator, relativizer); _Building = false; }
                 var body = creator(Source);
                 // The relativizer runs once per child, when the child's body is created. The
                 // parent's body already exists at that point because it was built first.
@@ -504,12 +507,15 @@ namespace Evmedex.Hierarchizations
             public Node<TTarget> Target { get; private set; }
             public int Ordinal { get; }
 
+            private bool _Building;
+
             public Node<TTarget> Build(NamedObjectCollection<NamedNodeWrapper<TSource, TTarget>> list, Func<TSource, TTarget> creator, Action<TTarget, TTarget> relativizer)
             {
                 if (Target != null) { return Target; }
+                if (_Building) { return null; }
 
                 Node<TTarget> parentNode = null;
-                if (!string.IsNullOrEmpty(ParentName)) { parentNode = list[ParentName]?.Build(list, creator, relativizer); }
+                if (!string.IsNullOrEmpty(ParentName)) { _Building = true; parentNode = list[ParentName]?.Build(list, creator, relativizer); _Building = false; }
                 var body = creator(Source);
                 if (!(parentNode is null) && !(relativizer is null)) { relativizer(parentNode.Body, body); }
                 return Target = new Node<TTarget>(body, parentNode);
