@@ -374,6 +374,8 @@ namespace Evmedex.Data
 
             public HierarchizedNodeWrapper<T> Parent => _Parent;
 
+            private bool _Building;
+
             public List<HierarchizedNodeWrapper<T>> Children { get; }
 
             public void SetParent(HierarchizedNodeWrapper<T> parent)
@@ -390,6 +392,8 @@ namespace Evmedex.Data
             {
                 if (wrapper.Target != null)
                     return wrapper.Target;
+                if (wrapper._Building)
+                    throw new InvalidOperationException("The parent chain forms a cycle.");
                 T item = wrapper.Source;
                 HierarchizedNodeWrapper<T> parentWrapper = wrapper.Parent;
                 if (parentWrapper == null)
@@ -400,6 +404,7 @@ namespace Evmedex.Data
                 else
                 {
                     // The recursion depth equals the depth of the node in the tree.
+                    wrapper._Building = true;
                     HierarchizedNode<T> parentTarget = BuildBody(parentWrapper, relativizer);
                     relativizer?.Invoke(parentTarget.Body, item);
                     wrapper.Target = new HierarchizedNode<T>(item, parentTarget);
