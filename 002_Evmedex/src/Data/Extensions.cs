@@ -1189,6 +1189,7 @@ namespace Evmedex.Data
             public HierarchizedNode<T> Target { get; private set; }
             public HierarchizedNodeWrapper<T> Parent => _Parent;
             public List<HierarchizedNodeWrapper<T>> Children => _Children;
+            private bool _Building;
 
             public void SetParent(HierarchizedNodeWrapper<T> parent)
             {
@@ -1203,12 +1204,14 @@ namespace Evmedex.Data
             static HierarchizedNode<T> BuildBody(HierarchizedNodeWrapper<T> wrapper)
             {
                 if (wrapper.Target != null) return wrapper.Target;
+                if (wrapper._Building) throw new InvalidOperationException("The parent chain forms a cycle.");
 
                 var body = wrapper.Source;
                 var parent = wrapper.Parent;
                 // A wrapper without a parent becomes a node with a null Parent.
                 if (parent == null) return wrapper.Target = new HierarchizedNode<T>(body);
 
+                wrapper._Building = true;
                 var parentBody = BuildBody(parent);
                 return wrapper.Target = new HierarchizedNode<T>(body, parentBody);
             }
