@@ -84,6 +84,14 @@ public abstract class ConnectionStringBuilderBase {
     }
 
     /// <summary>
+    /// Quotes a value that holds a separator or a quote, doubling the double quotes inside.
+    /// </summary>
+    protected static string? QuoteValue(string? value) =>
+        (value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
+            ? value
+            : "\"" + value.Replace("\"", "\"\"") + "\"";
+
+    /// <summary>
     /// 创建连接信息对象。
     /// </summary>
     /// <param name="host">主机名。</param>

@@ -45,11 +45,6 @@ namespace Evmedex.Data.MySQL
                 .ToString();
         }
 
-        private static string? QuoteValue(string? value) =>
-            (value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
-                ? value
-                : "\"" + value.Replace("\"", "\"\"") + "\"";
-
         public IConnectionInfo Parse(string connectionString)
         {
             return SplitConnectionString(connectionString, (b, k, v) =>

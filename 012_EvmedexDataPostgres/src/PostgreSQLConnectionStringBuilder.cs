@@ -34,11 +34,6 @@ internal sealed class PostgreSQLConnectionStringBuilder : ConnectionStringBuilde
 		return sb.Append(";Database=").Append(QuoteValue(connectionInfo.Database())).Append(";Username=").Append(QuoteValue(connectionInfo.User())).Append(";Password=").Append(QuoteValue(connectionInfo.Password())).ToString();
 	}
 
-	private static string? QuoteValue(string? value) =>
-		(value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
-			? value
-			: "\"" + value.Replace("\"", "\"\"") + "\"";
-
 	public IConnectionInfo Parse(string connectionString)
 		=> SplitConnectionString(connectionString, (b, k, v) =>
 		{

@@ -46,11 +46,6 @@ internal sealed class SqlServerConnectionStringBuilder : ConnectionStringBuilder
         return cs.ToString();
     }
 
-    private static string? QuoteValue(string? value) =>
-        (value is null || value.IndexOfAny([';', '=', '"', '\'']) < 0)
-            ? value
-            : "\"" + value.Replace("\"", "\"\"") + "\"";
-
     public IConnectionInfo Parse(string connectionString)
     {
         return SplitConnectionString(connectionString, (b, k, v) =>

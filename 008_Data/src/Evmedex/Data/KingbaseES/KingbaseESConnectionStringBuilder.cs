@@ -36,10 +36,10 @@ internal sealed class KingbaseESConnectionStringBuilder : ConnectionStringBuilde
         if (port > 0 == true && port != 54321)
             sb.Append(',').Append(port);
 
-        sb.Append(";database=").Append(connectionInfo.Database());
+        sb.Append(";database=").Append(QuoteValue(connectionInfo.Database()));
 
-        sb.Append(";user id=").Append(connectionInfo.User());
-        sb.Append(";password=").Append(connectionInfo.Password());
+        sb.Append(";user id=").Append(QuoteValue(connectionInfo.User()));
+        sb.Append(";password=").Append(QuoteValue(connectionInfo.Password()));
 
         var timeout = connectionInfo.Timeout();
         // Timeout is written only when given, since it is optional.
