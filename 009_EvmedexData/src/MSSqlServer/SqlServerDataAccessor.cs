@@ -89,8 +89,8 @@ internal sealed class SqlServerColumnDataType : ColumnDataType
     private static readonly Regex FLOATPattern = new(@"^FLOAT$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
     private static readonly Regex REALPattern = new(@"^REAL$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
     private static readonly Regex SINGLEPattern = new(@"^SINGLE$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
-    private static readonly Regex DECIMALPattern = new(@"^DECIMAL\s*\(\s*(\d+)\,(\d+)\s*\)$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
-    private static readonly Regex NUMERICPattern = new(@"^NUMERIC\s*\(\s*(\d+)\,(\d+)\s*\)$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
+    private static readonly Regex DECIMALPattern = new(@"^DECIMAL\s*\(\s*(\d+)\s*\,\s*(\d+)\s*\)$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
+    private static readonly Regex NUMERICPattern = new(@"^NUMERIC\s*\(\s*(\d+)\s*\,\s*(\d+)\s*\)$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
     private static readonly Regex TEXTPattern = new(@"^TEXT$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
     private static readonly Regex NTEXTPattern = new(@"^NTEXT$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
     private static readonly Regex BITPattern = new(@"^BIT$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
