@@ -3,6 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Evmedex.Tests.DependencyInjection;
 
+[Collection("PostgreSQL")]
 public sealed class DependencyInjectionTests : IDisposable
 {
     private readonly string _Folder = Path.Combine(Path.GetTempPath(), "evmedex-di-" + Guid.NewGuid().ToString("N"));

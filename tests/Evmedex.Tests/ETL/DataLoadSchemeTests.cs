@@ -11,6 +11,7 @@ namespace Evmedex.Tests.ETL;
 /// E2: a StandaloneDataLoadScheme read from XML and run by Load on PostgreSQL, through the caller's
 /// own setting provider and loading context, which keep the load records between runs.
 /// </summary>
+[Collection("PostgreSQL")]
 public sealed class DataLoadSchemeTests : IDisposable
 {
 	private static string Postgres => Environment.GetEnvironmentVariable("EVMEDEX_POSTGRES")

@@ -9,6 +9,7 @@ namespace Evmedex.Tests.ETL;
 /// DataLoadingJobEngine. Readers select (name, id) while the destinations take (id, name), so every
 /// reader-index differs from its destination position.
 /// </summary>
+[Collection("PostgreSQL")]
 public sealed class DataLoadingJobTests : IDisposable
 {
 	private readonly string _Path = Path.Combine(Path.GetTempPath(), "evmedex-etl-" + Guid.NewGuid().ToString("N") + ".db");

@@ -3,6 +3,7 @@ namespace Evmedex.Tests.KingbaseES;
 /// <summary>
 /// P3: the last row id, drawn from the sequence the table owns.
 /// </summary>
+[Collection("PostgreSQL")]
 public class KingbaseESFeatureTests
 {
 	[Fact]

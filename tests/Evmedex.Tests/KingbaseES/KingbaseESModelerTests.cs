@@ -7,6 +7,7 @@ namespace Evmedex.Tests.KingbaseES;
 /// P2: DDL from a DataScheme run on the server, and the live schema read back through the
 /// provider's modeler.
 /// </summary>
+[Collection("PostgreSQL")]
 public class KingbaseESModelerTests
 {
 	private const string Scheme = """

@@ -6,6 +6,7 @@ namespace Evmedex.Tests.KingbaseES;
 /// P1: a session opened by provider name, DDL, inserts with named and positional parameters, rows
 /// read back, commit and rollback; the read forms of the executor.
 /// </summary>
+[Collection("PostgreSQL")]
 public class KingbaseESSessionTests
 {
 	[Fact]

@@ -7,6 +7,7 @@ namespace Evmedex.Tests.Postgres;
 /// P3: what else the session implements: binary COPY bulk insert, replicator, last row id, purge,
 /// change of database.
 /// </summary>
+[Collection("PostgreSQL")]
 public class PostgresFeatureTests
 {
 	private static long Count(string table)

@@ -8,6 +8,7 @@ namespace Evmedex.Tests.Postgres;
 /// P2: DDL from a DataScheme run on the server, and the live schema read back through the
 /// provider's modeler; a geometry column read as a GeoObject.
 /// </summary>
+[Collection("PostgreSQL")]
 public class PostgresModelerTests
 {
 	private const string Scheme = """

@@ -16,3 +16,10 @@ internal static class PostgresServer
 
 	public static IDbSQLSession Open() => Provider.Get(ConnectionString).Build();
 }
+
+/// <summary>
+/// The test classes that use the PostgreSQL server run one at a time: a session reads the catalog
+/// when it connects, and a table that another class drops at that moment reads back a null default.
+/// </summary>
+[CollectionDefinition("PostgreSQL")]
+public sealed class PostgreSQLCollection { }

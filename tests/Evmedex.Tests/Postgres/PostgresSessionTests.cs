@@ -9,6 +9,7 @@ namespace Evmedex.Tests.Postgres;
 /// P1: a session opened by provider name, executing and reading through IExecutor, with
 /// transactions. Each test works on its own table.
 /// </summary>
+[Collection("PostgreSQL")]
 public class PostgresSessionTests
 {
 	private sealed record Doc(string Name, int[] Values);
