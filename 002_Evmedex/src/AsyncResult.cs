@@ -15,9 +15,8 @@ namespace Evmedex
         /// </summary>
         protected AsyncResult(int success, Exception exception)
         {
-            // Stored exactly as given. Only the base Failure(int...) factories turn codes into
-            // negative numbers, so the subclasses can store a positive code that IsFaulted reports
-            // as false.
+            // Stored exactly as given. The base Failure(int...) factories turn codes into negative
+            // numbers; the subclasses' Failure(int...) factories store the code as given.
             Success = success;
             Exception = exception;
         }
@@ -208,7 +207,7 @@ namespace Evmedex
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
         /// </summary>
         /// <param name="exception">异常信息</param>
-        public static AsyncResult<T> Failure(Exception exception) => new AsyncResult<T>(1, exception, default(T));
+        public static AsyncResult<T> Failure(Exception exception) => new AsyncResult<T>(-1, exception, default(T));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
@@ -220,7 +219,7 @@ namespace Evmedex
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
         /// </summary>
         /// <param name="message">异常消息</param>
-        public static AsyncResult<T> Failure(string message) => new AsyncResult<T>(1, new GeneralException(message, null), default(T));
+        public static AsyncResult<T> Failure(string message) => new AsyncResult<T>(-1, new GeneralException(message, null), default(T));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
@@ -235,7 +234,7 @@ namespace Evmedex
         /// </summary>
         /// <param name="message">异常消息</param>
         /// <param name="exception">异常信息</param>
-        public static AsyncResult<T> Failure(string message, Exception exception) => new AsyncResult<T>(1, new GeneralException(message, exception), default(T));
+        public static AsyncResult<T> Failure(string message, Exception exception) => new AsyncResult<T>(-1, new GeneralException(message, exception), default(T));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
@@ -307,23 +306,23 @@ namespace Evmedex
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody}"/>对象
         /// </summary>
-        public static AsyncResult<THead, TBody> Failure() => new AsyncResult<THead, TBody>(1, null, default(THead), default(TBody));
+        public static AsyncResult<THead, TBody> Failure() => new AsyncResult<THead, TBody>(-1, null, default(THead), default(TBody));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody}"/>对象
         /// </summary>
         public static AsyncResult<THead, TBody> Failure(THead head)
-            => new AsyncResult<THead, TBody>(1, null, head, default(TBody));
+            => new AsyncResult<THead, TBody>(-1, null, head, default(TBody));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody}"/>对象
         /// </summary>
-        public static AsyncResult<THead, TBody> Failure(Exception exception) => new AsyncResult<THead, TBody>(1, exception, default(THead), default(TBody));
+        public static AsyncResult<THead, TBody> Failure(Exception exception) => new AsyncResult<THead, TBody>(-1, exception, default(THead), default(TBody));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody}"/>对象
         /// </summary>
-        public static AsyncResult<THead, TBody> Failure(THead head, Exception exception) => new AsyncResult<THead, TBody>(1, exception, head, default(TBody));
+        public static AsyncResult<THead, TBody> Failure(THead head, Exception exception) => new AsyncResult<THead, TBody>(-1, exception, head, default(TBody));
 
         /// <summary>
         /// 创建失败被取消的<see cref="AsyncResult{THead, TBody}"/>对象
@@ -385,23 +384,23 @@ namespace Evmedex
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody, TFooter}"/>对象
         /// </summary>
-        public static AsyncResult<THead, TBody, TFooter> Failure() => new AsyncResult<THead, TBody, TFooter>(1, null, default(THead), default(TBody), default(TFooter));
+        public static AsyncResult<THead, TBody, TFooter> Failure() => new AsyncResult<THead, TBody, TFooter>(-1, null, default(THead), default(TBody), default(TFooter));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody, TFooter}"/>对象
         /// </summary>
         public static AsyncResult<THead, TBody, TFooter> Failure(THead head)
-            => new AsyncResult<THead, TBody, TFooter>(1, null, head, default(TBody), default(TFooter));
+            => new AsyncResult<THead, TBody, TFooter>(-1, null, head, default(TBody), default(TFooter));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody, TFooter}"/>对象
         /// </summary>
-        public static AsyncResult<THead, TBody, TFooter> Failure(Exception exception) => new AsyncResult<THead, TBody, TFooter>(1, exception, default(THead), default(TBody), default(TFooter));
+        public static AsyncResult<THead, TBody, TFooter> Failure(Exception exception) => new AsyncResult<THead, TBody, TFooter>(-1, exception, default(THead), default(TBody), default(TFooter));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{THead, TBody, TFooter}"/>对象
         /// </summary>
-        public static AsyncResult<THead, TBody, TFooter> Failure(THead head, Exception exception) => new AsyncResult<THead, TBody, TFooter>(1, exception, head, default(TBody), default(TFooter));
+        public static AsyncResult<THead, TBody, TFooter> Failure(THead head, Exception exception) => new AsyncResult<THead, TBody, TFooter>(-1, exception, head, default(TBody), default(TFooter));
 
         /// <summary>
         /// 创建失败被取消的<see cref="AsyncResult{THead, TBody, TFooter}"/>对象
@@ -432,7 +431,7 @@ namespace Evmedex
         public static AsyncResult<T> As<T>(this AsyncResult result)
         {
             // Status codes are not carried over. Failure is rebuilt through the Failure(string,
-            // ...) or Failure(Exception) factories, which store 1, and a cancelled result is
+            // ...) or Failure(Exception) factories, which store -1, and a cancelled result is
             // rebuilt the same way as a failure.
             if (result.IsSuccess)
                 return AsyncResult<T>.From(default(T));

@@ -198,11 +198,14 @@ namespace Evmedex
 
         /// <summary>
         /// Takes the later begin and the earlier end. Ranges that do not overlap, or only touch,
-        /// make the endpoints equal or reversed. Equal endpoints throw, and reversed ones are
-        /// swapped by the constructor.
+        /// have no intersection and throw, as an empty range cannot exist.
         /// </summary>
         public static DateTimeRange operator &( DateTimeRange range1, DateTimeRange range2 )
         {
+            if( !range1.Overlaps( range2 ) )
+            {
+                throw new ArgumentException( "两个时间范围没有重叠" );
+            }
             return new DateTimeRange( GetMax( range1.Begin, range2.Begin ), GetMin( range1.End, range2.End ) );
         }
     }

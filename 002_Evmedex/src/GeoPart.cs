@@ -20,9 +20,7 @@ namespace Evmedex
                 result.Type = new string( p.Item1, 1 );
                 result.Degree = p.Item2.ToString();
                 result.Minute = p.Item3.ToString();
-                // Item4 is in seconds, so multiplying by 0.01 divides it by 100. For example, 30
-                // becomes "0.3".
-                result.Second = ( 0.01 * p.Item4 ).ToString();
+                result.Second = p.Item4.ToString();
             }
             return result;
         }
@@ -36,7 +34,7 @@ namespace Evmedex
                 result.Type = new string( p.Item1, 1 );
                 result.Degree = p.Item2.ToString();
                 result.Minute = p.Item3.ToString();
-                result.Second = ( 0.01 * p.Item4 ).ToString();
+                result.Second = p.Item4.ToString();
             }
             return result;
         }
@@ -46,7 +44,7 @@ namespace Evmedex
             if( longitude.HasValue )
             {
                 var p = longitude.Value.Resolve();
-                return new GeoPart { Result = longitude.Value.ToString(), Type = new string( p.Item1, 1 ), Degree = p.Item2.ToString(), Minute = p.Item3.ToString(), Second = ( 0.01 * p.Item4 ).ToString() };
+                return new GeoPart { Result = longitude.Value.ToString(), Type = new string( p.Item1, 1 ), Degree = p.Item2.ToString(), Minute = p.Item3.ToString(), Second = p.Item4.ToString() };
             }
             // A missing value gives an empty Result, and every part stays null.
             return new GeoPart { Result = string.Empty };
@@ -57,7 +55,7 @@ namespace Evmedex
             if( latutude.HasValue )
             {
                 var p = latutude.Value.Resolve();
-                return new GeoPart { Result = latutude.Value.ToString(), Type = new string( p.Item1, 1 ), Degree = p.Item2.ToString(), Minute = p.Item3.ToString(), Second = ( 0.01 * p.Item4 ).ToString() };
+                return new GeoPart { Result = latutude.Value.ToString(), Type = new string( p.Item1, 1 ), Degree = p.Item2.ToString(), Minute = p.Item3.ToString(), Second = p.Item4.ToString() };
             }
             return new GeoPart { Result = string.Empty };
         }

@@ -207,10 +207,10 @@ namespace Evmedex
                     Index = index;
                     IsDefault = isDefault;
 
-                    // Each descriptor creates its instance lazily, at most once, using the
-                    // parameterless constructor. The cast gives null if the type does not derive
-                    // from T.
-                    this._Lazy = new Lazy<T>(() => Activator.CreateInstance(this._ProviderType) as T);
+                    // The instance is created lazily, at most once per provider type, using the
+                    // parameterless constructor, and a rebuilt descriptor shares it. The cast gives
+                    // null if the type does not derive from T.
+                    this._Lazy = _Lazies.TryGetValue(providerType, out var lazy) ? lazy : _Lazies[providerType] = new Lazy<T>(() => Activator.CreateInstance(this._ProviderType) as T);
                 }
 
                 public T Value => this._Lazy.Value;
@@ -222,6 +222,7 @@ namespace Evmedex
             
             private static readonly Dictionary<string, ProviderDescriptor> _Instances = new Dictionary<string, Providers<T>.ProviderDescriptor>(StringComparer.OrdinalIgnoreCase);
             private static readonly object _Lock = new object();
+            private static readonly Dictionary<Type, Lazy<T>> _Lazies = new Dictionary<Type, Lazy<T>>();
 
             private static string _DefaultName = null;
 
@@ -232,9 +233,9 @@ namespace Evmedex
                 lock (_Lock)
                 {
                     // The registry is rebuilt from scratch on every call. A fresh descriptor is
-                    // created each time, so the cached instance and any IsDefault flag set
-                    // directly on it are lost; only _DefaultName survives. Readers that use the
-                    // dictionary outside the lock can see it while it is being cleared.
+                    // created each time, so any IsDefault flag set directly on it is lost; only
+                    // _DefaultName and the instance of each provider type survive. Readers that
+                    // use the dictionary outside the lock can see it while it is being cleared.
                     _Instances.Clear();
                     foreach (var assembly in appDomain.GetAssemblies())
                     {

@@ -127,9 +127,11 @@ public sealed class DateTimeRange
         => new(GetMin(range1.Begin, range2.Begin), GetMax(range1.End, range2.End));
 
     /// <summary>
-    /// The inputs must truly overlap. Disjoint or merely touching ranges give equal or reversed
-    /// endpoints, and the constructor then throws.
+    /// The inputs must truly overlap. Disjoint or merely touching ranges have no intersection, and
+    /// an empty range cannot exist, so they throw.
     /// </summary>
     public static DateTimeRange operator &(DateTimeRange range1, DateTimeRange range2)
-        => new(GetMax(range1.Begin, range2.Begin), GetMin(range1.End, range2.End));
+        => range1.Overlaps(range2)
+            ? new(GetMax(range1.Begin, range2.Begin), GetMin(range1.End, range2.End))
+            : throw new ArgumentException("两个时间范围没有重叠");
 }

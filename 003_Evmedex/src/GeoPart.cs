@@ -20,9 +20,7 @@ namespace Evmedex
                 part.Type = new string(resolved.Item1, 1);
                 part.Degree = resolved.Item2.ToString();
                 part.Minute = resolved.Item3.ToString();
-                // Resolve gives seconds in full units, so scaling by 0.01 stores a hundredth of
-                // them; 30.5 seconds becomes "0.305".
-                part.Second = (0.01 * resolved.Item4).ToString();
+                part.Second = resolved.Item4.ToString();
             }
 
             return part;
@@ -46,7 +44,7 @@ namespace Evmedex
                 part.Type = new string(resolved.Item1, 1);
                 part.Degree = resolved.Item2.ToString();
                 part.Minute = resolved.Item3.ToString();
-                part.Second = (0.01 * resolved.Item4).ToString();
+                part.Second = resolved.Item4.ToString();
             }
 
             return part;
@@ -66,7 +64,7 @@ namespace Evmedex
                     Type = new string(resolved.Item1, 1),
                     Degree = resolved.Item2.ToString(),
                     Minute = resolved.Item3.ToString(),
-                    Second = (0.01 * resolved.Item4).ToString()
+                    Second = resolved.Item4.ToString()
                 };
             }
 
@@ -88,7 +86,7 @@ namespace Evmedex
                     Type = new string(resolved.Item1, 1),
                     Degree = resolved.Item2.ToString(),
                     Minute = resolved.Item3.ToString(),
-                    Second = (0.01 * resolved.Item4).ToString()
+                    Second = resolved.Item4.ToString()
                 };
             }
 

@@ -82,8 +82,9 @@ public static class IConnectionInfoExtensions {
     /// 如果键名存在则当方法成功执行时获取对应的值，否则返回 null。
     /// </returns>
     public static string? Password(this IConnectionInfo connectionInfo) {
-        // Falls back to the CipherPassword key only when no Password key is stored.
-        return connectionInfo.GetValue(ConnectionInfoPartKeys.Password) ?? connectionInfo.GetValue(ConnectionInfoPartKeys.CipherPassword);
+        // Falls back to the CipherPassword key only when no Password key is stored, and decrypts it.
+        return connectionInfo.GetValue(ConnectionInfoPartKeys.Password)
+            ?? (connectionInfo.GetValue(ConnectionInfoPartKeys.CipherPassword) is { } cipher ? Evmedex.Security.SecurityContext.DecryptPassword(connectionInfo.User()!, cipher) : null);
     }
 
     /// <summary>

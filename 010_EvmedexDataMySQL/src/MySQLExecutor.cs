@@ -227,9 +227,6 @@ internal sealed class MySQLExecutor(MySQLSession session, string command)
     public IExecutor AddParameter(string name, int? value)
     {
         name = $"@{name}";
-        // Unlike most named overloads, this one also appends to _ParamNames, so it consumes the
-        // next positional placeholder index as well.
-        _ParamNames.Add(name);
         _Parameters.Add(new MySqlParameter(name, MySqlDbType.Int32) { Value = value });
         return this;
     }
@@ -237,8 +234,6 @@ internal sealed class MySQLExecutor(MySQLSession session, string command)
     public IExecutor AddParameter(string name, long? value)
     {
         name = $"@{name}";
-        // Also appends to _ParamNames and so takes up a positional placeholder slot.
-        _ParamNames.Add(name);
         _Parameters.Add(new MySqlParameter(name, MySqlDbType.Int64) { Value = value });
         return this;
     }
@@ -246,8 +241,6 @@ internal sealed class MySQLExecutor(MySQLSession session, string command)
     public IExecutor AddParameter(string name, short? value)
     {
         name = $"@{name}";
-        // Also appends to _ParamNames and so takes up a positional placeholder slot.
-        _ParamNames.Add(name);
         _Parameters.Add(new MySqlParameter(name, MySqlDbType.Int16) { Value = value });
         return this;
     }

@@ -219,9 +219,8 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
     static readonly string DEFAULT = "default";
     public IEnumerable<TableColumnInfo> LoadTableColumnInfos(ISQLSession session)
     {
-        // Rows arrive ordered by table and ordinal. The join can repeat a column, so rows whose
-        // ordinal matches the previous row of the same table are dropped. This only holds while
-        // the ORDER BY stays.
+        // Rows arrive ordered by table and ordinal. Rows whose ordinal matches the previous row of
+        // the same table are dropped. This only holds while the ORDER BY stays.
         string lastTable = null;
         int lastOrdinal = -1;
         var columns = new List<TableColumnInfo>();
@@ -231,13 +230,13 @@ internal sealed class MySQLModeler : IModeler, ISchemasLoader, ISQLSymbolBuilder
             SELECT DISTINCT T.TABLE_NAME,T.TABLE_TYPE,C.COLUMN_NAME,C.ORDINAL_POSITION
             ,C.COLUMN_DEFAULT,C.IS_NULLABLE,C.DATA_TYPE,C.CHARACTER_MAXIMUM_LENGTH,C.NUMERIC_SCALE,C.NUMERIC_PRECISION
             ,NULL AS DATETIME_PRECISION,C.COLUMN_TYPE,C.COLUMN_KEY,C.COLUMN_COMMENT,C.EXTRA FROM information_schema.COLUMNS C
-            INNER JOIN information_schema.TABLES T ON T.TABLE_CATALOG=C.TABLE_CATALOG AND T.TABLE_NAME=C.TABLE_NAME
+            INNER JOIN information_schema.TABLES T ON T.TABLE_CATALOG=C.TABLE_CATALOG AND T.TABLE_SCHEMA=C.TABLE_SCHEMA AND T.TABLE_NAME=C.TABLE_NAME
             	AND T.TABLE_CATALOG='def' AND T.TABLE_SCHEMA={0} ORDER BY T.TABLE_NAME,C.ORDINAL_POSITION;
             """ : """
             SELECT DISTINCT T.TABLE_NAME,T.TABLE_TYPE,C.COLUMN_NAME,C.ORDINAL_POSITION
             ,C.COLUMN_DEFAULT,C.IS_NULLABLE,C.DATA_TYPE,C.CHARACTER_MAXIMUM_LENGTH,C.NUMERIC_SCALE,C.NUMERIC_PRECISION
             ,C.DATETIME_PRECISION,C.COLUMN_TYPE,C.COLUMN_KEY,C.COLUMN_COMMENT,C.EXTRA FROM information_schema.COLUMNS C
-            INNER JOIN information_schema.TABLES T ON T.TABLE_CATALOG=C.TABLE_CATALOG AND T.TABLE_NAME=C.TABLE_NAME
+            INNER JOIN information_schema.TABLES T ON T.TABLE_CATALOG=C.TABLE_CATALOG AND T.TABLE_SCHEMA=C.TABLE_SCHEMA AND T.TABLE_NAME=C.TABLE_NAME
             	AND T.TABLE_CATALOG='def' AND T.TABLE_SCHEMA={0} ORDER BY T.TABLE_NAME,C.ORDINAL_POSITION;
             """)
             .AddParameter(session.DatabaseName)

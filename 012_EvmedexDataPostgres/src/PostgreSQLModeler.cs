@@ -69,8 +69,9 @@ namespace Evmedex.Data.Postgres
                             scriptBuilder.Append(',').AppendLine();
                         scriptBuilder.Append("\t\"").Append(column.Name).Append("\" ");
                         // Auto-increment columns are written as serial pseudo-types, which already
-                        // imply NOT NULL and their own sequence default; the nullability clause is
-                        // therefore emitted only for columns that are not auto-increment.
+                        // imply NOT NULL and their own sequence default; the nullability clause and
+                        // a default are therefore emitted only for columns that are not
+                        // auto-increment.
                         if (column.DataType.IsAutoInc)
                         {
                             // The serial width follows the mapped CLR type: short gives
@@ -90,7 +91,7 @@ namespace Evmedex.Data.Postgres
                                 scriptBuilder.Append(" NOT");
                             scriptBuilder.Append(" NULL");
                         }
-                        if (!string.IsNullOrEmpty(column.Default))
+                        if (!column.DataType.IsAutoInc && !string.IsNullOrEmpty(column.Default))
                             scriptBuilder.Append(" DEFAULT ").Append(column.Default);
                     }
                     // The primary key is written inline as a table constraint, so it needs the

@@ -211,6 +211,7 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
             string name = stableinfo.Name;
             TableSetDefinition tableSet = schema.TableSets.Add(name, name, name, stableinfo.Comment!);
             int cindex = 0;
+            var tagNames = new List<string>();
             // The super table name is put in backticks, so names that are keywords or hold special
             // characters still parse.
             session.NewExecutor($"DESCRIBE `{stableinfo.Name}`;")
@@ -221,6 +222,7 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
                     if (string.Equals("TAG", r.GetNullableString(3), StringComparison.OrdinalIgnoreCase))
                     {
                         tableSet.Tags.Add(name, name, fieldType);
+                        tagNames.Add(name);
                     }
                     else
                     {
@@ -253,11 +255,12 @@ internal sealed class TDengineModeler : IModeler, ISQLSymbolBuilder
             if (tgroup is not null)
             {
                 // Tag indexes start at 1 because column 0 of SHOW TABLE TAGS holds the child table
-                // name. The tag values follow in DESCRIBE order. Example: with tags a and b, a is
-                // read from column 1 and b from column 2.
-                var currTags = Enumerable.Range(0, tableSet.Tags.Count).Select(i =>
+                // name. The tag values follow in DESCRIBE order, while Tags is sorted by name, so
+                // each tag is found by its DESCRIBE name. Example: with tags b and a, b is read
+                // from column 1 and a from column 2.
+                var currTags = Enumerable.Range(0, tagNames.Count).Select(i =>
                 {
-                    var tag = tableSet.Tags[i];
+                    var tag = tableSet.Tags[tagNames[i]]!;
                     return (Index: i + 1, Tag: tag);
                 });
 

@@ -70,8 +70,8 @@ namespace Evmedex.Data
         /// </summary>
         public static String Password(this IConnectionInfo connectionInfo)
         {
-            // A plain password takes precedence. The cipher-password text is returned only when no
-            // plain password is set.
+            // A plain password takes precedence. A cipher password is decrypted only when no plain
+            // password is set.
             var password = connectionInfo.GetValue(ConnectionInfoPartKeys.Password);
             if (password != null)
             {
@@ -79,7 +79,7 @@ namespace Evmedex.Data
             }
 
             var encryptedPassword = connectionInfo.GetValue(ConnectionInfoPartKeys.CipherPassword);
-            return encryptedPassword;
+            return encryptedPassword == null ? null : Evmedex.Security.SecurityContext.DecryptPassword(connectionInfo.User(), encryptedPassword);
         }
 
         /// <summary>

@@ -85,34 +85,33 @@ public sealed class VirtualData : IDisposable
 
         public byte[]? AsNullableBinary(int index)
         {
-            // DataTable stores missing values as DBNull, not null, so these checks hold only when
-            // a cell really contains null.
+            // DataTable stores missing values as DBNull, so these checks take it for null.
             var v = Row[index];
-            return v == null ? null : (v as byte[])!;
+            return v is null or DBNull ? null : (v as byte[])!;
         }
 
         public bool? AsNullableBoolean(int index)
         {
             var v = Row[index];
-            return v == null ? null : (bool)v!;
+            return v is null or DBNull ? null : (bool)v!;
         }
 
         public DateTime? AsNullableDateTime(int index)
         {
             var v = Row[index];
-            return v == null ? null : (DateTime)v!;
+            return v is null or DBNull ? null : (DateTime)v!;
         }
 
         public decimal? AsNullableDecimal(int index)
         {
             var v = Row[index];
-            return v == null ? null : (decimal)v!;
+            return v is null or DBNull ? null : (decimal)v!;
         }
 
         public double? AsNullableDouble(int index)
         {
             var v = Row[index];
-            return v == null ? null : (double)v!;
+            return v is null or DBNull ? null : (double)v!;
         }
 
         public XElement? AsNullableElement(int index)
@@ -123,25 +122,25 @@ public sealed class VirtualData : IDisposable
         public float? AsNullableFloat(int index)
         {
             var v = Row[index];
-            return v == null ? null : (float)v!;
+            return v is null or DBNull ? null : (float)v!;
         }
 
         public int? AsNullableInt32(int index)
         {
             var v = Row[index];
-            return v == null ? null : (int)v!;
+            return v is null or DBNull ? null : (int)v!;
         }
 
         public long? AsNullableInt64(int index)
         {
             var v = Row[index];
-            return v == null ? null : (long)v!;
+            return v is null or DBNull ? null : (long)v!;
         }
 
         public long? AsNullableLong(int index)
         {
             var v = Row[index];
-            return v == null ? null : (long)v!;
+            return v is null or DBNull ? null : (long)v!;
         }
 
         public string? AsNullableString(int index)

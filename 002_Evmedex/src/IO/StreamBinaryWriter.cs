@@ -78,7 +78,7 @@ public sealed class StreamBinaryWriter : IBinaryWriter
 
     public void Write(decimal value) => _Stream.Write(value);
 
-    public void Write(byte[] value) => _Stream.Write(value);
+    public void Write(byte[] value) => StreamExtension.Write(_Stream, value);
 
     public void Write(byte[] value, int offset, int length) => _Stream.Write(value, offset, length);
     #endregion
@@ -144,7 +144,7 @@ public sealed class StreamBinaryWriter : IBinaryWriter
 
     public async Task WriteAsync(decimal value) => await _Stream.WriteAsync(value);
 
-    public async Task WriteAsync(byte[] value) => await _Stream.WriteAsync(value);
+    public async Task WriteAsync(byte[] value) => await StreamExtension.WriteAsync(_Stream, value);
 
     public async Task WriteAsync(byte[] value, int offset, int length) => await _Stream.WriteAsync(value, offset, length);
     #endregion

@@ -298,8 +298,11 @@ namespace Evmedex.Security
         {
             using (var aes = Aes.Create())
             {
+                // The random IV goes in front of the cipher text, where DecryptFromStream reads it.
+                var iv = MakeIV(16);
                 var ms = new MemoryStream();
-                ICryptoTransform ct = aes.CreateEncryptor(MakeKey(32, _MajorKey), MakeIV(16));
+                ms.Write(iv, 0, iv.Length);
+                ICryptoTransform ct = aes.CreateEncryptor(MakeKey(32, _MajorKey), iv);
                 var cs = new CryptoStream(ms, ct, CryptoStreamMode.Write);
                 cs.Write(content, 0, content.Length);
                 cs.FlushFinalBlock();
@@ -326,8 +329,8 @@ namespace Evmedex.Security
         {
             using (var aes = Aes.Create())
             {
-                var ms = new MemoryStream(data);
-                ICryptoTransform ct = aes.CreateDecryptor(MakeKey(32, _MajorKey), MakeIV(16));
+                var ms = new MemoryStream(data, 16, data.Length - 16);
+                ICryptoTransform ct = aes.CreateDecryptor(MakeKey(32, _MajorKey), data[..16]);
                 var cs = new CryptoStream(ms, ct, CryptoStreamMode.Read);
                 var output = new MemoryStream();
                 cs.CopyTo(output);

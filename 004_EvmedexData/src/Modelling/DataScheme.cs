@@ -595,7 +595,7 @@ public sealed class DataScheme
 
                         // An unresolvable tag type aborts the whole load with
                         // InvalidDataException, whereas column types go through ResolveDataType.
-                        if (Modeler.TryResolveDataType(tp, size, scale, nullable, out var dt))
+                        if (Modeler.TryResolveDataType(tp, size, scale, !nullable, out var dt))
                         {
                             var symbol = tag.ReadAttribute("symbol");
                             var comment = tag.ReadAttribute("comment");

@@ -197,7 +197,7 @@ public static partial class ModellerExtension
         else
             typeName = $"{name}({size.Value},{scale.Value})";
 
-        var result = modeler.ResolveDataType(typeName, false, isNotNull);
+        var result = modeler.ResolveDataType(typeName, false, !isNotNull);
         if (result.IsSuccess)
         {
             dataType = result.Result;

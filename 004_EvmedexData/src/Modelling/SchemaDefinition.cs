@@ -39,6 +39,8 @@ public sealed class SchemaDefinition
 		_Tables.Add(name, table);
 	}
 
+	internal void RemoveTable(string name) => _Tables.Remove(name);
+
 	internal bool TryFind(string name, out VirtualTableDefinition? virtualTable)
 	{
 		// The lookup ignores case, like the index itself.

@@ -61,10 +61,11 @@ public sealed class TableDefinitionCollection : IReadOnlyCollection<TableDefinit
 			return;
 		}
 
-		// A table with an existing Id replaces the old entry, and the name index is left alone. If
-		// the name changed, the index keeps the old name and still points to the old instance.
+		// A table with an existing Id replaces the old entry, and its name in the schema's index.
 		if(Find(table.Id, out int index))
 		{
+			Schema.RemoveTable(_List[index].Name);
+			Schema.AddTable(table.Name, table);
 			_List[index] = table;
 			return;
 		}

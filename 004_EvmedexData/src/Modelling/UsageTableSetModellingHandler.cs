@@ -78,7 +78,7 @@ internal sealed class UsageTableSetModellingHandler : TableModellingHandler, IUs
                 // 预先分配数组
                 var tagValues = new object[_TagColumnInfos.Count];
                 // Tag values are stored by position, in the same order as _TagColumnInfos, so
-                // Handle can pair them with the tags by index.
+                // Handle can pair them with the tags by the name at that index.
                 for (int i = 0; i < _TagColumnInfos.Count; i++)
                 {
                     var tagInfo = _TagColumnInfos[i];
@@ -177,9 +177,9 @@ internal sealed class UsageTableSetModellingHandler : TableModellingHandler, IUs
             // 更新子表的标签值
             for (int i = 0; i < _TableSetDefinition.Tags.Count; i++)
             {
-                var tag = _TableSetDefinition.Tags[i];
-                // Relies on Tags keeping the order in which they were added from _TagColumnInfos,
-                // matching the order of record.TagValues.
+                // Tags are kept sorted by name, so each one is found by the name of the tag column
+                // whose position its value has in record.TagValues.
+                var tag = _TableSetDefinition.Tags[_TagColumnInfos[i].TagName]!;
                 subtable.TagValues.Add(tag, record.TagValues[i]);
             }
 

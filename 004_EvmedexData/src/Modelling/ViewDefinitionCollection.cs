@@ -62,10 +62,11 @@ public sealed class ViewDefinitionCollection : IReadOnlyCollection<ViewDefinitio
 			return;
 		}
 
-		// A matching Id replaces the view, and the name index still refers to the earlier
-		// instance.
+		// A matching Id replaces the view, and its name in the schema's index.
 		if(Find(view.Id, out int index))
 		{
+			Schema.RemoveTable(_List[index].Name);
+			Schema.AddTable(view.Name, view);
 			_List[index] = view;
 			return;
 		}

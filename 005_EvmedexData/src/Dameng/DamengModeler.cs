@@ -140,7 +140,7 @@ internal sealed class DamengModeler(DamengSessionBuilderProvider provider) : IMo
 				return DamengColumnDataType.INTERVALMINUTE(!decimals.HasValue ? null : ((decimals.Value >> 4) & 7), isNullable);
 			case "INTERVAL MINUTE TO SECOND":
 				return DamengColumnDataType.INTERVALMINUTETOSECOND(!decimals.HasValue ? null : ((decimals.Value >> 4) & 7), !decimals.HasValue ? null : (decimals.Value & 7), isNullable);
-			case "INTERVAL TO SECOND":
+			case "INTERVAL SECOND":
 				return DamengColumnDataType.INTERVALSECOND(!decimals.HasValue ? null : ((decimals.Value >> 4) & 7), !decimals.HasValue ? null : (decimals.Value & 7), isNullable);
 			case "TEXT":
 			case "LONG":

@@ -108,8 +108,9 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 
 		/// <summary>
 		/// Finds the element type T from the first IEnumerable&lt;T&gt; interface the value
-		/// implements. It then calls the appender's generic AppendValue overload for that T through
-		/// reflection. If no such interface or overload exists, nothing is appended for this value.
+		/// implements. It then calls the appender's AppendValue&lt;T&gt;(IEnumerable&lt;T&gt;) for that T
+		/// through reflection. If no such interface or overload exists, nothing is appended for this
+		/// value.
 		/// </summary>
 		private void AppendEnumerable(IDuckDBAppenderRow row, IEnumerable enumerable)
 		{
@@ -122,7 +123,7 @@ ORDER BY c.table_catalog, c.table_schema, c.table_name;",
 
 			if (elementType != null)
 			{
-				MethodInfo? m = typeof(DuckDBAppenderRow).GetMethod(nameof(DuckDBAppenderRow.AppendValue), 1, [elementType]);
+				MethodInfo? m = typeof(DuckDBAppenderRow).GetMethod(nameof(DuckDBAppenderRow.AppendValue), 1, [genericInterfaceType.MakeGenericType(Type.MakeGenericMethodParameter(0))])?.MakeGenericMethod(elementType);
 				if (m != null)
 				{
 					m.Invoke(row, [enumerable]);

@@ -753,13 +753,13 @@ namespace Evmedex.ETL
                     .Reset()
                     .Append("SELECT ").Append(string.Join(",", _ColumnMemberBuilders.Select(cmb => cmb.Build(tableInfo))))
                     .Append(" FROM ");
-                // The formatted name is used only to look up the last load point; the FROM clause
-                // uses the table name as it stands.
+                // The FROM clause reads the formatted name; the last load point is kept under the
+                // table name as it stands, as the load records are.
                 string dataTableName = tableInfo.TableName;
                 var dts = tableInfo.Source;
                 if (!string.IsNullOrEmpty(dts.TableFormat))
                     dataTableName = string.Format(dts.TableFormat, dataTableName);
-                this._SQLStatementBuilder.Append(tableInfo.TableName);
+                this._SQLStatementBuilder.Append(dataTableName);
                 switch (Task.DataLoadTaskSources.Mode)
                 {
                     case DataLoadMode.Sequential:
@@ -767,7 +767,7 @@ namespace Evmedex.ETL
                             string parameter = Task.DataLoadTaskSources.Parameters;
                             if (!string.IsNullOrEmpty(parameter))
                             {
-                                var lastIP = context.GetLastLoadIdPoint(tableInfo.Source.Source.Id, dataTableName);
+                                var lastIP = context.GetLastLoadIdPoint(tableInfo.Source.Source.Id, tableInfo.TableName);
                                 if (lastIP is not null)
                                     this._SQLStatementBuilder.Append(" WHERE ").Append(parameter).Append(">").Append(e => e.AddParameter(lastIP.Value));
                             }
@@ -778,7 +778,7 @@ namespace Evmedex.ETL
                             string parameter = Task.DataLoadTaskSources.Parameters;
                             if (!string.IsNullOrEmpty(parameter))
                             {
-                                var lastTP = context.GetLastLoadTimePoint(tableInfo.Source.Source.Id, dataTableName);
+                                var lastTP = context.GetLastLoadTimePoint(tableInfo.Source.Source.Id, tableInfo.TableName);
                                 if (lastTP is not null)
                                     this._SQLStatementBuilder.Append(" WHERE ").Append(parameter).Append(">").Append(e => e.AddParameter(lastTP.Value));
                             }

@@ -111,6 +111,7 @@ public class GeoTests
 
         var south = GeoPart.FromLatitude("-10.5");
         Assert.Equal(("S", "10", "30", "0"), (south.Type, south.Degree, south.Minute, south.Second));
+        Assert.Equal("30", GeoPart.FromLatitude("10°30′30″N").Second);
         Assert.Equal(string.Empty, GeoPart.From((Latitude?)null).Result);
     }
 }

@@ -71,6 +71,7 @@ public class ProviderRegistrationTests
         Assert.Equal("hello", greeter.Greet());
         Assert.Contains(greeter.GetProviderName(), new[] { "Plain", "Casual" });
         Assert.Equal("Courteous", AppDomain.CurrentDomain.GetProvider<IGreeter>("polite").GetProviderName());
+        Assert.Same(AppDomain.CurrentDomain.GetProvider<IGreeter>("polite"), AppDomain.CurrentDomain.GetProvider<IGreeter>("polite"));
         Assert.Throws<Exception>(() => AppDomain.CurrentDomain.GetProvider<IGreeter>("Rude"));
     }
 

@@ -47,7 +47,7 @@ public class ResultTests
         Assert.Equal("7", converted.Result);
         Assert.True(AsyncResult.Cancel("stop").IsCancelled);
         var typed = AsyncResult.Failure("bad", new IOException()).As<int>();
-        Assert.False(typed.IsSuccess);
+        Assert.True(typed.IsFaulted);
         Assert.Equal("bad", typed.Exception.Message);
         Assert.IsType<IOException>(typed.Exception.InnerException);
     }

@@ -29,6 +29,8 @@ public class ProviderTests
         Assert.Equal(connectionString, builder.Build(builder.Deserialize(json)));
         Assert.DoesNotContain(cipher, Assert.Throws<ArgumentException>(() => builder.Deserialize(json.Replace("}", ",\"Nothing\":1}"))).Message);
         Assert.Equal("******", builder.Expose(parsed, desensitizing: true)["Password"]);
+        // A connection string that carries only the cipher password gives the password itself.
+        Assert.Equal("s3cret", builder.Parse($"host=db;port=5433;database=shop;user=ann;CipherPassword={cipher}").Password());
     }
 
     [Fact]

@@ -58,6 +58,15 @@ public class SchemeTests
         Assert.Contains("public DateTime? Placed { get; set; }", code);
         Assert.Contains("public int CustomerId { get; set; }", code);
         Assert.Contains("[Description(\"say \\\"hi\\\"\"), ColumnDefinition(Name = \"note\"", code);
+
+        // A table or view added again under its Id is found by its new name only.
+        var database = loaded.Databases.Single();
+        var purchases = database.Schemas["sales"].Tables.Add("t2", "purchases", "Order", null!);
+        Assert.True(database.TryFind("sales", "purchases", out var found) && found == purchases);
+        Assert.False(database.TryFind("sales", "orders", out _));
+        database.Schemas["sales"].Views.Add("v1", "recent", "Recent", "SELECT 1", false, null!);
+        var latest = database.Schemas["sales"].Views.Add("v1", "latest", "Latest", "SELECT 1", false, null!);
+        Assert.True(database.TryFind("sales", "latest", out found) && found == latest);
     }
 
     [Fact]

@@ -11,23 +11,24 @@ public sealed class DuckDBFeatureTests
     public void InsertBulkBy_AppendsTheRowRange_AndCommitsWhenAsked()
     {
         using var session = Memory();
-        session.NewExecutor("CREATE TABLE reading (id INTEGER, name VARCHAR, taken TIMESTAMP, score DOUBLE, tags INTEGER[])").Execute();
+        session.NewExecutor("CREATE TABLE reading (id INTEGER, name VARCHAR, taken TIMESTAMP, score DOUBLE, tags INTEGER[], notes VARCHAR[])").Execute();
         var table = new DataTable();
         table.Columns.Add("id", typeof(int));
         table.Columns.Add("name", typeof(string));
         table.Columns.Add("taken", typeof(DateTime));
         table.Columns.Add("score", typeof(double));
         table.Columns.Add("tags", typeof(int[]));
+        table.Columns.Add("notes", typeof(List<string>));
         for (var i = 1; i <= 4; i++)
-            table.Rows.Add(i, i == 3 ? DBNull.Value : "n" + i, new DateTime(2024, 1, i), i / 2.0, new[] { i, i * 10 });
+            table.Rows.Add(i, i == 3 ? DBNull.Value : "n" + i, new DateTime(2024, 1, i), i / 2.0, new[] { i, i * 10 }, new List<string> { "note" + i });
         var rows = table.Rows.Cast<DataRow>().ToArray();
 
         session.InsertBulkBy("reading", rows, 1, 2, _ => false, _ => true);
         session.Rollback();
 
-        var read = session.NewExecutor("SELECT id, name, taken, score, tags[2] FROM reading ORDER BY id")
-            .Read(r => (r.GetInt32(0), r.IsDBNull(1) ? null : r.GetString(1), r.GetDateTime(2), r.GetDouble(3), r.GetInt32(4)));
-        Assert.Equal([(2, "n2", new DateTime(2024, 1, 2), 1.0, 20), (3, null, new DateTime(2024, 1, 3), 1.5, 30)], read);
+        var read = session.NewExecutor("SELECT id, name, taken, score, tags[2], notes[1] FROM reading ORDER BY id")
+            .Read(r => (r.GetInt32(0), r.IsDBNull(1) ? null : r.GetString(1), r.GetDateTime(2), r.GetDouble(3), r.GetInt32(4), r.GetString(5)));
+        Assert.Equal([(2, "n2", new DateTime(2024, 1, 2), 1.0, 20, "note2"), (3, null, new DateTime(2024, 1, 3), 1.5, 30, "note3")], read);
     }
 
     private sealed record Item(int Id, string Name, DateTime Updated);

@@ -40,5 +40,12 @@ public sealed class DuckDBModelerTests
         var visit = Assert.Single(provider.Modeler.GetDatabaseInfo(target).Schemas["main"].Tables.Single(t => t.Name == "visit").Relations);
         Assert.Equal(["area", "customer_id"], visit.ReferenceFrom.Select(c => c.Name));
         Assert.Equal(["area_code", "id"], visit.ReferenceTo.Select(c => c.Name));
+
+        // A usage table set gives each subtable the values of its tag columns, whatever their names' order.
+        target.NewExecutor("CREATE TABLE m_a (v INTEGER); CREATE TABLE usage (name VARCHAR, zeta VARCHAR, alpha INTEGER); INSERT INTO usage VALUES ('m_a', 'z1', 7);").Execute();
+        var set = provider.Modeler.GetDatabaseInfo(target, b => b.AddUsageTableSet("ms", "metrics", "Metrics", null!, "SELECT name, zeta, alpha FROM usage", r => r
+            .AddTagColumn(1, "zeta", provider.Modeler.ResolveDataType("VARCHAR", false, true).Result, null!)
+            .AddTagColumn(2, "alpha", provider.Modeler.ResolveDataType("INTEGER", false, true).Result, null!), 0)).Schemas["main"].TableSets.Single();
+        Assert.Equal(["alpha=7", "zeta=z1"], set.Subtables.Single().TagValues.Select(v => $"{v.Tag.Name}={v.Value}").Order());
     }
 }

@@ -53,6 +53,17 @@ public sealed class DataLoadSchemeTests : IDisposable
 		        <columns><column source="id" destination="id" type="integer" not-null="true" /></columns>
 		      </task-destination>
 		    </task>
+		    <task id="fmt" name="incremental copy through a table format" using="true">
+		      <task-sources load-mode="incremental" load-parameters="updated_at">
+		        <task-source source="2" table="etl_e2" table-format="{0}src" using="true" />
+		      </task-sources>
+		      <task-destination table="public.etl_e2_fmt">
+		        <columns>
+		          <column source="id" destination="id" type="integer" not-null="true" />
+		          <column source="updated_at" destination="updated_at" type="timestamp" />
+		        </columns>
+		      </task-destination>
+		    </task>
 		    <task id="off" name="not in use">
 		      <task-sources load-mode="fully"><task-source source="1" table="etl_e2_missing" using="true" /></task-sources>
 		      <task-destination table="public.etl_e2_off"><columns><column source="id" destination="id" type="integer" /></columns></task-destination>
@@ -93,7 +104,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 	public void Dispose()
 	{
 		using var pg = Open();
-		pg.NewExecutor("DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two").Execute();
+		pg.NewExecutor("DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two, etl_e2_fmt").Execute();
 		pg.Commit();
 	}
 
@@ -103,7 +114,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 		using (var pg = Open())
 		{
 			pg.NewExecutor("""
-				DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two;
+				DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two, etl_e2_fmt;
 				CREATE TABLE etl_e2src (id integer, name varchar(20), updated_at timestamp);
 				CREATE TABLE etl_e2src2 (id integer);
 				INSERT INTO etl_e2src2 VALUES (9);
@@ -136,6 +147,8 @@ public sealed class DataLoadSchemeTests : IDisposable
 		{
 			Assert.Equal(["1:A:s1", "2:b:s1", "3:c:s1", "4:d:s1"], pg.NewExecutor("SELECT id, name, origin FROM etl_e2_full ORDER BY id").Read(r => $"{r.GetInt32(0)}:{r.GetString(1)}:{r.GetString(2)}"));
 			Assert.Equal([1, 2, 3, 4], pg.NewExecutor("SELECT id FROM etl_e2_incr ORDER BY id").Read(r => r.GetInt32(0)));
+			// A table format names the table read; the load point stays under the table's own name.
+			Assert.Equal([1, 2, 3, 4], pg.NewExecutor("SELECT id FROM etl_e2_fmt ORDER BY id").Read(r => r.GetInt32(0)));
 			// A full load from two sources keeps the rows of both: only the first source clears the table.
 			Assert.Equal([1, 2, 3, 4, 9], pg.NewExecutor("SELECT id FROM etl_e2_two ORDER BY id").Read(r => r.GetInt32(0)));
 			Assert.Equal("all orders", pg.NewExecutor("SELECT obj_description('etl_e2_full'::regclass)").ReadScalar<string>());

@@ -54,6 +54,8 @@ public class MySQLModelerTests
         try
         {
             session.NewExecutor(script.ToString()).Execute();
+            // A table of the same name in another database adds no columns.
+            session.NewExecutor("CREATE DATABASE IF NOT EXISTS mysql_p2_other; CREATE TABLE IF NOT EXISTS mysql_p2_other.mysql_p2_parent (a int, b int, c int)").Execute();
             session.NewExecutor("CREATE VIEW mysql_p2_view AS SELECT id, name FROM mysql_p2_parent").Execute();
 
             var database = modeler.GetDatabaseInfo(session);
@@ -62,6 +64,7 @@ public class MySQLModelerTests
             var parent = tables.Single(t => t.Name == "mysql_p2_parent");
             Assert.Equal("the parent's table", parent.Comment);
             Assert.Equal("it's a name", parent.Columns.Single(c => c.Name == "name").Comment);
+            Assert.Equal(["id", "name"], parent.Columns.OrderBy(c => c.Index).Select(c => c.Name));
 
             var child = tables.Single(t => t.Name == "mysql_p2_child");
             Assert.Equal(["code:varchar:10:False", "parent_id:int:10:False", "id:bigint:20:False", "amount:decimal:10:True"],
@@ -79,6 +82,7 @@ public class MySQLModelerTests
         finally
         {
             session.NewExecutor("DROP VIEW IF EXISTS mysql_p2_view").Execute();
+            session.NewExecutor("DROP DATABASE IF EXISTS mysql_p2_other").Execute();
             session.NewExecutor("DROP TABLE IF EXISTS mysql_p2_child, mysql_p2_parent").Execute();
         }
     }

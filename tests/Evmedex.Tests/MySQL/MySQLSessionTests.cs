@@ -55,6 +55,9 @@ public class MySQLSessionTests
         Assert.Equal([1, 2], reader.NewExecutor("SELECT id FROM mysql_p1 WHERE id IN ({0}) ORDER BY id").AddParameter(new[] { 1, 2, 5 }).Read(r => r.GetInt32(0)));
         Assert.Equal(0.25, reader.NewExecutor("SELECT ratio FROM mysql_p1 WHERE name = {0}").AddParameter("one, \"quoted\"").ReadFirst(r => r.GetDouble(0)));
         Assert.Equal(DateOnly.FromDateTime(at), reader.NewExecutor("SELECT day FROM mysql_p1 WHERE id = @id").AddParameter("id", 1).ReadFirst(r => DateOnly.FromDateTime(r.GetDateTime(0))));
+        // A named int takes no positional slot: {0} stays the positional 1.
+        var min = 0;
+        Assert.Equal([1], reader.NewExecutor("SELECT id FROM mysql_p1 WHERE id > @min AND id <= {0}").AddParameter("min", min).AddParameter(1).Read(r => r.GetInt32(0)));
         var seen = new List<int>();
         reader.NewExecutor("SELECT id FROM mysql_p1 ORDER BY id").ExecuteWhile(r => { seen.Add(r.GetInt32(0)); return false; });
         reader.NewExecutor("SELECT id FROM mysql_p1 WHERE name IS {0}").AddNullParameter().Execute(r => seen.Add(r.GetInt32(0)));

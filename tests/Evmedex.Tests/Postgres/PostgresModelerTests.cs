@@ -64,6 +64,10 @@ public class PostgresModelerTests
 			Assert.Equal(["id:bigint:True", "author_id:integer:False", "price:numeric(8,2):True"],
 				book.Columns.Select(c => $"{c.Name}:{c.DataType.Name}:{(c.DataType.IsAutoInc ? "True" : c.DataType.IsNullable.ToString())}"));
 			Assert.Equal("0", book.Columns[3]!.Default);
+			// The script of the model read back gives a serial column no second default.
+			var again = new StringBuilder();
+			modeler.BuildScript(schema.Database, again);
+			Assert.DoesNotContain("serial DEFAULT", again.ToString());
 			Assert.Equal(("pk_book", "id"), (book.PrimaryKey!.Name, book.PrimaryKey.Members.Single().Column.Name));
 			var relation = book.Relations.Single();
 			Assert.Equal(("fk_book_author", "Written by", "author_id", "author.id"),

@@ -136,6 +136,7 @@ public sealed class SQLiteSessionTests : IDisposable
         Assert.Equal(20, read.Columns.ElementAt(1).DataType.Size);
         Assert.False(read.Columns.ElementAt(1).DataType.IsNullable);
         Assert.True(read.Columns.ElementAt(2).DataType.IsNullable);
+        Assert.True(modeler.TryResolveDataType("VARCHAR", 20, null, isNotNull: true, out var required) && !required.IsNullable);
         Assert.Equal(["order_id", "line_no"], tables["lines"].PrimaryKey!.Members.Select(m => m.Column.Name));
     }
 

@@ -542,7 +542,7 @@ namespace Evmedex.Data.Modelling {
                             var tagSize = tagElm.Attribute<int?>("size", s => Int32.Parse(s));
                             var tagScale = tagElm.Attribute<int?>("scale", s => Int32.Parse(s));
                             var tagNullable = tagElm.Attribute<bool>("nullable", s => Boolean.Parse(s));
-                            if (this.Modeler.TryResolveDataType(tagType, tagSize, tagScale, tagNullable, out var dt)) {
+                            if (this.Modeler.TryResolveDataType(tagType, tagSize, tagScale, !tagNullable, out var dt)) {
                                 var tagSymbol = tagElm.ReadAttribute("symbol");
                                 var tagComment = tagElm.ReadAttribute("comment");
                                 tableSet.Tags.Add(tagName, tagSymbol, dt, tagComment);

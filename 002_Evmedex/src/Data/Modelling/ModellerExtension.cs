@@ -183,7 +183,7 @@ public static class ModellerExtension
             type_name = name;
         }
 
-        var result = modeler.ResolveDataType(type_name, false, isNotNull);
+        var result = modeler.ResolveDataType(type_name, false, !isNotNull);
         if (result.IsSuccess)
         {
             dataType = result.Result;

@@ -52,6 +52,8 @@ namespace Evmedex.Data.Modelling
             _Tables.Add(name, table);
         }
 
+        internal void RemoveTable(string name) => _Tables.Remove(name);
+
         internal bool TryFind(string name, out VirtualTableDefinition virtualTable)
         {
             if(_Tables.ContainsKey(name))

@@ -72,8 +72,7 @@ namespace Evmedex.Data.Modelling
         }
 
         /// <summary>
-        /// On an Id match the table only replaces the list entry. The schema name index still
-        /// points to the earlier object, even if the name differs.
+        /// On an Id match the table replaces the list entry and its name in the schema index.
         /// </summary>
         public void Add(TableDefinition table)
         {
@@ -89,6 +88,8 @@ namespace Evmedex.Data.Modelling
                 int loc;
                 if (this.Find(table.Id, out loc))
                 {
+                    this.Schema.RemoveTable(_List[loc].Name);
+                    this.Schema.AddTable(table.Name, table);
                     _List[loc] = table;
                 }
                 else

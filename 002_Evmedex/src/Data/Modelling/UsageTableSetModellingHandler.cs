@@ -141,11 +141,11 @@ namespace Evmedex.Data.Modelling
             {
                 SubtableRecord subtableRecord = _SubtableRecords[tableName];
                 SubtableDefinition subtable = _TableSetDefinition.Subtables.Add(context.CurrentTableId, subtableRecord.Name, subtableRecord.Comment);
-                // Tag values are copied by position, so the set's tag order must match the order
-                // in which the tag columns were registered.
+                // Tag values are kept in the order the tag columns were registered, and the set's
+                // tags sorted by name, so each tag is found by its column's name.
                 for (int i = 0; i < _TableSetDefinition.Tags.Count; i++)
                 {
-                    TagDefinition tag = _TableSetDefinition.Tags[i];
+                    TagDefinition tag = _TableSetDefinition.Tags[_TagColumnInfos[i].TagName];
                     subtable.TagValues.Add(tag, subtableRecord.TagValues[i]);
                 }
                 virtualTable = _TableSetDefinition;

@@ -65,8 +65,8 @@ namespace Evmedex.Data.Modelling
         }
 
         /// <summary>
-        /// Same rules as tables: sorted by Id, replaced on an Id match, and name-indexed in the
-        /// schema only when new.
+        /// Same rules as tables: sorted by Id, and replaced in the list and in the schema's name
+        /// index on an Id match.
         /// </summary>
         public void Add(ViewDefinition view)
         {
@@ -80,6 +80,8 @@ namespace Evmedex.Data.Modelling
                 int loc;
                 if (this.Find(view.Id, out loc))
                 {
+                    this.Schema.RemoveTable(_List[loc].Name);
+                    this.Schema.AddTable(view.Name, view);
                     _List[loc] = view;
                 }
                 else

@@ -166,8 +166,9 @@ internal sealed class KingbaseESModeler : IModeler, ISchemasLoader, ISQLSymbolBu
                         }
                         scriptBuilder.Append(" NULL");
                     }
-                    // The default text is appended unescaped, as the database returns it.
-                    if (!string.IsNullOrEmpty(column.Default))
+                    // The default text is appended unescaped, as the database returns it. A serial
+                    // type brings its own sequence default, so an auto-increment column gets none.
+                    if (!column.DataType.IsAutoInc && !string.IsNullOrEmpty(column.Default))
                     {
                         scriptBuilder.Append(" DEFAULT ").Append(column.Default);
                     }
