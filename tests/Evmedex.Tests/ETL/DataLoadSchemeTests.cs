@@ -35,7 +35,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 		    </task>
 		    <task id="incr" name="incremental copy" using="true">
 		      <task-sources load-mode="incremental" load-parameters="updated_at">
-		        <task-source source="1" table="etl_e2src" using="true" />
+		        <task-source source="1" table="etl_e2" table-format="{0}src" using="true" />
 		      </task-sources>
 		      <task-destination table="public.etl_e2_incr">
 		        <columns>
@@ -51,17 +51,6 @@ public sealed class DataLoadSchemeTests : IDisposable
 		      </task-sources>
 		      <task-destination table="public.etl_e2_two">
 		        <columns><column source="id" destination="id" type="integer" not-null="true" /></columns>
-		      </task-destination>
-		    </task>
-		    <task id="fmt" name="incremental copy through a table format" using="true">
-		      <task-sources load-mode="incremental" load-parameters="updated_at">
-		        <task-source source="2" table="etl_e2" table-format="{0}src" using="true" />
-		      </task-sources>
-		      <task-destination table="public.etl_e2_fmt">
-		        <columns>
-		          <column source="id" destination="id" type="integer" not-null="true" />
-		          <column source="updated_at" destination="updated_at" type="timestamp" />
-		        </columns>
 		      </task-destination>
 		    </task>
 		    <task id="off" name="not in use">
@@ -104,7 +93,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 	public void Dispose()
 	{
 		using var pg = Open();
-		pg.NewExecutor("DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two, etl_e2_fmt").Execute();
+		pg.NewExecutor("DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two").Execute();
 		pg.Commit();
 	}
 
@@ -114,7 +103,7 @@ public sealed class DataLoadSchemeTests : IDisposable
 		using (var pg = Open())
 		{
 			pg.NewExecutor("""
-				DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two, etl_e2_fmt;
+				DROP TABLE IF EXISTS etl_e2src, etl_e2src2, etl_e2_full, etl_e2_incr, etl_e2_two;
 				CREATE TABLE etl_e2src (id integer, name varchar(20), updated_at timestamp);
 				CREATE TABLE etl_e2src2 (id integer);
 				INSERT INTO etl_e2src2 VALUES (9);
@@ -134,7 +123,8 @@ public sealed class DataLoadSchemeTests : IDisposable
 		}
 
 		Load();
-		Assert.Equal(new DateTime(2024, 1, 3, 10, 0, 0), settings.TimePoints[(1, "etl_e2src")]);
+		// A table format names the table read; the load point stays under the table's own name.
+		Assert.Equal(new DateTime(2024, 1, 3, 10, 0, 0), settings.TimePoints[(1, "etl_e2")]);
 		using (var pg = Open())
 		{
 			pg.NewExecutor("UPDATE etl_e2src SET name = 'A' WHERE id = 1").Execute();
@@ -147,8 +137,6 @@ public sealed class DataLoadSchemeTests : IDisposable
 		{
 			Assert.Equal(["1:A:s1", "2:b:s1", "3:c:s1", "4:d:s1"], pg.NewExecutor("SELECT id, name, origin FROM etl_e2_full ORDER BY id").Read(r => $"{r.GetInt32(0)}:{r.GetString(1)}:{r.GetString(2)}"));
 			Assert.Equal([1, 2, 3, 4], pg.NewExecutor("SELECT id FROM etl_e2_incr ORDER BY id").Read(r => r.GetInt32(0)));
-			// A table format names the table read; the load point stays under the table's own name.
-			Assert.Equal([1, 2, 3, 4], pg.NewExecutor("SELECT id FROM etl_e2_fmt ORDER BY id").Read(r => r.GetInt32(0)));
 			// A full load from two sources keeps the rows of both: only the first source clears the table.
 			Assert.Equal([1, 2, 3, 4, 9], pg.NewExecutor("SELECT id FROM etl_e2_two ORDER BY id").Read(r => r.GetInt32(0)));
 			Assert.Equal("all orders", pg.NewExecutor("SELECT obj_description('etl_e2_full'::regclass)").ReadScalar<string>());
