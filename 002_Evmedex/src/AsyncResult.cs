@@ -15,8 +15,8 @@ namespace Evmedex
         /// </summary>
         protected AsyncResult(int success, Exception exception)
         {
-            // Stored exactly as given. The base Failure(int...) factories turn codes into negative
-            // numbers; the subclasses' Failure(int...) factories store the code as given.
+            // Stored exactly as given. The Failure(int...) factories turn codes into negative
+            // numbers.
             Success = success;
             Exception = exception;
         }
@@ -201,7 +201,7 @@ namespace Evmedex
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
         /// </summary>
         public static AsyncResult<T> Failure(int errorCode)
-            => new AsyncResult<T>(errorCode, null, default(T));
+            => new AsyncResult<T>(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), null, default(T));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
@@ -213,7 +213,7 @@ namespace Evmedex
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
         /// </summary>
         /// <param name="exception">异常信息</param>
-        public static AsyncResult<T> Failure(int errorCode, Exception exception) => new AsyncResult<T>(errorCode, exception, default(T));
+        public static AsyncResult<T> Failure(int errorCode, Exception exception) => new AsyncResult<T>(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), exception, default(T));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
@@ -227,7 +227,7 @@ namespace Evmedex
         /// <param name="errorCode">错误码</param>
         /// <param name="message">异常消息</param>
         public static AsyncResult<T> Failure(int errorCode, string message)
-            => new AsyncResult<T>(errorCode, new GeneralException(message, null), default(T));
+            => new AsyncResult<T>(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), new GeneralException(message, null), default(T));
 
         /// <summary>
         /// 创建失败的<see cref="AsyncResult{T}"/>对象
@@ -243,7 +243,7 @@ namespace Evmedex
         /// <param name="message">异常消息</param>
         /// <param name="exception">异常信息</param>
         public static AsyncResult<T> Failure(int errorCode, string message, Exception exception)
-            => new AsyncResult<T>(errorCode, new GeneralException(message, exception), default(T));
+            => new AsyncResult<T>(errorCode == 0 ? -1 : (errorCode > 0 ? -errorCode : errorCode), new GeneralException(message, exception), default(T));
 
         /// <summary>
         /// 从源<see cref="AsyncResult{TS}"/>对象中创建失败的<see cref="AsyncResult{T}"/>对象
@@ -431,10 +431,12 @@ namespace Evmedex
         public static AsyncResult<T> As<T>(this AsyncResult result)
         {
             // Status codes are not carried over. Failure is rebuilt through the Failure(string,
-            // ...) or Failure(Exception) factories, which store -1, and a cancelled result is
-            // rebuilt the same way as a failure.
+            // ...) or Failure(Exception) factories, which store -1, and a cancelled result through
+            // Cancel.
             if (result.IsSuccess)
                 return AsyncResult<T>.From(default(T));
+            else if (result.IsCancelled)
+                return result.Exception is null ? AsyncResult<T>.Cancel() : AsyncResult<T>.Cancel(result.Exception.Message);
             else
             {
                 // 如果异常类型是通用异常类型，则可以传递原始异常，可以直接输出到日志

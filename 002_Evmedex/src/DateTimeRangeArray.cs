@@ -156,13 +156,13 @@ namespace Evmedex
         }
 
         /// <summary>
-        /// When one side is empty, the other instance is returned itself rather than a copy, so the
-        /// result can share state with an operand.
+        /// When one side is empty, a copy of the other is returned, so the result shares no state
+        /// with an operand.
         /// </summary>
         public static DateTimeRangeArray operator |( DateTimeRangeArray ranges1, DateTimeRangeArray ranges2 )
         {
-            if( ranges1.Count == 0 ) return ranges2;
-            if( ranges2.Count == 0 ) return ranges1;
+            if( ranges1.Count == 0 ) return new DateTimeRangeArray( ranges2 );
+            if( ranges2.Count == 0 ) return new DateTimeRangeArray( ranges1 );
             var result = new DateTimeRangeArray( ranges1 );
             result.AddRanges( ranges2 );
             return result;

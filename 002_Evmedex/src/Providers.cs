@@ -234,8 +234,8 @@ namespace Evmedex
                 {
                     // The registry is rebuilt from scratch on every call. A fresh descriptor is
                     // created each time, so any IsDefault flag set directly on it is lost; only
-                    // _DefaultName and the instance of each provider type survive. Readers that
-                    // use the dictionary outside the lock can see it while it is being cleared.
+                    // _DefaultName and the instance of each provider type survive. Readers take the
+                    // same lock, so none sees it while it is being cleared.
                     _Instances.Clear();
                     foreach (var assembly in appDomain.GetAssemblies())
                     {
@@ -288,23 +288,26 @@ namespace Evmedex
 
             private static bool TryGetProviderDescriptor(AppDomain appDomain, string name, out ProviderDescriptor descriptor)
             {
-                // A hit in the cache skips the rescan. Only a miss triggers a full rebuild.
-                if (_Instances.TryGetValue(name, out descriptor))
+                lock (_Lock)
                 {
-                    return true;
-                }
-                else
-                {
-                    EnsureProviders(appDomain);
-
+                    // A hit in the cache skips the rescan. Only a miss triggers a full rebuild.
                     if (_Instances.TryGetValue(name, out descriptor))
                     {
                         return true;
                     }
                     else
                     {
-                        descriptor = null;
-                        return false;
+                        EnsureProviders(appDomain);
+
+                        if (_Instances.TryGetValue(name, out descriptor))
+                        {
+                            return true;
+                        }
+                        else
+                        {
+                            descriptor = null;
+                            return false;
+                        }
                     }
                 }
             }
@@ -316,23 +319,26 @@ namespace Evmedex
             /// <param name="name">对象名字</param>
             public static void SetDefault(AppDomain appDomain, string name)
             {
-                // With an empty registry the name is only remembered. EnsureProviders flags it
-                // later, so an unknown name is not rejected at this point.
-                if (_Instances.Count == 0)  // 注意：如果当前为 0，说明当前应用程序域中还没有加载任何提供者，此时，我们只能缓存下位置的缺省设置
+                lock (_Lock)
                 {
-                    _DefaultName = name;
-                }
-                else
-                {
-                    // The lookup may rebuild the registry. _DefaultName is set before the next
-                    // rebuild so that the flag persists.
-                    if (TryGetProviderDescriptor(appDomain, name, out var descriptor))
+                    // With an empty registry the name is only remembered. EnsureProviders flags it
+                    // later, so an unknown name is not rejected at this point.
+                    if (_Instances.Count == 0)  // 注意：如果当前为 0，说明当前应用程序域中还没有加载任何提供者，此时，我们只能缓存下位置的缺省设置
                     {
                         _DefaultName = name;
-                        descriptor.IsDefault = true;
-                        return;
                     }
-                    throw new Exception($"未注册名称为{name}的{typeof(T)}对象");
+                    else
+                    {
+                        // The lookup may rebuild the registry. _DefaultName is set before the next
+                        // rebuild so that the flag persists.
+                        if (TryGetProviderDescriptor(appDomain, name, out var descriptor))
+                        {
+                            _DefaultName = name;
+                            descriptor.IsDefault = true;
+                            return;
+                        }
+                        throw new Exception($"未注册名称为{name}的{typeof(T)}对象");
+                    }
                 }
             }
 
@@ -344,37 +350,42 @@ namespace Evmedex
             /// <param name="acceptLast">如果没有找到缺省实现，是否接受最后一个实现</param>
             public static bool TryGetDefault(AppDomain appDomain, out T provider, bool acceptLast = false)
             {
-                // The rebuild runs on every call. After it, the unnamed registration comes first,
-                // then the registration flagged as default.
-                EnsureProviders(appDomain);
+                lock (_Lock)
+                {
+                    // The rebuild runs on every call. After it, the unnamed registration comes first,
+                    // then the registration flagged as default.
+                    EnsureProviders(appDomain);
 
-                if (_Instances.TryGetValue(string.Empty, out var descriptor))
-                {
-                    provider = descriptor.Value;
-                    return true;
-                }
-                else
-                {
-                    descriptor = _Instances.Values.FirstOrDefault(pi => pi.IsDefault);
-                    if (descriptor != null)
+                    if (_Instances.TryGetValue(string.Empty, out var descriptor))
                     {
                         provider = descriptor.Value;
                         return true;
                     }
                     else
                     {
-                        if (acceptLast)
+                        descriptor = _Instances.Values.FirstOrDefault(pi => pi.IsDefault);
+                        if (descriptor != null)
                         {
-                            if (_Instances.Count > 0)
-                            {
-                                // Picks the entry with the highest insertion index, which is
-                                // roughly the last one discovered.
-                                provider = _Instances.Values.OrderBy(pi => pi.Index).Last().Value;
-                                return true;
-                            }
-                            throw new Exception($"未注册任何{typeof(T)}对象");
+                            provider = descriptor.Value;
+                            return true;
                         }
-                        throw new Exception($"未注册缺省的{typeof(T)}对象");
+                        else
+                        {
+                            if (acceptLast)
+                            {
+                                if (_Instances.Count > 0)
+                                {
+                                    // Picks the entry with the highest insertion index, which is
+                                    // roughly the last one discovered.
+                                    provider = _Instances.Values.OrderBy(pi => pi.Index).Last().Value;
+                                    return true;
+                                }
+                                provider = null;
+                                return false;
+                            }
+                            provider = null;
+                            return false;
+                        }
                     }
                 }
             }
@@ -384,26 +395,29 @@ namespace Evmedex
             /// </summary>
             public static T GetProvider(AppDomain appDomain, string name)
             {
-                EnsureProviders(appDomain);
+                lock (_Lock)
+                {
+                    EnsureProviders(appDomain);
 
-                // A null name is looked up under the empty key, so the unnamed registration wins
-                // over the flagged default.
-                if (_Instances.TryGetValue(name ?? string.Empty, out var descriptor))
-                {
-                    return descriptor.Value;
-                }
-                else
-                {
-                    if (string.IsNullOrEmpty(name))
+                    // A null name is looked up under the empty key, so the unnamed registration wins
+                    // over the flagged default.
+                    if (_Instances.TryGetValue(name ?? string.Empty, out var descriptor))
                     {
-                        descriptor = _Instances.Values.FirstOrDefault(pi => pi.IsDefault);
-                        if (descriptor != null)
-                        {
-                            return descriptor.Value;
-                        }
-                        throw new Exception($"未注册缺省的{typeof(T)}对象");
+                        return descriptor.Value;
                     }
-                    throw new Exception($"未注册名称为{name}的{typeof(T)}对象");
+                    else
+                    {
+                        if (string.IsNullOrEmpty(name))
+                        {
+                            descriptor = _Instances.Values.FirstOrDefault(pi => pi.IsDefault);
+                            if (descriptor != null)
+                            {
+                                return descriptor.Value;
+                            }
+                            throw new Exception($"未注册缺省的{typeof(T)}对象");
+                        }
+                        throw new Exception($"未注册名称为{name}的{typeof(T)}对象");
+                    }
                 }
             }
 

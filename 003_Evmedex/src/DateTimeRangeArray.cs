@@ -172,14 +172,15 @@ public sealed class DateTimeRangeArray : IReadOnlyCollection<DateTimeRange>
     public static readonly DateTimeRangeArray Empty = [];
 
     /// <summary>
-    /// When either side is empty, the other operand itself is returned, not a copy.
+    /// When either side is empty, a copy of the other operand is returned, so adding to the
+    /// result changes neither operand.
     /// </summary>
     public static DateTimeRangeArray operator |(DateTimeRangeArray ranges1, DateTimeRangeArray ranges2)
     {
         if (ranges1.Count == 0)
-            return ranges2;
+            return [.. ranges2];
         if (ranges2.Count == 0)
-            return ranges1;
+            return [.. ranges1];
         DateTimeRangeArray result = [.. ranges1];
         result.AddRanges(ranges2);
         return result;

@@ -42,7 +42,7 @@ public static partial class Extensions
 		var properties = value.GetType().GetProperties();
 		foreach (var property in properties)
 		{
-			var name = $"@{property.Name}";
+			var name = property.Name;
 			var type = property.PropertyType;
 			var data = property.GetValue(value, null);
 			if (type == typeof(int))
@@ -51,6 +51,13 @@ public static partial class Extensions
 					data is null
 					? (int?)null
 					: (int)data);
+			}
+			else if (type == typeof(long))
+			{
+				executor.AddParameter(name,
+					data is null
+					? (long?)null
+					: (long)data);
 			}
 			else if (type == typeof(string))
 			{

@@ -34,6 +34,9 @@ namespace Evmedex.Data.MySQL
             // The port is left out when absent so the driver default applies.
             if (port.HasValue)
                 builder.Append(";port=").Append(port);
+            int? timeout = connectionInfo.Timeout();
+            if (timeout.HasValue)
+                builder.Append(";connectiontimeout=").Append(timeout);
 
             /*
                 convertzerodatetime: MySQL 的 DATETIME 可以存储 '0000-00-00'，而 C# 的 DateTime 最小值是 0001-01-01，添加此参数以转换这类零值日期。
@@ -63,6 +66,8 @@ namespace Evmedex.Data.MySQL
                 }
                 else if (string.Equals(k, "port", StringComparison.OrdinalIgnoreCase) && int.TryParse(v, out var portValue))
                     b.SetPort(portValue);
+                else if (string.Equals(k, "connectiontimeout", StringComparison.OrdinalIgnoreCase) && int.TryParse(v, out var timeout))
+                    b.SetTimeout(timeout);
                 else if (string.Equals(k, "database", StringComparison.OrdinalIgnoreCase))
                     b.SetDatabase(v);
                 else if (string.Equals(k, "pwd", StringComparison.OrdinalIgnoreCase))

@@ -99,12 +99,12 @@ namespace Evmedex.Data
             // executor.
             foreach (PropertyInfo pi in value.GetType().GetProperties())
             {
-                // The parameter name is the property name with an @ prefix, e.g. property Age
-                // gives "@Age".
-                var pName = string.Format("@{0}", pi.Name);
+                // The parameter name is the property name, which the executor prefixes, e.g.
+                // property Age binds "@Age".
+                var pName = pi.Name;
                 Type pType = pi.PropertyType;
                 object pValue = pi.GetValue(value, null);
-                // Types are matched exactly. Enums, long, and any type not listed here reach the
+                // Types are matched exactly. Enums and any type not listed here reach the
                 // NotSupportedException branch.
                 if (pType == typeof(int))
                 {
@@ -112,6 +112,13 @@ namespace Evmedex.Data
                         executor.AddParameter(pName, (int?)null);
                     else
                         executor.AddParameter(pName, (int?)pValue);
+                }
+                else if (pType == typeof(long))
+                {
+                    if (pValue == null)
+                        executor.AddParameter(pName, (long?)null);
+                    else
+                        executor.AddParameter(pName, (long?)pValue);
                 }
                 else if (pType == typeof(string))
                 {
@@ -170,8 +177,7 @@ namespace Evmedex.Data
                     if (!pType.IsGenericTypeDefinition && pType.GetGenericTypeDefinition() == typeof(Nullable<>))
                     {
                         Type uType = pType.GetGenericArguments()[0];
-                        // Only these underlying types are accepted. Here long is allowed, although
-                        // a plain long property is rejected. Any other underlying type throws
+                        // Only these underlying types are accepted. Any other underlying type throws
                         // ArgumentException.
                         if (uType == typeof(int))
                             executor.AddParameter(pName, (int?)pi.GetValue(value, null));

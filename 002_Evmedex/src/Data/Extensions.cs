@@ -926,9 +926,9 @@ namespace Evmedex.Data
             // throw remain on the executor.
             foreach (var prop in value.GetType().GetProperties())
             {
-                // Parameter names are the property names prefixed with "@". For example, OrderId
-                // becomes "@OrderId".
-                string name = $"@{prop.Name}";
+                // Parameter names are the property names, which the executor prefixes. For
+                // example, OrderId binds "@OrderId".
+                string name = prop.Name;
                 var type = prop.PropertyType;
                 var rValue = prop.GetValue(value);
 
@@ -936,6 +936,11 @@ namespace Evmedex.Data
                 {
                     if (rValue == null) executor.AddParameter(name, default(int?));
                     else executor.AddParameter(name, (int?)(int)rValue);
+                }
+                else if (type == typeof(long))
+                {
+                    if (rValue == null) executor.AddParameter(name, default(long?));
+                    else executor.AddParameter(name, (long?)(long)rValue);
                 }
                 else if (type == typeof(string))
                 {

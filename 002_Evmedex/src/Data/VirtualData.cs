@@ -116,7 +116,8 @@ public sealed class VirtualData : IDisposable
 
         public XElement? AsNullableElement(int index)
         {
-            return AsElement(index);
+            var v = Row[index];
+            return v is null or DBNull ? null : AsElement(index);
         }
 
         public float? AsNullableFloat(int index)

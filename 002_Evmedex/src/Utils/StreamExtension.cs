@@ -2046,7 +2046,7 @@ namespace Evmedex.Utils
                     var elementType = objType.GetElementType();
                     if (TryBuild(elementType, out var elementSerializer))
                     {
-                        serializer = new ArraySerializer(elementType, elementSerializer);
+                        serializer = new ArraySerializer(elementType, elementSerializer) { Nullable = true };
                         return true;
                     }
                     else
@@ -2071,14 +2071,14 @@ namespace Evmedex.Utils
                     var fields = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.SetField | BindingFlags.GetField);
                     var serializers = new FieldSerializer[fields.Length];
                     var failFields = new List<FieldInfo>();
-                    var built = new ObjectSerializer(objType, serializers);
+                    var built = new ObjectSerializer(objType, serializers) { Nullable = !objType.IsValueType };
                     _ObjectSerializers[objType] = built;
                     for (int i = 0; i < fields.Length; i++)
                     {
                         var f = fields[i];
                         var ft = f.FieldType;
                         // Nested class and struct fields recurse here and are inlined field by field.
-                        // No type marker or length is written for them.
+                        // No type marker or length is written for them; a class field has a presence flag.
                         if (TryBuild(ft, out var fieldSerializer))
                         {
                             serializers[i] = new FieldSerializer

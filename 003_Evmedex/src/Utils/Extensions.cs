@@ -2062,7 +2062,7 @@ public static partial class Extensions
                 var elementType = objType.GetElementType();
                 if ( TryBuild(elementType, out result) )
                 {
-                    serializer = new ArraySerializer(elementType, result);
+                    serializer = new ArraySerializer(elementType, result) { Nullable = true };
                     return true;
                 }
                 serializer = null;
@@ -2080,7 +2080,7 @@ public static partial class Extensions
             // 3-生成构造器
             var fields = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField | BindingFlags.SetField);
             var serializers = new FieldSerializer[fields.Length];
-            var built = new ObjectSerializer(objType, serializers);
+            var built = new ObjectSerializer(objType, serializers) { Nullable = !objType.IsValueType };
             _ObjectSerializers[objType] = built;
             var unrecognizedFields = new List<FieldInfo>();
             for ( var i = 0; i < fields.Length; i++ )

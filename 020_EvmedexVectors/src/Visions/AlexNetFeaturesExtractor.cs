@@ -92,19 +92,21 @@ internal sealed class AlexNetFeaturesExtractor : IFeaturesExtractor<ImageFeature
 
             try
             {
-                // Reuses the 224x224 model input when sizes match, which avoids a second resize.
+                // Reuses the 224x224 model input when sizes match, which avoids a second resize;
+                // ImWrite takes BGR, so the RGB input is converted back.
                 if (aSize.Width == processedImage.Width && aSize.Height == processedImage.Height)
                 {
-                    Cv2.ImWrite(oPath, processedImage, [
+                    using var bgrImage = processedImage.CvtColor(ColorConversionCodes.RGB2BGR);
+                    Cv2.ImWrite(oPath, bgrImage, [
                         new ImageEncodingParam(ImwriteFlags.WebPQuality, 32)
                     ]);
                 }
                 else
                 {
                     using var aImage = new Mat();
-                    // Resizes from the full-resolution RGB image rather than the 224x224 copy, so
+                    // Resizes from the full-resolution BGR original rather than the 224x224 copy, so
                     // quality is not lost.
-                    Cv2.Resize(rgbMat, aImage, aSize, interpolation: InterpolationFlags.Cubic);
+                    Cv2.Resize(originalMat, aImage, aSize, interpolation: InterpolationFlags.Cubic);
                     Cv2.ImWrite(oPath, aImage, [
                         new ImageEncodingParam(ImwriteFlags.WebPQuality, 32)
                     ]);

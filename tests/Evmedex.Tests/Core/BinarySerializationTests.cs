@@ -25,6 +25,8 @@ public class BinarySerializationTests
     {
         public Level Level;
         public byte[]? Raw;
+        public long[]? Values;
+        public Packet? Next;
     }
 
     private static Record Sample(double? weight) => new()
@@ -120,12 +122,15 @@ public class BinarySerializationTests
     public void WriteT_ReadT_RoundTripByteEnumsAndNullBytes()
     {
         var stream = new MemoryStream();
-        stream.Write(new Packet { Level = Level.High, Raw = null });
+        stream.Write(new Packet { Level = Level.High, Raw = null, Values = [1], Next = new Packet { Level = Level.Low } });
 
         stream.Position = 0;
         var back = stream.Read<Packet>();
         Assert.Equal(Level.High, back.Level);
         Assert.Null(back.Raw);
+        Assert.Equal(Level.Low, back.Next!.Level);
+        Assert.Null(back.Next.Values);
+        Assert.Null(back.Next.Next);
         Assert.Equal(stream.Length, stream.Position);
     }
 

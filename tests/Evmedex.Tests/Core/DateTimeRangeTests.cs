@@ -60,6 +60,8 @@ public class DateTimeRangeTests
         var b = new DateTimeRangeArray(new[] { R(2, 6) });
         Assert.Equal(new[] { (D(2), D(3)), (D(5), D(6)) }, Spans(a & b));
         Assert.Equal(new[] { (D(1), D(8)) }, Spans(a | b));
+        (DateTimeRangeArray.Empty | DateTimeRangeArray.Empty).Add(R(1, 2));
+        Assert.Empty(DateTimeRangeArray.Empty);
         Assert.Throws<ArgumentException>(() => R(1, 3) & R(5, 8));
         Assert.True(new DateTimeRangeArray(new[] { R(5, 8), R(1, 3) }).Contains(D(2)));
     }

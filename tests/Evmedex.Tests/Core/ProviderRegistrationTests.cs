@@ -93,6 +93,8 @@ public class ProviderRegistrationTests
         Assert.True(AppDomainExtensions.TryGetDefault<IFarewell>(AppDomain.CurrentDomain, out var farewell));
         Assert.IsType<UnnamedGreeter>(farewell);
         Assert.IsType<UnnamedGreeter>(AppDomain.CurrentDomain.GetProvider<IFarewell>(null!));
+        Assert.False(AppDomainExtensions.TryGetDefault<Recorder>(AppDomain.CurrentDomain, out _));
+        Assert.False(AppDomainExtensions.TryGetDefault<Recorder>(AppDomain.CurrentDomain, out _, acceptLast: true));
     }
 
     [Fact]

@@ -29,6 +29,7 @@ public class ResultTests
         Assert.Equal(status, AmicableResult.Failure(errorCode).Status);
         Assert.Equal(status, AmicableResult.Failure<int>(errorCode, "x").Status);
         Assert.True(AsyncResult.Failure(errorCode, "x").IsFaulted);
+        Assert.True(AsyncResult<int>.Failure(errorCode, "x").IsFaulted);
     }
 
     [Fact]
@@ -46,6 +47,7 @@ public class ResultTests
         Assert.True(converted.IsSuccess);
         Assert.Equal("7", converted.Result);
         Assert.True(AsyncResult.Cancel("stop").IsCancelled);
+        Assert.True(AsyncResult.Cancel("stop").As<int>().IsCancelled);
         var typed = AsyncResult.Failure("bad", new IOException()).As<int>();
         Assert.True(typed.IsFaulted);
         Assert.Equal("bad", typed.Exception.Message);

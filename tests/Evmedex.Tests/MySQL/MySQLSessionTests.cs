@@ -1,8 +1,10 @@
 using System.Data.Common;
 using Evmedex.Data;
+using Evmedex.Security;
 
 namespace Evmedex.Tests.MySQL;
 
+[Collection("SecurityContext")]
 public class MySQLSessionTests
 {
     private sealed class Collector : IRowReader
@@ -85,5 +87,9 @@ public class MySQLSessionTests
         var info = builder.Parse("server=db.local:3307;database=shop;uid=u");
         Assert.Equal(("db.local", 3307, "shop", "u"), (info.Host(), info.Port(), info.Database(), info.User()));
         Assert.Contains("Password", Assert.ThrowsAny<Exception>(() => builder.Build(info)).Message);
+        SecurityContext.RegisterAlgorithm(new CallerAlgorithm());
+        var text = builder.Build(builder.Parse("server=db.local;database=shop;uid=u;pwd=p;timeout=5"));
+        Assert.Contains(";connectiontimeout=5", text);
+        Assert.Equal(5, builder.Parse(text).Timeout());
     }
 }

@@ -47,6 +47,7 @@ public sealed class SQLiteSessionTests : IDisposable
 
             Assert.Equal(["Ann", "Bob"], session.NewExecutor("SELECT name FROM person WHERE age > {0} ORDER BY id").AddParameter(30).Read(r => r.GetString(0)));
             Assert.Equal("Bob", session.NewExecutor("SELECT name FROM person WHERE id = @id").AddParameter("id", 2L).ReadFirst(r => r.GetString(0)));
+            Assert.Equal("Bob", session.NewExecutor("SELECT name FROM person WHERE id = @Id").AddParameters(new { Id = 2L }).ReadFirst(r => r.GetString(0)));
             // A named int takes no positional slot: {0} stays the positional 1.
             var minAge = 30;
             Assert.Equal(["Ann"], session.NewExecutor("SELECT name FROM person WHERE age > @min AND id <= {0}").AddParameter("min", minAge).AddParameter(1).Read(r => r.GetString(0)));

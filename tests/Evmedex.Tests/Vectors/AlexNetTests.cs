@@ -54,6 +54,8 @@ public class AlexNetTests
         Assert.Equal(new Size(200, 300), features.Result.OriginalSize);
         using var poster = Cv2.ImRead(Assert.Single(Directory.GetFiles(dir, "*.webp")));
         Assert.Equal(new Size(149, 224), poster.Size());
+        var pixel = poster.At<Vec3b>(100, 70);
+        Assert.True(pixel.Item0 < pixel.Item2, $"the poster keeps blue {pixel.Item0} below red {pixel.Item2}");
         Directory.Delete(dir, true);
     }
 

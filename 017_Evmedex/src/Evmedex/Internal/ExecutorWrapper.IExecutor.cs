@@ -14,71 +14,71 @@ namespace Evmedex.Internal
     {
         public string Command => _Source.Command;
 
-        public IExecutor AddArrayParameter<T>(string name, T[] value) => _Source.AddArrayParameter(name, value);
+        public IExecutor AddArrayParameter<T>(string name, T[] value) { _Source.AddArrayParameter(name, value); return this; }
 
-        public IExecutor AddArrayParameter<T>(T[] value) => _Source.AddArrayParameter(value);
+        public IExecutor AddArrayParameter<T>(T[] value) { _Source.AddArrayParameter(value); return this; }
 
-        public IExecutor AddBlobParameter(string name, byte[] value, int offset, int length) => _Source.AddBlobParameter(name, value, offset, length);
+        public IExecutor AddBlobParameter(string name, byte[] value, int offset, int length) { _Source.AddBlobParameter(name, value, offset, length); return this; }
 
-        public IExecutor AddBlobParameter(byte[] value, int offset, int length) => _Source.AddBlobParameter(value, offset, length);
+        public IExecutor AddBlobParameter(byte[] value, int offset, int length) { _Source.AddBlobParameter(value, offset, length); return this; }
 
-        public IExecutor AddJsonParameter<T>(string name, T value) => _Source.AddJsonParameter(name, value);
+        public IExecutor AddJsonParameter<T>(string name, T value) { _Source.AddJsonParameter(name, value); return this; }
 
-        public IExecutor AddJsonParameter<T>(T value) => _Source.AddJsonParameter(value);
+        public IExecutor AddJsonParameter<T>(T value) { _Source.AddJsonParameter(value); return this; }
 
-        public IExecutor AddNullParameter(string name) => _Source.AddNullParameter(name);
+        public IExecutor AddNullParameter(string name) { _Source.AddNullParameter(name); return this; }
 
-        public IExecutor AddNullParameter() => _Source.AddNullParameter();
+        public IExecutor AddNullParameter() { _Source.AddNullParameter(); return this; }
 
-        public IExecutor AddParameter(string name, object? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, object? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, string? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, string? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, int? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, int? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, float? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, float? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, long? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, long? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, short? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, short? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, double? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, double? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, decimal? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, decimal? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, DateTime? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, DateTime? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, bool? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, bool? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(object? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(object? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(string? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(string? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(int? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(int? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(long? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(long? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(short? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(short? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(float? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(float? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(double? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(double? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(decimal? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(decimal? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(DateTime? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(DateTime? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(bool? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(bool? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(IEnumerable values) => _Source.AddParameter(values);
+        public IExecutor AddParameter(IEnumerable values) { _Source.AddParameter(values); return this; }
 
-        public IExecutor AddParameter(string name, TimeSpan? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, TimeSpan? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(string name, TimeOnly? value) => _Source.AddParameter(name, value);
+        public IExecutor AddParameter(string name, TimeOnly? value) { _Source.AddParameter(name, value); return this; }
 
-        public IExecutor AddParameter(TimeSpan? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(TimeSpan? value) { _Source.AddParameter(value); return this; }
 
-        public IExecutor AddParameter(TimeOnly? value) => _Source.AddParameter(value);
+        public IExecutor AddParameter(TimeOnly? value) { _Source.AddParameter(value); return this; }
 
         /// <summary>
         /// Only the calls that run the command go through the idle gate; building the command and
