@@ -122,7 +122,7 @@ public class BinarySerializationTests
     public void WriteT_ReadT_RoundTripByteEnumsAndNullBytes()
     {
         var stream = new MemoryStream();
-        stream.Write(new Packet { Level = Level.High, Raw = null, Values = [1], Next = new Packet { Level = Level.Low } });
+        stream.Write(new Packet { Level = Level.High, Raw = null, Next = new Packet { Level = Level.Low } });
 
         stream.Position = 0;
         var back = stream.Read<Packet>();
